@@ -1,0 +1,13 @@
+using System;
+
+internal static class HashUtil
+{
+    public static readonly int HashSeed = Guid.NewGuid().GetHashCode();
+
+    public static int RotateLeftXor(int value, int seed)
+    {
+        uint num = (uint)(value << 5 | (int)((uint)value >> 27));
+
+        return (int)num + value ^ seed;
+    }
+}

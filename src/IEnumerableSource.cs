@@ -1,0 +1,7 @@
+internal interface IEnumerableSource
+{
+	/// <summary>
+	/// Returns the same IStateReader type that Cursor3 extends.
+	/// </summary>
+	IStateReader GetSource();
+}

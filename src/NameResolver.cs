@@ -1,0 +1,4 @@
+/// <summary>
+/// Maps a name and value pair to DeflateOptions.
+/// </summary>
+internal delegate DeflateOptions NameResolver(string name, string value);

@@ -1,0 +1,216 @@
+using System;
+using System.Linq;
+
+internal sealed class SignalSample : ChartMath
+{
+    private double referenceTemperature;
+
+    private ushort interval = 100;
+
+    public SignalSample(ushort nSize, ushort nStep, double EachRecordMultiplier)
+    {
+        referenceTemperature = EachRecordMultiplier;
+        interval = nStep;
+        nwq(DateTime.Now);
+        // Every point starts at -240 until a reading is stored.
+        base.nwd = nSize;
+        nwf = new float[(uint)base.nwd];
+        for (int i = 0; i < base.nwd; i++)
+        {
+            nwf[i] = -240f;
+        }
+    }
+
+    public SignalSample(float IFPowerIncludingIFAmpAtThisTime, double EachRecordMultiplier)
+    {
+        nwq(DateTime.Now);
+        base.nwd = 1;
+        referenceTemperature = EachRecordMultiplier;
+        nwf = new float[1];
+        for (int i = 0; i < base.nwd; i++)
+        {
+            nwf[i] = IFPowerIncludingIFAmpAtThisTime;
+        }
+    }
+
+    public double GetReferenceTemperature()
+    {
+        return referenceTemperature;
+    }
+
+    public void SetReferenceTemperature(double nTimeStamp)
+    {
+        referenceTemperature = nTimeStamp;
+    }
+
+    public ushort GetInterval()
+    {
+        return interval;
+    }
+
+    public void SetInterval(ushort nVal)
+    {
+        interval = nVal;
+    }
+
+    public uint GetTotalSpan()
+    {
+        // This is the span from the first to the last point; 101 points at step 100 give 10000.
+        return (uint)((base.nwd - 1) * interval);
+    }
+
+    public uint GetOffset()
+    {
+        return 0u;
+    }
+
+    public bool TryParseValues(string nHexString, float EachRecordMultiplierIfValidAsIFPower, ConnectionMode eMsgType, double SweepTimeStamp)
+    {
+        bool result = true;
+        nwm(EachRecordMultiplierIfValidAsIFPower);
+        try
+		{
+			if (nHexString.Length <= 2 || !nHexString.StartsWith(StringTable.Lookup(1231842379)))
+			{
+				return false;
+			}
+			for (ushort place = 0; place < nwo(); place++)
+			{
+				// Convert.ToByte(char) takes the character code, so each character is one reading:
+				// code 80 gives -40, plus nwl(). A string shorter than the point count throws here
+				// and returns false, keeping the points already stored.
+				float value = (float)Convert.ToByte(nHexString[2 + place]) / -2f;
+				nww(place, value + nwl());
+			}
+			return result;
+		}
+		catch (Exception)
+		{
+			return false;
+		}
+    }
+
+    public void RemoveSpikes(bool IFPowerReadingsIncludeIFAmp, ProfileData eAXTSystemState, bool OutTest)
+    {
+        if (!IFPowerReadingsIncludeIFAmp)
+        {
+            return;
+        }
+        // Any point more than 3.5 below the highest value seen so far is overwritten with the
+        // corrected value at nwx(). The peak only looks left.
+        float replacement = GetCorrectedValue(nwx(), eAXTSystemState, OutTest);
+        float value = -140f;
+        float peak = -140f;
+        for (ushort place = 0; place < nwo(); place++)
+        {
+            value = GetCorrectedValue(place, eAXTSystemState, OutTest);
+            if (value > peak)
+            {
+                peak = value;
+            }
+            if (peak - value > 3.5f)
+            {
+                nww(place, replacement);
+            }
+        }
+    }
+
+    public float GetValue(ushort nPlace)
+    {
+        return GetCorrectedValue(nPlace, null, false);
+    }
+
+    public float GetCorrectedValue(ushort nPlace, ProfileData eAXTSystemState, bool OutTest)
+    {
+        if (nPlace < base.nwd)
+        {
+            if (eAXTSystemState != null && OutTest)
+            {
+                return nwf[nPlace] + eAXTSystemState.GetPrimary((int)referenceTemperature);
+            }
+            return nwf[nPlace];
+        }
+        // Positions beyond the point count yield -140 offset by nwl().
+        return -140f + nwl();
+    }
+
+    public string Describe()
+    {
+        string text = StringTable.Lookup(1231840530) + base.nwd.ToString() + StringTable.Lookup(1231842472);
+        try
+        {
+            for (ushort place = 0; place < nwo(); place++)
+            {
+                if (place > 0)
+                {
+                    text += StringTable.Lookup(1231844216);
+                }
+                text += GetValue(place).ToString(StringTable.Lookup(1231842439));
+            }
+        }
+        catch
+        {
+        }
+        return text;
+    }
+
+    public bool HasSameShape(SignalSample _exAltWave)
+    {
+        if (_exAltWave.GetInterval() == interval)
+        {
+            return _exAltWave.nwo() == base.nwd;
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// Returns interval times (place - 1) for the first point more than 3.25 below the running
+    /// peak, or above a floor starting at 50, and 0 when there is none. At step 100, an edge at
+    /// place 5 gives 400; a first point above 53.25 gives -interval.
+    /// </summary>
+    public float FindEdgeOffset(bool Peak)
+    {
+        float result2 = 0f;
+        try
+        {
+            bool flag = false;
+            float value = -140f;
+            float peak = -140f;
+            float floor = 50f;
+            if (!Peak)
+            {
+                value = 50f;
+            }
+            for (ushort place = 0; place < nwo(); place++)
+            {
+                value = GetValue(place);
+                if (Peak)
+                {
+                    if (value > peak)
+                    {
+                        peak = value;
+                    }
+                    flag = peak - value > 3.25f;
+                }
+                else
+                {
+                    if (value < floor)
+                    {
+                        floor = value;
+                    }
+                    flag = value - floor > 3.25f;
+                }
+                if (flag)
+                {
+                    result2 = interval * (place - 1);
+                    break;
+                }
+            }
+            return result2;
+        }
+        catch
+        {
+            return 0f;
+        }
+    }
+}

@@ -1,0 +1,979 @@
+internal sealed class FileSizeFilter : FilterBase
+{
+	internal Ionic.ComparisonOperator Operator;
+
+	internal long Threshold;
+
+	public FileSizeFilter()
+	{
+	}
+
+	public override string ToString()
+	{
+		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(StringTable.Lookup(1231825684));
+		stringBuilder.Append(it.dwo(Operator)).Append(' ').Append(Threshold.ToString());
+		return stringBuilder.ToString();
+	}
+
+	/// <summary>
+	/// The size is read from disk, so a file that does not exist raises an exception here rather
+	/// than failing the match.
+	/// </summary>
+	internal override bool Matches(string fileName)
+	{
+		System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
+		return CompareSize(fileInfo.Length);
+	}
+
+	private bool CompareSize(long size)
+	{
+		bool result = false;
+		switch (Operator)
+		{
+			case Ionic.ComparisonOperator.GreaterThanOrEqualTo:
+				result = size >= Threshold;
+				break;
+			case Ionic.ComparisonOperator.GreaterThan:
+				result = size > Threshold;
+				break;
+			case Ionic.ComparisonOperator.LesserThanOrEqualTo:
+				result = size <= Threshold;
+				break;
+			case Ionic.ComparisonOperator.LesserThan:
+				result = size < Threshold;
+				break;
+			case Ionic.ComparisonOperator.EqualTo:
+				result = size == Threshold;
+				break;
+			case Ionic.ComparisonOperator.NotEqualTo:
+				result = size != Threshold;
+				break;
+			// Any operator outside the six comparisons is rejected rather than treated as no
+			// match.
+			default:
+				throw new System.ArgumentException(StringTable.Lookup(1231825688));
+		}
+
+		return result;
+	}
+
+	internal override bool Matches(EntryAttributes entry)
+	{
+		return CompareSize(entry.feh());
+	}
+}
+internal sealed class UnblockMessage : MessageHandlerBase
+{
+	private byte[] payload;
+
+	private ulong startTick;
+
+	private ulong endTick;
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public override SftpPacketType __nddb2eacc7ff52db6551661d3()
+	{
+		return SftpPacketType.Unblock;
+	}
+
+	public UnblockMessage(uint protocolVersion, uint requestId, byte[] data, ulong start, ulong end, System.Action<ErrorInfo> errorHandler)
+		: base(protocolVersion, requestId, errorHandler)
+	{
+		SetPayload(data);
+		SetStartTick(start);
+		SetEndTick(end);
+	}
+
+	public byte[] GetPayload()
+	{
+		return payload;
+	}
+
+	private void SetPayload(byte[] value)
+	{
+		payload = value;
+	}
+
+	public ulong GetStartTick()
+	{
+		return startTick;
+	}
+
+	private void SetStartTick(ulong value)
+	{
+		startTick = value;
+	}
+
+	public ulong GetEndTick()
+	{
+		return endTick;
+	}
+
+	private void SetEndTick(ulong value)
+	{
+		endTick = value;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	protected override int GetHeaderLength()
+	{
+		// The header adds a 4-byte length prefix and the payload bytes, then two 8-byte tick
+		// values. For example, a 6-byte payload adds 4 + 6 + 8 + 8 = 26 bytes to the base length.
+		return base.GetHeaderLength() + 4 + GetPayload().Length + 8 + 8;
+	}
+
+	/// <summary>
+	/// Fields are read back in the same order WriteTag writes them: payload, start tick, end tick.
+	/// Changing one order without the other shifts every field.
+	/// </summary>
+	protected override void ResetState()
+	{
+		base.ResetState();
+		SetPayload(deg());
+		SetStartTick(dee());
+		SetEndTick(dee());
+	}
+
+	protected override void WriteTag()
+	{
+		base.WriteTag();
+		dek(GetPayload());
+		dej(GetStartTick());
+		dej(GetEndTick());
+	}
+}
+internal abstract class BidirectionalCodec : CodecBase, System.IDisposable
+{
+	private readonly StreamCodec encoder;
+
+	private readonly StreamCodec decoder;
+
+	private System.IO.MemoryStream encodeBuffer;
+
+	private System.IO.MemoryStream decodeBuffer;
+
+	private bool enabled;
+
+	private MessageVisitor listener;
+
+	private bool disposed;
+
+	protected BidirectionalCodec()
+	{
+		encodeBuffer = new System.IO.MemoryStream();
+		decodeBuffer = new System.IO.MemoryStream();
+		encoder = new StreamCodec(encodeBuffer, CodecMode.Encode);
+		decoder = new StreamCodec(decodeBuffer, CodecMode.Decode);
+	}
+
+	protected bool IsEnabled()
+	{
+		return enabled;
+	}
+
+	protected void SetEnabled(bool value)
+	{
+		enabled = value;
+	}
+
+	protected MessageVisitor GetListener()
+	{
+		return listener;
+	}
+
+	private void SetListener(MessageVisitor value)
+	{
+		listener = value;
+	}
+
+	public virtual void AttachListener(MessageVisitor visitor)
+	{
+		SetListener(visitor);
+	}
+
+	public virtual byte[] Encode(byte[] data)
+	{
+		return Encode(data, 0, data.Length);
+	}
+
+	/// <summary>
+	/// When the codec is disabled the data passes through unchanged. For a whole array the same
+	/// instance is returned, so a caller that changes the result also changes its input.
+	/// </summary>
+	public virtual byte[] Encode(byte[] data, int offset, int count)
+	{
+		if (IsEnabled())
+		{
+			// The shared buffer is emptied first so output from an earlier call does not leak in.
+			// ToArray copies, so the result stays valid after the buffer is reused.
+			encodeBuffer.SetLength(0L);
+			encoder.ltl(data, offset, count);
+			return encodeBuffer.ToArray();
+		}
+		if (offset == 0 && count == data.Length)
+		{
+			return data;
+		}
+		byte[] array = new byte[count];
+		System.Buffer.BlockCopy(data, offset, array, 0, count);
+		return array;
+	}
+
+	public virtual byte[] Decode(byte[] data)
+	{
+		return Decode(data, 0, data.Length);
+	}
+
+	public virtual byte[] Decode(byte[] data, int offset, int count)
+	{
+		if (IsEnabled())
+		{
+			decodeBuffer.SetLength(0L);
+			decoder.ltl(data, offset, count);
+			return decodeBuffer.ToArray();
+		}
+		if (offset == 0 && count == data.Length)
+		{
+			return data;
+		}
+		byte[] array = new byte[count];
+		System.Buffer.BlockCopy(data, offset, array, 0, count);
+		return array;
+	}
+
+	public void Dispose()
+	{
+		ReleaseResources(disposing: true);
+		System.GC.SuppressFinalize(this);
+	}
+
+	/// <summary>
+	/// Only managed streams are held, so the finalizer path, where disposing is false, releases
+	/// nothing. The disposed flag makes repeated Dispose calls harmless.
+	/// </summary>
+	protected virtual void ReleaseResources(bool disposing)
+	{
+		if (!disposed && disposing)
+		{
+			encodeBuffer?.Dispose();
+			encodeBuffer = null;
+			decodeBuffer?.Dispose();
+			decodeBuffer = null;
+			disposed = true;
+		}
+	}
+
+	~BidirectionalCodec()
+	{
+		ReleaseResources(disposing: false);
+	}
+}
+internal sealed class FStatMessage : MessageHandlerBase
+{
+	private readonly System.Action<StatResponse> statusHandler;
+
+	private byte[] payload;
+
+	[System.Runtime.CompilerServices.SpecialName]
+	public override SftpPacketType __nddb2eacc7ff52db6551661d3()
+	{
+		return SftpPacketType.FStat;
+	}
+
+	public FStatMessage(uint protocolVersion, uint requestId, byte[] data, System.Action<StatResponse> statusAction, System.Action<ErrorInfo> errorHandler)
+		: base(protocolVersion, requestId, errorHandler)
+	{
+		SetPayload(data);
+		statusHandler = statusAction;
+	}
+
+	public byte[] GetPayload()
+	{
+		return payload;
+	}
+
+	private void SetPayload(byte[] value)
+	{
+		payload = value;
+	}
+
+	[System.Runtime.CompilerServices.SpecialName]
+	protected override int GetHeaderLength()
+	{
+		// The header adds a 4-byte length prefix plus the payload bytes. For example, a 10-byte
+		// payload adds 14 bytes.
+		return base.GetHeaderLength() + 4 + GetPayload().Length;
+	}
+
+	protected override void ResetState()
+	{
+		base.ResetState();
+		SetPayload(deg());
+	}
+
+	protected override void WriteTag()
+	{
+		base.WriteTag();
+		dek(GetPayload());
+	}
+
+	/// <summary>
+	/// A StatResponse goes to the stat callback; every other reply, including errors, falls through
+	/// to the base handling.
+	/// </summary>
+	public override void __n09e28948ed6bcecec7988601(MessageBase message)
+	{
+		if (message is StatResponse obj)
+		{
+			statusHandler(obj);
+		}
+		else
+		{
+			base.__n09e28948ed6bcecec7988601(message);
+		}
+	}
+}
+internal sealed class RecordStore
+{
+	private System.EventHandler changed;
+
+	private Record[] records = new Record[10240];
+
+	private System.Data.DataSet dataSet = new System.Data.DataSet(StringTable.Lookup(1231864708));
+
+	private int lastIndex = -1;
+
+	public RecordStore()
+	{
+		Record.obv(this);
+	}
+
+	public void AddChanged(System.EventHandler handler)
+	{
+		// This is a lock-free add. If another thread swapped the delegate between the read and the
+		// exchange, the loop retries with the newer value.
+		System.EventHandler eventHandler = changed;
+		while (true)
+		{
+			System.EventHandler eventHandler2 = eventHandler;
+			System.EventHandler value = (System.EventHandler)System.Delegate.Combine(eventHandler2, handler);
+			eventHandler = System.Threading.Interlocked.CompareExchange(ref changed, value, eventHandler2);
+			if ((object)eventHandler == eventHandler2)
+			{
+				break;
+			}
+		}
+	}
+
+	public void RemoveChanged(System.EventHandler handler)
+	{
+		System.EventHandler eventHandler = changed;
+		while (true)
+		{
+			System.EventHandler eventHandler2 = eventHandler;
+			System.EventHandler value = (System.EventHandler)System.Delegate.Remove(eventHandler2, handler);
+			eventHandler = System.Threading.Interlocked.CompareExchange(ref changed, value, eventHandler2);
+			if ((object)eventHandler == eventHandler2)
+			{
+				break;
+			}
+		}
+	}
+
+	private void OnChanged(Channel args)
+	{
+		// Errors reach subscribers as change events carrying a Channel. Without subscribers they
+		// are dropped.
+		changed?.Invoke(this, args);
+	}
+
+	public ushort GetCount()
+	{
+		// With no records lastIndex is -1, so the count is 0.
+		return (ushort)(lastIndex + 1);
+	}
+
+	public void SetCount(ushort count)
+	{
+	}
+
+	internal static string GetFileHeader()
+	{
+		return StringTable.Lookup(1231864041);
+	}
+
+	internal static string GetRowKind()
+	{
+		return StringTable.Lookup(1231864813);
+	}
+
+	private void CreateSchema()
+	{
+		System.Data.DataTable dataTable = dataSet.Tables.Add(StringTable.Lookup(1231864776));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895609), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895595), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895583), System.Type.GetType(StringTable.Lookup(1231853962))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895565), System.Type.GetType(StringTable.Lookup(1231838672))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895672), System.Type.GetType(StringTable.Lookup(1231838741))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895639), System.Type.GetType(StringTable.Lookup(1231838741))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895640), System.Type.GetType(StringTable.Lookup(1231895625))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895717), System.Type.GetType(StringTable.Lookup(1231895696))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895692), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895782), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895767), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895749), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895871), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895853), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895814), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895925), System.Type.GetType(StringTable.Lookup(1231838668))));
+		dataTable.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895919), System.Type.GetType(StringTable.Lookup(1231838668))));
+		if (!dataSet.Tables.Contains(StringTable.Lookup(1231895902)))
+		{
+			System.Data.DataTable dataTable2 = dataSet.Tables.Add(StringTable.Lookup(1231895902));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895885), System.Type.GetType(StringTable.Lookup(1231838672))));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895996), System.Type.GetType(StringTable.Lookup(1231838668))));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231844084), System.Type.GetType(StringTable.Lookup(1231895696))));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231844092), System.Type.GetType(StringTable.Lookup(1231895696))));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895981), System.Type.GetType(StringTable.Lookup(1231838668))));
+			dataTable2.Columns.Add(new System.Data.DataColumn(StringTable.Lookup(1231895952), System.Type.GetType(StringTable.Lookup(1231838668))));
+		}
+	}
+
+	public bool ExportCsv(string fileName, char separator)
+	{
+		bool result = true;
+		if (lastIndex <= 0)
+		{
+			// Returns false when fewer than two records are held, since lastIndex is 0 for a
+			// single record; nothing is written in that case.
+			return false;
+		}
+		try
+		{
+			System.IO.StreamWriter streamWriter = new System.IO.StreamWriter(fileName, append: false);
+			try
+			{
+				streamWriter.WriteLine(StringTable.Lookup(1231841377) + GetFileHeader());
+				streamWriter.WriteLine(StringTable.Lookup(1231841591) + separator.ToString() + StringTable.Lookup(1231841594) + separator.ToString() + StringTable.Lookup(1231895941) + separator.ToString() + StringTable.Lookup(1231895640) + separator.ToString() + StringTable.Lookup(1231896053) + separator.ToString() + StringTable.Lookup(1231896036));
+				Record[] array = records;
+				// Records fill the array from slot 0 without gaps, so the first null slot ends the
+				// list.
+				foreach (Record record in array)
+				{
+					if (record == null)
+					{
+						break;
+					}
+					// Each record produces two lines: this summary line, and below it one line of
+					// its point values joined by the separator. Numbers use the invariant culture
+					// so the decimal mark does not depend on the machine's locale.
+					streamWriter.WriteLine(record.obx().ToShortDateString() + separator.ToString() + record.obx().ToString(StringTable.Lookup(1231841551)) + separator.ToString() + record.oby().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.ocd() + separator.ToString() + record.ocb().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.occ().ToString(StringTable.Lookup(1231841293), System.Globalization.CultureInfo.InvariantCulture));
+					string text = string.Empty;
+					// A record with no points still writes an empty line, so the file keeps two
+					// lines per record.
+					for (ushort num = 0; num < record.obz(); num++)
+					{
+						if (num != 0)
+						{
+							text += separator.ToString();
+						}
+						text += record.ocl(num).ToString();
+					}
+					streamWriter.WriteLine(text);
+				}
+			}
+			finally
+			{
+				((System.IDisposable)streamWriter)?.Dispose();
+			}
+		}
+		catch (System.Exception ex)
+		{
+			ReportError(ex.Message.ToString());
+			result = false;
+		}
+		return result;
+	}
+
+	public bool SaveXml(string fileName)
+	{
+		bool result = true;
+		string text;
+		// Clearing keeps the schema and drops only the rows, so CreateSchema runs just the first
+		// time.
+		dataSet.Clear();
+		if (dataSet.Tables.Count == 0)
+		{
+			CreateSchema();
+		}
+		try
+		{
+			// pointIndex and num both count every point across all records and advance in step.
+			// The index list stored on a record therefore names the id of each of its rows in the
+			// point table. For example, if record 0 has 2 points and record 1 has 3, they store
+			// 0,1 and 2,3,4.
+			int pointIndex = 0;
+			int num = 0;
+			for (int i = 0; i < records.Length && records[i] != null; i++)
+			{
+				text = string.Empty;
+				System.Data.DataRow dataRow = dataSet.Tables[StringTable.Lookup(1231864776)].NewRow();
+				dataRow[StringTable.Lookup(1231895609)] = GetRowKind();
+				if (records[i].ocf() != null)
+				{
+					dataRow[StringTable.Lookup(1231895595)] = records[i].ocf();
+				}
+				else
+				{
+					dataRow[StringTable.Lookup(1231895595)] = string.Empty;
+				}
+				dataRow[StringTable.Lookup(1231895583)] = records[i].obx();
+				dataRow[StringTable.Lookup(1231895565)] = records[i].obz();
+				dataRow[StringTable.Lookup(1231895672)] = records[i].oby();
+				dataRow[StringTable.Lookup(1231895639)] = records[i].ocb();
+				dataRow[StringTable.Lookup(1231895640)] = records[i].ocd();
+				dataRow[StringTable.Lookup(1231895717)] = records[i].occ();
+				// The index column is left unset for records without points. On load it reads as
+				// DBNull and maps to a null entry in the index list.
+				if (records[i].ocj() > 0)
+				{
+					int j;
+					for (j = 0; j < records[i].ocj(); j++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + pointIndex;
+						}
+						else
+						{
+							text += pointIndex;
+						}
+						pointIndex++;
+					}
+					dataRow[StringTable.Lookup(1231895692)] = text;
+				}
+				text = string.Empty;
+				for (int k = 0; k < records[i].obd.Length; k++)
+				{
+					if (!string.IsNullOrEmpty(text))
+					{
+						text = text + StringTable.Lookup(1231896017) + records[i].obd[k];
+					}
+					else
+					{
+						text += records[i].obd[k];
+					}
+				}
+				dataRow[StringTable.Lookup(1231895782)] = text;
+				text = string.Empty;
+				// A null array leaves its column unset rather than empty, and LoadXml keeps those
+				// columns null.
+				if (records[i].obu != null)
+				{
+					for (int l = 0; l < records[i].obu.Length; l++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obu[l];
+						}
+						else
+						{
+							text += records[i].obu[l];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895767)] = text;
+				}
+				text = string.Empty;
+				if (records[i].obt != null)
+				{
+					for (int m = 0; m < records[i].obt.Length; m++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obt[m];
+						}
+						else
+						{
+							text += records[i].obt[m];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895749)] = text;
+				}
+				text = string.Empty;
+				if (records[i].obe != null)
+				{
+					for (int n = 0; n < records[i].obe.Length; n++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obe[n];
+						}
+						else
+						{
+							text += records[i].obe[n];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895871)] = text;
+				}
+				text = string.Empty;
+				if (records[i].obf != null)
+				{
+					for (int num2 = 0; num2 < records[i].obf.Length; num2++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obf[num2];
+						}
+						else
+						{
+							text += records[i].obf[num2];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895853)] = text;
+				}
+				text = string.Empty;
+				if (records[i].obg != null)
+				{
+					for (int num3 = 0; num3 < records[i].obg.Length; num3++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obg[num3];
+						}
+						else
+						{
+							text += records[i].obg[num3];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895814)] = text;
+				}
+				text = string.Empty;
+				if (records[i].obh != null)
+				{
+					for (int num4 = 0; num4 < records[i].obh.Length; num4++)
+					{
+						if (!string.IsNullOrEmpty(text))
+						{
+							text = text + StringTable.Lookup(1231896017) + records[i].obh[num4];
+						}
+						else
+						{
+							text += records[i].obh[num4];
+						}
+					}
+					dataRow[StringTable.Lookup(1231895925)] = text;
+				}
+				// Only the four known encodings are written. Any other value leaves the column
+				// unset, and LoadXml then falls back to its default encoding text.
+				if (records[i].odb() == Record.RecordEncoding.PT2264)
+				{
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.PT2264.ToString();
+				}
+				else if (Record.RecordEncoding.HT12 == records[i].odb())
+				{
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.HT12.ToString();
+				}
+				else if (Record.RecordEncoding.EXTERNAL == records[i].odb())
+				{
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.EXTERNAL.ToString();
+				}
+				else if (Record.RecordEncoding.NONE == records[i].odb())
+				{
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.NONE.ToString();
+				}
+				dataSet.Tables[StringTable.Lookup(1231864776)].Rows.Add(dataRow);
+				// Point rows are added after their record row, so the running ids match the index
+				// list built above.
+				if (records[i].ocj() <= 0)
+				{
+					continue;
+				}
+				for (int num5 = 0; num5 < records[i].ocj(); num5++)
+				{
+					System.Data.DataRow dataRow2 = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
+					dataRow2[StringTable.Lookup(1231895885)] = num;
+					dataRow2[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
+					dataRow2[StringTable.Lookup(1231844084)] = records[i].obj[num5].gmg();
+					dataRow2[StringTable.Lookup(1231844092)] = records[i].obj[num5].gmi();
+					dataRow2[StringTable.Lookup(1231895981)] = records[i].obj[num5].gmk();
+					dataRow2[StringTable.Lookup(1231895952)] = string.Empty;
+					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(dataRow2);
+					num++;
+				}
+			}
+			// The schema is written with the data, so LoadXml can rebuild column types from the
+			// file alone.
+			dataSet.WriteXml(fileName, System.Data.XmlWriteMode.WriteSchema);
+		}
+		catch (System.Xml.XmlException ex)
+		{
+			ReportError(StringTable.Lookup(1231896011) + ex.Message.ToString());
+			result = false;
+		}
+		catch (System.Exception ex2)
+		{
+			ReportError(ex2.Message.ToString());
+			result = false;
+		}
+		return result;
+	}
+
+	public bool LoadXml(string fileName)
+	{
+		bool result = true;
+		ushort num = 0;
+		double num2 = 0.0;
+		double num3 = 0.0;
+		uint num4 = 0u;
+		float num5 = 0f;
+		byte[] areaID = null;
+		string text2 = null;
+		string text = null;
+		string lastEditor = null;
+		try
+		{
+			Clear();
+			System.Collections.Generic.List<ushort[]> list = new System.Collections.Generic.List<ushort[]>();
+			// A fresh DataSet is needed here: ReadXml only runs when the set has no tables, and it
+			// takes its schema from the file.
+			dataSet = new System.Data.DataSet(StringTable.Lookup(1231864708));
+			// For a missing file the empty schema is created and ReadXml is skipped, so the load
+			// ends with no records and returns true.
+			if (!System.IO.File.Exists(fileName))
+			{
+				CreateSchema();
+			}
+			if (dataSet.Tables.Count == 0)
+			{
+				dataSet.ReadXml(fileName);
+			}
+			System.Data.DataRow[] array = dataSet.Tables[StringTable.Lookup(1231864776)].Select();
+			if (array.Length != 0)
+			{
+				for (int i = 0; i < array.Length; i++)
+				{
+					System.Data.DataRow dataRow = array[i];
+					ushort[] array2 = null;
+					byte[] array7 = null;
+					byte[] array6 = null;
+					uint[] alarmLevel = null;
+					string[] presetFrequency = null;
+					uint[] speed = null;
+					System.DateTime ldt = (System.DateTime)dataRow[StringTable.Lookup(1231895583)];
+					num = (ushort)dataRow[StringTable.Lookup(1231895565)];
+					num2 = (double)dataRow[StringTable.Lookup(1231895672)];
+					num3 = (double)dataRow[StringTable.Lookup(1231895639)];
+					num4 = (uint)dataRow[StringTable.Lookup(1231895640)];
+					num5 = (float)dataRow[StringTable.Lookup(1231895717)];
+					text2 = null;
+					if (dataRow[StringTable.Lookup(1231895767)] != System.DBNull.Value)
+					{
+						text2 = (string)dataRow[StringTable.Lookup(1231895767)];
+						array2 = System.Array.ConvertAll(text2.Split(';'), (string value) => ushort.Parse(value));
+					}
+					text2 = (string)dataRow[StringTable.Lookup(1231895782)];
+					areaID = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+					if (dataRow[StringTable.Lookup(1231895749)] != System.DBNull.Value)
+					{
+						text2 = (string)dataRow[StringTable.Lookup(1231895749)];
+						array7 = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+					}
+					if (dataRow[StringTable.Lookup(1231895871)] != System.DBNull.Value)
+					{
+						text2 = (string)dataRow[StringTable.Lookup(1231895871)];
+						array6 = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+					}
+					if (dataRow[StringTable.Lookup(1231895692)] != System.DBNull.Value)
+					{
+						text2 = (string)dataRow[StringTable.Lookup(1231895692)];
+						// One entry is added to this list for every row, null included, so list[j]
+						// stays aligned with the j-th added record.
+						list.Add(System.Array.ConvertAll(text2.Split(';'), (string value) => ushort.Parse(value)));
+					}
+					else
+					{
+						list.Add(null);
+					}
+					text = StringTable.Lookup(1231840785);
+					if (dataRow[StringTable.Lookup(1231895919)] != System.DBNull.Value)
+					{
+						text = (string)dataRow[StringTable.Lookup(1231895919)];
+					}
+					// flag marks a row as valid. An invalid row is reported, but a record is still
+					// built and added from it.
+					bool flag = true;
+					if (dataRow[StringTable.Lookup(1231895609)] != System.DBNull.Value)
+					{
+						text2 = (string)dataRow[StringTable.Lookup(1231895609)];
+					}
+					if (text2 == GetRowKind())
+					{
+						if (dataRow[StringTable.Lookup(1231895595)] != System.DBNull.Value)
+						{
+							lastEditor = (string)dataRow[StringTable.Lookup(1231895595)];
+						}
+						// A row whose encoding is not the default must carry the alarm column to
+						// count as valid.
+						if (text != StringTable.Lookup(1231840785) && dataRow[StringTable.Lookup(1231895853)] == System.DBNull.Value)
+						{
+							flag = false;
+						}
+						if (flag && dataRow[StringTable.Lookup(1231895853)] != System.DBNull.Value)
+						{
+							// A row with the alarm column but the default encoding is treated as
+							// invalid, and its alarm, preset and speed values are not read.
+							if (text == StringTable.Lookup(1231840785))
+							{
+								flag = false;
+							}
+							if (flag)
+							{
+								text2 = (string)dataRow[StringTable.Lookup(1231895853)];
+								alarmLevel = System.Array.ConvertAll(text2.Split(';'), (string value) => uint.Parse(value));
+							}
+							if (flag && dataRow[StringTable.Lookup(1231895814)] != System.DBNull.Value)
+							{
+								text2 = (string)dataRow[StringTable.Lookup(1231895814)];
+								presetFrequency = text2.Split(';');
+							}
+							else
+							{
+								flag = false;
+							}
+							if (flag && dataRow[StringTable.Lookup(1231895925)] != System.DBNull.Value)
+							{
+								text2 = (string)dataRow[StringTable.Lookup(1231895925)];
+								speed = System.Array.ConvertAll(text2.Split(';'), (string value) => uint.Parse(value));
+							}
+							else
+							{
+								flag = false;
+							}
+						}
+					}
+					else
+					{
+						flag = false;
+					}
+					if (!flag)
+					{
+						ReportError(StringTable.Lookup(1231896108) + System.Environment.NewLine + text2);
+					}
+					// The record is built before the encoding and arrays are applied. An unknown
+					// encoding text leaves whatever encoding the constructor sets.
+					Record record = new Record(num2, num3, num, num4, num5);
+					record.obl = ldt;
+					if (text == Record.RecordEncoding.PT2264.ToString())
+					{
+						record.oda(Record.RecordEncoding.PT2264);
+					}
+					else if (text == Record.RecordEncoding.HT12.ToString())
+					{
+						record.oda(Record.RecordEncoding.HT12);
+					}
+					else if (text == Record.RecordEncoding.EXTERNAL.ToString())
+					{
+						record.oda(Record.RecordEncoding.EXTERNAL);
+					}
+					else if (text == Record.RecordEncoding.NONE.ToString())
+					{
+						record.oda(Record.RecordEncoding.NONE);
+					}
+					if (array2 != null)
+					{
+						record.obu = array2;
+					}
+					record.obd = areaID;
+					record.obt = array7;
+					record.obe = array6;
+					record.obf = alarmLevel;
+					record.obg = presetFrequency;
+					record.obh = speed;
+					record.ocg(lastEditor);
+					AddRecord(record);
+				}
+			}
+			// Points are attached only after every record has been added, because records[j] must
+			// already exist for index j.
+			System.Data.DataRow[] array3 = dataSet.Tables[StringTable.Lookup(1231895902)].Select();
+			if (array3.Length != 0)
+			{
+				for (int j = 0; j < list.Count; j++)
+				{
+					if (list[j] == null)
+					{
+						continue;
+					}
+					for (int k = 0; k < list[j].Length; k++)
+					{
+						// Each stored index is used as a position in the point table's row order.
+						// This relies on SaveXml writing the point rows in id order.
+						System.Data.DataRow dataRow2 = array3[list[j][k]];
+						records[j].oci((float)dataRow2[StringTable.Lookup(1231844084)], (float)dataRow2[StringTable.Lookup(1231844092)], (string)dataRow2[StringTable.Lookup(1231895981)]);
+					}
+				}
+			}
+		}
+		catch (System.Xml.XmlException ex)
+		{
+			ReportError(StringTable.Lookup(1231896144) + ex.Message.ToString());
+			result = false;
+		}
+		catch (System.Exception ex2)
+		{
+			ReportError(ex2.Message.ToString());
+			result = false;
+		}
+		return result;
+	}
+
+	public Record GetRecord(ushort index)
+	{
+		if (index <= lastIndex)
+		{
+			return records[index];
+		}
+		return null;
+	}
+
+	public bool IsFull()
+	{
+		// Capacity is 10240 slots, which fits in the ushort returned by GetCount.
+		return lastIndex >= 10240;
+	}
+
+	public void Clear()
+	{
+		if (records != null)
+		{
+			// The array is cleared and then replaced with a new one of the same capacity.
+			// lastIndex is reset, so the next add goes to slot 0.
+			System.Array.Clear(records, 0, records.Length);
+		}
+		records = new Record[10240];
+		lastIndex = -1;
+	}
+
+	public bool AddRecord(Record record)
+	{
+		try
+		{
+			if (IsFull())
+			{
+				return false;
+			}
+			lastIndex++;
+			records[lastIndex] = record;
+		}
+		catch (System.Exception)
+		{
+			return false;
+		}
+		return true;
+	}
+
+	public void ReportError(string message)
+	{
+		OnChanged(new Channel(message));
+	}
+}
