@@ -152,11 +152,11 @@ internal sealed class BarSeries : SeriesBase
         {
             if (isHeaderUpdate)
                 spectralPeaks = new Sweep(targetSpectrum.GetStartFreq(),
-                   targetSpectrum.GetStepSize(), targetSpectrum.GetTotalPoints());
+                   targetSpectrum.GetStepSize(), targetSpectrum.GetPointCount());
 
             else if (table != null)
                 spectralPeaks = new Sweep(table.GetStartFreq(),
-                    table.GetStepSize(), table.GetTotalPoints());
+                    table.GetStepSize(), table.GetPointCount());
 
             else
                 return;
@@ -171,11 +171,11 @@ internal sealed class BarSeries : SeriesBase
             // when isHeaderUpdate is set.
             for (ushort i = 0; i < table.GetProgress(); i++)
             {
-                float y = table.GetTraceValue(i, null, false);
+                float y = table.GetAmplitude(i, null, false);
 
-                if (y > peaks.GetTraceValue(i, null, false))
+                if (y > peaks.GetAmplitude(i, null, false))
                 {
-                    peaks.SetTraceValue(i, y);
+                    peaks.SetValue(i, y);
                 }
             }
 
@@ -194,13 +194,13 @@ internal sealed class BarSeries : SeriesBase
                 start = table.GetProgress();
             }
 
-            for (ushort i = start; i < targetSpectrum.GetTotalPoints(); i++)
+            for (ushort i = start; i < targetSpectrum.GetPointCount(); i++)
             {
-                float y = targetSpectrum.GetTraceValue(i, null, false);
+                float y = targetSpectrum.GetAmplitude(i, null, false);
 
-                if (y > peaks.GetTraceValue(i, null, false))
+                if (y > peaks.GetAmplitude(i, null, false))
                 {
-                    peaks.SetTraceValue(i, y);
+                    peaks.SetValue(i, y);
                 }
             }
 
@@ -285,9 +285,9 @@ internal sealed class BarSeries : SeriesBase
         {
             // Get median traces over time as defined by start to end
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(),
-                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetTotalPoints());
+                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetPointCount());
 
-            for (ushort i = 0; i < filteredSpectrum.GetTotalPoints(); i++)
+            for (ushort i = 0; i < filteredSpectrum.GetPointCount(); i++)
             {
                 float acc = 0.0F;
 
@@ -301,7 +301,7 @@ internal sealed class BarSeries : SeriesBase
                         return null;
 
                     uint insertAt = j - fromSpectrumIndex;
-                    samplesOverTime[insertAt] = this.spectrum[j].GetTraceValue(i, null, false);
+                    samplesOverTime[insertAt] = this.spectrum[j].GetAmplitude(i, null, false);
                 }
 
                 // Sort time based samples.
@@ -310,7 +310,7 @@ internal sealed class BarSeries : SeriesBase
                 // Get median and set value
                 acc = samplesOverTime[(totalSpectrum / 2)];
 
-                filteredSpectrum.SetTraceValue(i, acc);
+                filteredSpectrum.SetValue(i, acc);
             }
         }
         catch
@@ -368,9 +368,9 @@ internal sealed class BarSeries : SeriesBase
         {
             // Get avg traces over time as defined by start to end
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(),
-                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetTotalPoints());
+                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetPointCount());
 
-            for (ushort j = 0; j < filteredSpectrum.GetTotalPoints(); j++)
+            for (ushort j = 0; j < filteredSpectrum.GetPointCount(); j++)
             {
                 float acc = 0.0F;
 
@@ -380,14 +380,14 @@ internal sealed class BarSeries : SeriesBase
                     if (j == 0 && !this.spectrum[i].IsSameProportionAs(filteredSpectrum))
                         return null;
 
-                    acc += this.spectrum[i].GetTraceValue(j, null, false);
+                    acc += this.spectrum[i].GetAmplitude(j, null, false);
                 }
 
                 // The divisor is the inclusive count after clamping. For example, from 0 to 3
                 // divides by 4.
                 acc /= (toSpectrumIndex - fromSpectrumIndex + 1);
 
-                filteredSpectrum.SetTraceValue(j, acc);
+                filteredSpectrum.SetValue(j, acc);
             }
         }
         catch
@@ -416,7 +416,7 @@ internal sealed class BarSeries : SeriesBase
         try
         {
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(),
-                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetTotalPoints());
+                this.spectrum[toSpectrumIndex].GetStepSize(), this.spectrum[toSpectrumIndex].GetPointCount());
 
             // A band edge at or beyond the sweep edge means the whole sweep on that side
             if (startFreq <= filteredSpectrum.GetStartFreq())
@@ -428,7 +428,7 @@ internal sealed class BarSeries : SeriesBase
             ushort firstPoint = startFreq == 0.0 ? (ushort)0 : filteredSpectrum.GetIndexFromFreq(startFreq);
             // lastPoint is exclusive. Points outside the band keep the values of the newly created
             // sweep.
-            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetTotalPoints() : filteredSpectrum.GetIndexFromFreq(stopFreq);
+            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetPointCount() : filteredSpectrum.GetIndexFromFreq(stopFreq);
 
             for (ushort j = firstPoint; j < lastPoint; j++)
             {
@@ -440,12 +440,12 @@ internal sealed class BarSeries : SeriesBase
                     if (j == firstPoint && !this.spectrum[i].IsSameProportionAs(filteredSpectrum))
                         return null;
 
-                    acc += this.spectrum[i].GetTraceValue(j, null, false);
+                    acc += this.spectrum[i].GetAmplitude(j, null, false);
                 }
 
                 acc /= (toSpectrumIndex - fromSpectrumIndex + 1);
 
-                filteredSpectrum.SetTraceValue(j, acc);
+                filteredSpectrum.SetValue(j, acc);
             }
         }
         catch
@@ -474,9 +474,9 @@ internal sealed class BarSeries : SeriesBase
         try
         {
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(), this.spectrum[toSpectrumIndex].GetStepSize(),
-               this.spectrum[toSpectrumIndex].GetTotalPoints());
+               this.spectrum[toSpectrumIndex].GetPointCount());
 
-            for (ushort j = 0; j < filteredSpectrum.GetTotalPoints(); j++)
+            for (ushort j = 0; j < filteredSpectrum.GetPointCount(); j++)
             {
                 // Must initialize value of peak to appropriate reverse value
                 float peak = -140.0F;
@@ -488,7 +488,7 @@ internal sealed class BarSeries : SeriesBase
                         return null;
 
                     // Find Maximum
-                    float acc = this.spectrum[i].GetTraceValue(j, null, false);
+                    float acc = this.spectrum[i].GetAmplitude(j, null, false);
 
                     if (peak < acc)
                     {
@@ -496,7 +496,7 @@ internal sealed class BarSeries : SeriesBase
                     }
                 }
 
-                filteredSpectrum.SetTraceValue(j, peak);
+                filteredSpectrum.SetValue(j, peak);
             }
         }
         catch
@@ -525,7 +525,7 @@ internal sealed class BarSeries : SeriesBase
         try
         {
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(), this.spectrum[toSpectrumIndex].GetStepSize(),
-               this.spectrum[toSpectrumIndex].GetTotalPoints());
+               this.spectrum[toSpectrumIndex].GetPointCount());
 
             // A band edge at or beyond the sweep edge means the whole sweep on that side
             if (startFreq <= filteredSpectrum.GetStartFreq())
@@ -535,7 +535,7 @@ internal sealed class BarSeries : SeriesBase
                 stopFreq = 0.0;
 
             ushort firstPoint = startFreq == 0.0 ? (ushort)0 : filteredSpectrum.GetIndexFromFreq(startFreq);
-            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetTotalPoints() : filteredSpectrum.GetIndexFromFreq(stopFreq);
+            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetPointCount() : filteredSpectrum.GetIndexFromFreq(stopFreq);
 
             for (ushort j = firstPoint; j < lastPoint; j++)
             {
@@ -549,7 +549,7 @@ internal sealed class BarSeries : SeriesBase
                         return null;
 
                     // Find Maximum
-                    float acc = this.spectrum[i].GetTraceValue(j, null, false);
+                    float acc = this.spectrum[i].GetAmplitude(j, null, false);
 
                     if (peak < acc)
                     {
@@ -557,7 +557,7 @@ internal sealed class BarSeries : SeriesBase
                     }
                 }
 
-                filteredSpectrum.SetTraceValue(j, peak);
+                filteredSpectrum.SetValue(j, peak);
             }
         }
         catch
@@ -586,7 +586,7 @@ internal sealed class BarSeries : SeriesBase
         try
         {
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(), this.spectrum[toSpectrumIndex].GetStepSize(),
-               this.spectrum[toSpectrumIndex].GetTotalPoints());
+               this.spectrum[toSpectrumIndex].GetPointCount());
 
             // A band edge at or beyond the sweep edge means the whole sweep on that side
             if (startFreq <= filteredSpectrum.GetStartFreq())
@@ -596,7 +596,7 @@ internal sealed class BarSeries : SeriesBase
                 stopFreq = 0.0;
 
             ushort firstPoint = startFreq == 0.0 ? (ushort)0 : filteredSpectrum.GetIndexFromFreq(startFreq);
-            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetTotalPoints() : filteredSpectrum.GetIndexFromFreq(stopFreq);
+            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetPointCount() : filteredSpectrum.GetIndexFromFreq(stopFreq);
 
             for (ushort j = firstPoint; j < lastPoint; j++)
             {
@@ -610,7 +610,7 @@ internal sealed class BarSeries : SeriesBase
                         return null;
 
                     // Find Minimum
-                    float acc = this.spectrum[i].GetTraceValue(j, null, false);
+                    float acc = this.spectrum[i].GetAmplitude(j, null, false);
 
                     if (lowest > acc)
                     {
@@ -618,7 +618,7 @@ internal sealed class BarSeries : SeriesBase
                     }
                 }
 
-                filteredSpectrum.SetTraceValue(j, lowest);
+                filteredSpectrum.SetValue(j, lowest);
             }
         }
         catch
@@ -650,7 +650,7 @@ internal sealed class BarSeries : SeriesBase
         try
         {
             filteredSpectrum = new Sweep(this.spectrum[toSpectrumIndex].GetStartFreq(), this.spectrum[toSpectrumIndex].GetStepSize(),
-               this.spectrum[toSpectrumIndex].GetTotalPoints());
+               this.spectrum[toSpectrumIndex].GetPointCount());
 
             // A range edge at or beyond the sweep edge means the whole sweep on that side
             if (startFreq <= filteredSpectrum.GetStartFreq())
@@ -660,7 +660,7 @@ internal sealed class BarSeries : SeriesBase
                 stopFreq = 0.0;
 
             ushort firstPoint = startFreq == 0.0 ? (ushort)0 : filteredSpectrum.GetIndexFromFreq(startFreq);
-            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetTotalPoints() : filteredSpectrum.GetIndexFromFreq(stopFreq);
+            ushort lastPoint = stopFreq == 0.0 ? filteredSpectrum.GetPointCount() : filteredSpectrum.GetIndexFromFreq(stopFreq);
 
             for (ushort j = firstPoint; j < lastPoint; j++)
             {
@@ -674,7 +674,7 @@ internal sealed class BarSeries : SeriesBase
                         return null;
 
                     // Find Minimum
-                    float acc = this.spectrum[i].GetTraceValue(j, null, false);
+                    float acc = this.spectrum[i].GetAmplitude(j, null, false);
 
                     if (lowest > acc)
                     {
@@ -682,7 +682,7 @@ internal sealed class BarSeries : SeriesBase
                     }
                 }
 
-                filteredSpectrum.SetTraceValue(j, lowest);
+                filteredSpectrum.SetValue(j, lowest);
             }
         }
         catch
@@ -709,12 +709,12 @@ internal sealed class BarSeries : SeriesBase
             outFileStream.WriteLine(StringTable.Lookup(1231841359) + spectCoord.GetStartFreq().ToString() + StringTable.Lookup(1231841447) + Environment.NewLine +
                 StringTable.Lookup(1231841453) + (spectCoord.GetStepSize() * 1000).ToString() + StringTable.Lookup(1231841412) + Environment.NewLine +
                 StringTable.Lookup(1231841418) + (GetNumberSpectrum() + 1).ToString() + Environment.NewLine +
-                StringTable.Lookup(1231841505) + spectCoord.GetTotalPoints().ToString());
+                StringTable.Lookup(1231841505) + spectCoord.GetPointCount().ToString());
 
             string headerLine = StringTable.Lookup(1231841475) + delimiter.ToString() + StringTable.Lookup(1231841591) + delimiter.ToString()
                 + StringTable.Lookup(1231841594) + delimiter.ToString() + StringTable.Lookup(1231841569);
 
-            for (ushort i = 0; i < spectCoord.GetTotalPoints(); i++)
+            for (ushort i = 0; i < spectCoord.GetPointCount(); i++)
             {
                 double frequencyMark = spectCoord.GetStartFreq() + (i * spectCoord.GetStepSize());
 
@@ -735,12 +735,12 @@ internal sealed class BarSeries : SeriesBase
                 if (!spectrum[i].IsSameProportionAs(spectCoord))
                     return;
 
-                for (ushort j = 0; j < spectCoord.GetTotalPoints(); j++)
+                for (ushort j = 0; j < spectCoord.GetPointCount(); j++)
                 {
                     // Values have the profile applied only when a profile is given.
-                    outFileStream.Write(spectrum[i].GetTraceValue(j, profile, profile != null));
+                    outFileStream.Write(spectrum[i].GetAmplitude(j, profile, profile != null));
 
-                    if (j != (spectCoord.GetTotalPoints() - 1))
+                    if (j != (spectCoord.GetPointCount() - 1))
                     {
                         outFileStream.Write(delimiter);
                     }
@@ -784,9 +784,9 @@ internal sealed class BarSeries : SeriesBase
 
                 outputBuffer.Write(spec.GetStartFreq()); // (double) start Freq (MHz)
                 outputBuffer.Write(spec.GetStepSize());   // (double) stepFreq (MHz)
-                outputBuffer.Write(GetPartNumber());
+                outputBuffer.Write(GetCount());
 
-                outputBuffer.Write(spec.GetTotalPoints());
+                outputBuffer.Write(spec.GetPointCount());
 
                 outputBuffer.Write(model);
                 outputBuffer.Write(equipmentID);
@@ -835,13 +835,13 @@ internal sealed class BarSeries : SeriesBase
                             savedCount++;
 
                             // Write actual sweep trace / points
-                            for (ushort j = 0; j < spec.GetTotalPoints(); j++)
+                            for (ushort j = 0; j < spec.GetPointCount(); j++)
                             {
-                                typeBStream.Write((double)spectrum[i].GetTraceValue(j, profile, profile != null));
+                                typeBStream.Write((double)spectrum[i].GetAmplitude(j, profile, profile != null));
                             }
 
                             // Each point is stored as an 8-byte double.
-                            dataSize += (sizeof(double) * spec.GetTotalPoints());
+                            dataSize += (sizeof(double) * spec.GetPointCount());
                         }
                     }
                     finally
@@ -1150,7 +1150,7 @@ internal sealed class BarSeries : SeriesBase
                         for (ushort i = 0; i < storedPoints; i++)
                         {
                             value = (float)inStream.ReadDouble();
-                            sweep.SetTraceValue(i, value);
+                            sweep.SetValue(i, value);
                         }
 
                         // Repeat the last stored value in the extra point
@@ -1158,7 +1158,7 @@ internal sealed class BarSeries : SeriesBase
                         {
                             if (fileType == 1 || fileType == 2 || fileType == 3)
                             {
-                                sweep.SetTraceValue((ushort)(sweepPoints - 1), value);
+                                sweep.SetValue((ushort)(sweepPoints - 1), value);
                             }
                         }
 
@@ -1219,9 +1219,9 @@ internal sealed class BarSeries : SeriesBase
         for (uint index = 0; index <= this.GetNumberSpectrum(); index++)
         {
             // Go through all points.
-            for (ushort i = 0; i < spectrum[0].GetTotalPoints(); i++)
+            for (ushort i = 0; i < spectrum[0].GetPointCount(); i++)
             {
-                double value = spectrum[index].GetTraceValue(i, profile, profile != null);
+                double value = spectrum[index].GetAmplitude(i, profile, profile != null);
 
                 if (max < value)
                 {

@@ -174,7 +174,7 @@ internal static class ChannelTables
 	/// </summary>
 	public static double GetLastChannel6Ghz()
 	{
-		return Channels6Ghz[Channels6Ghz.Count - 1].mbs;
+		return Channels6Ghz[Channels6Ghz.Count - 1].x;
 	}
 
 	public static ChannelPoint GetChannel24Ghz(ushort index)

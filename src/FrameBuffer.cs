@@ -14,14 +14,14 @@ internal sealed class FrameBuffer : SeriesBase
 	{
 		if (uiMaxAnzSpuren > 10000)
 			uiMaxAnzSpuren = 10000;
-		SetSingleTrace(_nur_Eine_Spur_);
-		m_MaxAnzSpuren = uiMaxAnzSpuren;
+		SetHasGps(_nur_Eine_Spur_);
+		bufferSize = uiMaxAnzSpuren;
 		Reset();
 	}
 	public void Reset()
 	{
-		m_Spuren = new SignalSample[m_MaxAnzSpuren];
-		SetLastIndex(-1);
+		m_Spuren = new SignalSample[bufferSize];
+		SetNumberSpectrum(-1);
 		m_LetzteWerte.Clear();
 	}
 	public int GetFrameCount()
@@ -30,14 +30,14 @@ internal sealed class FrameBuffer : SeriesBase
 	}
 	public SignalSample GetFrame(uint iSpur)
 	{
-		if (iSpur <= GetLastIndex())
+		if (iSpur <= GetNumberSpectrum())
 			return m_Spuren[iSpur];
 		else
 			return null;
 	}
 	public bool IsFull()
 	{
-		return GetLastIndex() >= 10000;
+		return GetNumberSpectrum() >= 10000;
 	}
 	public bool AddFrame(SignalSample _value)
 	{
@@ -45,25 +45,25 @@ internal sealed class FrameBuffer : SeriesBase
 		{
 			if (IsFull() == true)
 				return false;
-			if (GetLastIndex() >= (m_Spuren.Length - 1))
+			if (GetNumberSpectrum() >= (m_Spuren.Length - 1))
 			{
-				if (IsAutoGrow())
+				if (IsContinuous())
 					Grow(10000);
 				else
 				{
-					SetLastIndex(m_Spuren.Length - 2);
+					SetNumberSpectrum(m_Spuren.Length - 2);
 					// Löschen der ersten Spur
 					m_Spuren[0] = null;
-					for (int i = 0; i <= GetLastIndex(); i++)
+					for (int i = 0; i <= GetNumberSpectrum(); i++)
 					{
 						// Spuren nachrücken
 						m_Spuren[i] = m_Spuren[i + 1];
 					}
 				}
 			}
-			var iLetzterIndex = GetLastIndex();
-			SetLastIndex(iLetzterIndex + 1);
-			m_Spuren[GetLastIndex()] = _value;
+			var iLetzterIndex = GetNumberSpectrum();
+			SetNumberSpectrum(iLetzterIndex + 1);
+			m_Spuren[GetNumberSpectrum()] = _value;
 		}
 		catch
 		{
@@ -74,17 +74,17 @@ internal sealed class FrameBuffer : SeriesBase
 	public void Grow(int iNewSize)
 	{
 		// aktuelle Anzahl für das Array setzen
-		m_MaxAnzSpuren = (uint)(m_Spuren.Length + iNewSize);
+		bufferSize = (uint)(m_Spuren.Length + iNewSize);
 		// Array erweitern
-		Array.Resize(ref m_Spuren, (int)m_MaxAnzSpuren);
+		Array.Resize(ref m_Spuren, (int)bufferSize);
 		// den Max-Wert prüfen
-		if (m_MaxAnzSpuren < (GetLastIndex() + 1))
-			SetLastIndex((int)m_MaxAnzSpuren - 1);
+		if (bufferSize < (GetNumberSpectrum() + 1))
+			SetNumberSpectrum((int)bufferSize - 1);
 	}
 	public bool SaveToFile(string iPath, string ProfilName, string Name, ProfileData TrennungsStrich, string Datei, string Model)
 	{
 		bool bOK = false;
-		if (GetLastIndex() < 0)
+		if (GetNumberSpectrum() < 0)
 			return bOK;
 		var header = m_Spuren[0];
 		int iTransferBytes = 0;
@@ -95,7 +95,7 @@ internal sealed class FrameBuffer : SeriesBase
 			_fsFilePFSX = new FileStream(iPath, FileMode.Create);
 			using (BinaryWriter Stream = new BinaryWriter(_fsFilePFSX))
 			{
-				Stream.Write(SeriesBase.GetFileEncoding());
+				Stream.Write(SeriesBase.GetVersion());
 				// Version des PFSX Formats
 				Stream.Write((UInt16)3);
 				// Header Info ab V3
@@ -103,7 +103,7 @@ internal sealed class FrameBuffer : SeriesBase
 				Stream.Write(header.GetOffset());
 				Stream.Write(header.GetInterval());
 				// Anzahl der Schichten
-				Stream.Write(GetTraceCount());
+				Stream.Write(GetCount());
 				Stream.Write(header.GetPointCount());
 				Stream.Write((string)Name);
 				Stream.Write((string)ProfilName);
@@ -117,12 +117,12 @@ internal sealed class FrameBuffer : SeriesBase
 					iTransferBytes = 0;
 					using (BinaryWriter BWCompressed = new BinaryWriter(_compressor))
 					{
-						for (int i = 0; i <= GetLastIndex(); i++)
+						for (int i = 0; i <= GetNumberSpectrum(); i++)
 						{
 							// nur relevanten Daten schreiben
 							if (m_Spuren[i].HasSameShape(header) == false)
 								break;
-							string sZeitstempel = m_Spuren[i].GetTimestamp().ToString(StringTable.Lookup(1231842442));
+							string sZeitstempel = m_Spuren[i].GetStartTime().ToString(StringTable.Lookup(1231842442));
 							// Zeitstempel Länge als INT
 							BWCompressed.Write(sZeitstempel.Length);
 							// Zeitstempel
@@ -154,7 +154,7 @@ internal sealed class FrameBuffer : SeriesBase
 				}
 				// Version des Encodings schreiben
 				_fsFilePFSX.Seek(0, SeekOrigin.Begin);
-				Stream.Write(SeriesBase.GetFileEncoding());
+				Stream.Write(SeriesBase.GetVersion());
 				// Version des PFSX Formats
 				Stream.Write((UInt16)3);
 				// Header Info ab V3
@@ -188,11 +188,11 @@ internal sealed class FrameBuffer : SeriesBase
 			{
 				_fsFile = null;
 				string st = Stream.ReadString();
-				if (IsHeaderValid(st) == false)
+				if (IsSDKVersion(st) == false)
 					return false;	// Ungültiges Format
-				UInt16 PFSXVersion = SeriesBase.GetFileVersion(st);
+				UInt16 PFSXVersion = SeriesBase.GetFileType(st);
 				if (PFSXVersion < 6)
-					SetFormatVersion(SeriesBase.FormatVersion.Legacy);
+					SetFormatVersion(SeriesBase.FormatVersion.V1);
 				else
 					SetFormatVersion((SeriesBase.FormatVersion)Stream.ReadUInt16());
 				double _zoom = 1000;
@@ -233,7 +233,10 @@ internal sealed class FrameBuffer : SeriesBase
 						_msZipp.Position = 0;
 						using (var _decomp = new GZipStream(_msZipp, CompressionMode.Decompress))
 						{
-							_decomp.Read(arrUnZipped, 0, iBytes);
+							// GZipStream returns partial reads, so read until the declared size is there.
+							int iRead = 0, iChunk;
+							while (iRead < iBytes && (iChunk = _decomp.Read(arrUnZipped, iRead, iBytes - iRead)) > 0)
+								iRead += iChunk;
 						}
 						_msMemory.Write(arrUnZipped, 0, iBytes);
 						_msMemory.Position = 0;
@@ -254,7 +257,7 @@ internal sealed class FrameBuffer : SeriesBase
 							timeStempelRead = Encoding.ASCII.GetString(arrReaded);
 						}
 						if (timeStempelRead.Length == iByteCount && iByteCount > 0)
-							_Spur.SetTimestamp(DateTime.Parse(timeStempelRead));
+							_Spur.SetStartTime(DateTime.Parse(timeStempelRead));
 						float _wert = 0;
 						UInt16 j = 0;
 						// alle Y-Werte lesen
@@ -284,9 +287,9 @@ internal sealed class FrameBuffer : SeriesBase
 	{
 		dMaxSpur = -140;
 		dMinSpur = 50;
-		if (GetLastIndex() < 0)
+		if (GetNumberSpectrum() < 0)
 			return;
-		for (uint _uiS = ((NurMittelSpur) ? (uint)GetLastIndex() : 0); _uiS <= GetLastIndex(); _uiS++)
+		for (uint _uiS = ((NurMittelSpur) ? (uint)GetNumberSpectrum() : 0); _uiS <= GetNumberSpectrum(); _uiS++)
 		{
 			for (UInt16 i = 0; i < m_Spuren[0].GetPointCount(); i++)
 			{
@@ -305,7 +308,7 @@ internal sealed class FrameBuffer : SeriesBase
 		float mW = 0;
 		try
 		{
-			mW = GetFrame(GetTraceCount() - 1).FindEdgeOffset(bHigh);
+			mW = GetFrame(GetCount() - 1).FindEdgeOffset(bHigh);
 			if (m_LetzteWerte.Count >= 5)
 				m_LetzteWerte.RemoveAt(0);
 			m_LetzteWerte.Add(mW);

@@ -197,6 +197,7 @@ internal sealed class ProfileData
 							{
                                     if (text.Contains(StringTable.Lookup(1231844216)))
 							        {
+								        Reset();
 								        return false;
 							        }
 									string[] array2 = text.Split(' ');

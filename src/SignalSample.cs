@@ -11,7 +11,7 @@ internal sealed class SignalSample : ChartMath
     {
         referenceTemperature = EachRecordMultiplier;
         interval = nStep;
-        nwq(DateTime.Now);
+        SetStartTime(DateTime.Now);
         // Every point starts at -240 until a reading is stored.
         base.nwd = nSize;
         nwf = new float[(uint)base.nwd];
@@ -23,7 +23,7 @@ internal sealed class SignalSample : ChartMath
 
     public SignalSample(float IFPowerIncludingIFAmpAtThisTime, double EachRecordMultiplier)
     {
-        nwq(DateTime.Now);
+        SetStartTime(DateTime.Now);
         base.nwd = 1;
         referenceTemperature = EachRecordMultiplier;
         nwf = new float[1];
@@ -74,13 +74,13 @@ internal sealed class SignalSample : ChartMath
 			{
 				return false;
 			}
-			for (ushort place = 0; place < nwo(); place++)
+			for (ushort place = 0; place < GetPointCount(); place++)
 			{
 				// Convert.ToByte(char) takes the character code, so each character is one reading:
 				// code 80 gives -40, plus nwl(). A string shorter than the point count throws here
 				// and returns false, keeping the points already stored.
 				float value = (float)Convert.ToByte(nHexString[2 + place]) / -2f;
-				nww(place, value + nwl());
+				SetValue(place, value + nwl());
 			}
 			return result;
 		}
@@ -97,11 +97,11 @@ internal sealed class SignalSample : ChartMath
             return;
         }
         // Any point more than 3.5 below the highest value seen so far is overwritten with the
-        // corrected value at nwx(). The peak only looks left.
-        float replacement = GetCorrectedValue(nwx(), eAXTSystemState, OutTest);
+        // corrected value at GetPeakIndex(). The peak only looks left.
+        float replacement = GetCorrectedValue(GetPeakIndex(), eAXTSystemState, OutTest);
         float value = -140f;
         float peak = -140f;
-        for (ushort place = 0; place < nwo(); place++)
+        for (ushort place = 0; place < GetPointCount(); place++)
         {
             value = GetCorrectedValue(place, eAXTSystemState, OutTest);
             if (value > peak)
@@ -110,7 +110,7 @@ internal sealed class SignalSample : ChartMath
             }
             if (peak - value > 3.5f)
             {
-                nww(place, replacement);
+                SetValue(place, replacement);
             }
         }
     }
@@ -139,7 +139,7 @@ internal sealed class SignalSample : ChartMath
         string text = StringTable.Lookup(1231840530) + base.nwd.ToString() + StringTable.Lookup(1231842472);
         try
         {
-            for (ushort place = 0; place < nwo(); place++)
+            for (ushort place = 0; place < GetPointCount(); place++)
             {
                 if (place > 0)
                 {
@@ -158,7 +158,7 @@ internal sealed class SignalSample : ChartMath
     {
         if (_exAltWave.GetInterval() == interval)
         {
-            return _exAltWave.nwo() == base.nwd;
+            return _exAltWave.GetPointCount() == base.nwd;
         }
         return false;
     }
@@ -181,7 +181,7 @@ internal sealed class SignalSample : ChartMath
             {
                 value = 50f;
             }
-            for (ushort place = 0; place < nwo(); place++)
+            for (ushort place = 0; place < GetPointCount(); place++)
             {
                 value = GetValue(place);
                 if (Peak)

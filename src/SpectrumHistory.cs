@@ -56,19 +56,19 @@ internal sealed class SpectrumHistory
 	{
 		EnsurePendingLists();
 		// A sweep time already staged or stored is ignored, so duplicates never enter the history.
-		if (pendingTimes.Contains(sweep.nwp()))
+		if (pendingTimes.Contains(sweep.GetStartTime()))
 		{
 			return;
 		}
-		if (times.Contains(sweep.nwp()))
+		if (times.Contains(sweep.GetStartTime()))
 		{
 			return;
 		}
-		float[] row = new float[(int)sweep.nwo()];
-		for (ushort i = 0; i < sweep.nwo(); i = (ushort)(i + 1))
+		float[] row = new float[(int)sweep.GetPointCount()];
+		for (ushort i = 0; i < sweep.GetPointCount(); i = (ushort)(i + 1))
 		{
 			// Each sample is scaled with the current level range and the history size.
-			double value = BitmapRenderer.eso((float)sweep.hvg(i, null, flag), factor, maxLevel, minLevel, historyEntries);
+			double value = BitmapRenderer.eso((float)sweep.GetAmplitude(i, null, flag), factor, maxLevel, minLevel, historyEntries);
 			row[(int)i] = (float)value;
 		}
 		// Only when the stored list is already over capacity do new rows go to the front of the
@@ -76,14 +76,14 @@ internal sealed class SpectrumHistory
 		if (values.Count > historyEntries)
 		{
 			pendingValues.Insert(0, row);
-			pendingTimes.Insert(0, sweep.nwp());
+			pendingTimes.Insert(0, sweep.GetStartTime());
 			pendingValues.RemoveAt(historyEntries - 1);
 			pendingTimes.RemoveAt(historyEntries - 1);
 		}
 		else
 		{
 			pendingValues.Add(row);
-			pendingTimes.Add(sweep.nwp());
+			pendingTimes.Add(sweep.GetStartTime());
 		}
 	}
 

@@ -132,10 +132,10 @@ internal sealed class WeightTable : Sweep
 
         internal void FillRow(int index)
         {
-            byte value = context.mask.Value.khc()[index];
+            byte value = context.mask.Value.ToBuffer()[index];
             int position = offset + index;
             float result = context.owner.huy((ushort)position, value, context.scale, false, context.options);
-            context.owner.nww((ushort)position, result);
+            context.owner.SetValue((ushort)position, result);
         }
     }
 
@@ -149,10 +149,10 @@ internal sealed class WeightTable : Sweep
 
         internal void FillElement(int index)
         {
-            Buffer2<byte> items = source.khc();
+            Buffer2<byte> items = source.ToBuffer();
             byte value = items[index];
             float result = owner.huy((ushort)index, value, scale, false, options);
-            owner.nww((ushort)index, result);
+            owner.SetValue((ushort)index, result);
         }
     }
 }
