@@ -443,11 +443,11 @@ internal sealed class ChartWorker
 				double frequency = 0.0;
 				if (lastSweep != null)
 				{
-					frequency = lastSweep.GetStartFrequency() + lastSweep.GetStepFrequency() * (int)point;
+					frequency = lastSweep.GetStartFreq() + lastSweep.GetStepSize() * (int)point;
 				}
 				else
 				{
-					frequency = pending.GetStartFrequency() + pending.GetStepFrequency() * (int)point;
+					frequency = pending.GetStartFreq() + pending.GetStepSize() * (int)point;
 				}
 				double amplitude = 0.0;
 				bool fromPending = false;
@@ -466,7 +466,7 @@ internal sealed class ChartWorker
 				if (showRealtime)
 				{
 					double level = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, amplitude + offset, settings.GetAmplitudeUnit());
-					traces[0].AddPoint(frequency, level, -140.0);
+					traces[0].Add(frequency, level, -140.0);
 					if (decimate)
 					{
 						AddDecimatedPoint(point, step, level, frequency, phases, ChartMath.MeasureMode.Realtime, decimatedTraces, maxValues, minValues);
@@ -526,7 +526,7 @@ internal sealed class ChartWorker
 						sum /= sampleCount;
 					}
 					double averageLevel = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, sum + offset, settings.GetAmplitudeUnit());
-					traces[1].AddPoint(frequency, averageLevel, -140.0);
+					traces[1].Add(frequency, averageLevel, -140.0);
 					if (decimate)
 					{
 						AddDecimatedPoint(point, step, averageLevel, frequency, phases, ChartMath.MeasureMode.Average, decimatedTraces, maxValues, minValues);
@@ -535,7 +535,7 @@ internal sealed class ChartWorker
 				if (showMin)
 				{
 					double minLevel = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, minAmplitude + offset, settings.GetAmplitudeUnit());
-					traces[3].AddPoint(frequency, minLevel, -140.0);
+					traces[3].Add(frequency, minLevel, -140.0);
 					if (decimate)
 					{
 						AddDecimatedPoint(point, step, minLevel, frequency, phases, ChartMath.MeasureMode.Min, decimatedTraces, maxValues, minValues);
@@ -544,7 +544,7 @@ internal sealed class ChartWorker
 				if (showMax)
 				{
 					double maxLevel = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, maxAmplitude + offset, settings.GetAmplitudeUnit());
-					traces[2].AddPoint(frequency, maxLevel, -140.0);
+					traces[2].Add(frequency, maxLevel, -140.0);
 					if (decimate)
 					{
 						AddDecimatedPoint(point, step, maxLevel, frequency, phases, ChartMath.MeasureMode.Max, decimatedTraces, maxValues, minValues);
@@ -569,7 +569,7 @@ internal sealed class ChartWorker
 				}
 				double holdLevel = holdSweep.GetAmplitude(point, null, false) + offset;
 				holdLevel = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, holdLevel, settings.GetAmplitudeUnit());
-				traces[4].AddPoint(frequency, holdLevel, -140.0);
+				traces[4].Add(frequency, holdLevel, -140.0);
 				if (decimate)
 				{
 					AddDecimatedPoint(point, step, holdLevel, frequency, phases, ChartMath.MeasureMode.MaxHold, decimatedTraces, maxValues, minValues);
@@ -745,14 +745,19 @@ internal sealed class ChartWorker
 						}
 					}
 				}
+				// A point past the band's channel table is skipped before the table is read.
+				if (channel >= (settings.Is6GhzBand() ? 59 : (settings.Is5GhzBand() && !settings.Is5GhzCommonBand()) ? 28 : 13))
+				{
+					continue;
+				}
 				double frequency = 0.0;
 				if (settings.Is6GhzBand())
 				{
-					frequency = ChannelTables.GetChannel6Ghz(channel).Frequency;
+					frequency = ChannelTables.GetChannel6Ghz(channel).x;
 				}
 				else if (settings.Is5GhzCommonBand())
 				{
-					frequency = ChannelTables.GetChannel5GhzCommon(channel).Frequency;
+					frequency = ChannelTables.GetChannel5GhzCommon(channel).x;
 				}
 				else if (settings.Is5GhzBand())
 				{
@@ -760,10 +765,10 @@ internal sealed class ChartWorker
 				}
 				else
 				{
-					frequency = ChannelTables.GetChannel24Ghz(channel).Frequency;
+					frequency = ChannelTables.GetChannel24Ghz(channel).x;
 				}
 				double level = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak + offset, settings.GetAmplitudeUnit());
-				trace20.AddPoint(frequency, level, lowerNoiseFloor);
+				trace20.Add(frequency, level, lowerNoiseFloor);
 				bool show20 = settings.GetWifiWidthVisibility()[0];
 				bool show40 = settings.GetWifiWidthVisibility()[1];
 				bool show80 = settings.GetWifiWidthVisibility()[2];
@@ -776,37 +781,37 @@ internal sealed class ChartWorker
 					}
 					if (show20)
 					{
-						labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz(channel).Channel + StringTable.Lookup(1231841866) + ChannelTables.GetChannel6Ghz(channel).Frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+						labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz(channel).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel6Ghz(channel).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 					}
 					// Samples are added before the alignment checks, so a wide channel is emitted
 					// once its last 20 MHz member has been added.
 					ChannelTables.AddSample(peak);
 					if (show40 && ChannelTables.IsOdd(channel))
 					{
-						double frequency40 = ChannelTables.GetChannel6Ghz40Mhz(index40).Frequency;
-						double peak40 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width40);
-						trace40.AddPoint(frequency40, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak40 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-						labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz40Mhz(index40).Channel + StringTable.Lookup(1231841866) + frequency40.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+						double frequency40 = ChannelTables.GetChannel6Ghz40Mhz(index40).x;
+						double peak40 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Short);
+						trace40.Add(frequency40, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak40 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+						labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz40Mhz(index40).y + StringTable.Lookup(1231841866) + frequency40.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 						// Each wide-channel index advances only when a point is emitted, so hiding
 						// a width also stops its table index from advancing.
 						index40 = (ushort)(index40 + 1);
 					}
 					if (show80 && ChannelTables.IsOffsetAligned4(channel))
 					{
-						double frequency80 = ChannelTables.GetChannel6Ghz80Mhz(index80).Frequency;
-						double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width80);
-						trace80.AddPoint(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-						labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz80Mhz(index80).Channel + StringTable.Lookup(1231841866) + frequency80.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+						double frequency80 = ChannelTables.GetChannel6Ghz80Mhz(index80).x;
+						double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Medium);
+						trace80.Add(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+						labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz80Mhz(index80).y + StringTable.Lookup(1231841866) + frequency80.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 						index80 = (ushort)(index80 + 1);
 					}
 					if (!show160 || !ChannelTables.IsOffsetAligned8(channel))
 					{
 						continue;
 					}
-					double frequency160 = ChannelTables.GetChannel6Ghz160Mhz(index160).Frequency;
-					double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width160);
-					trace160.AddPoint(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-					labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz160Mhz(index160).Channel + StringTable.Lookup(1231841866) + frequency160.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+					double frequency160 = ChannelTables.GetChannel6Ghz160Mhz(index160).x;
+					double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Long);
+					trace160.Add(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+					labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz160Mhz(index160).y + StringTable.Lookup(1231841866) + frequency160.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 					index160 = (ushort)(index160 + 1);
 				}
 				else
@@ -817,13 +822,13 @@ internal sealed class ChartWorker
 					}
 					if (settings.Is5GhzCommonBand())
 					{
-						labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel5GhzCommon(channel).Channel + StringTable.Lookup(1231841866) + frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+						labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel5GhzCommon(channel).y + StringTable.Lookup(1231841866) + frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 					}
 					else if (settings.Is5GhzBand())
 					{
 						if (show20)
 						{
-							labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel5GhzAll(channel).Channel + StringTable.Lookup(1231841866) + ChannelTables.GetChannel5GhzAll(channel).Frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+							labels20.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel5GhzAll(channel).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel5GhzAll(channel).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 						}
 						// Unusable 5 GHz channels still get a 20 MHz label and a trace point but
 						// never feed the wide-channel samples.
@@ -835,17 +840,17 @@ internal sealed class ChartWorker
 						if (show40 && ChannelTables.IsEven(channel))
 						{
 							double frequency40 = ChannelTables.GetFrequency40Mhz(index40);
-							double peak40 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width40);
-							trace40.AddPoint(frequency40, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak40 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-							labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel40Mhz(index40).Channel + StringTable.Lookup(1231841866) + ChannelTables.GetChannel40Mhz(index40).Frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+							double peak40 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Short);
+							trace40.Add(frequency40, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak40 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+							labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel40Mhz(index40).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel40Mhz(index40).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 							index40 = (ushort)(index40 + 1);
 						}
 						if (show80 && ChannelTables.IsAligned4Channel(channel))
 						{
 							double frequency80 = ChannelTables.GetFrequency80Mhz(index80);
-							double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width80);
-							trace80.AddPoint(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-							labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel80Mhz(index80).Channel + StringTable.Lookup(1231841866) + ChannelTables.GetChannel80Mhz(index80).Frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+							double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Medium);
+							trace80.Add(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+							labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel80Mhz(index80).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel80Mhz(index80).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 							index80 = (ushort)(index80 + 1);
 						}
 						if (!show160 || !ChannelTables.IsAligned8Channel(channel))
@@ -853,9 +858,9 @@ internal sealed class ChartWorker
 							continue;
 						}
 						double frequency160 = ChannelTables.GetFrequency160Mhz(index160);
-						double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Width160);
-						trace160.AddPoint(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
-						labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel160Mhz(index160).Channel + StringTable.Lookup(1231841866) + ChannelTables.GetChannel160Mhz(index160).Frequency.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
+						double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Long);
+						trace160.Add(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
+						labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel160Mhz(index160).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel160Mhz(index160).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 						index160 = (ushort)(index160 + 1);
 					}
 					else
@@ -1022,6 +1027,8 @@ internal sealed class ChartWorker
 		catch (Exception ex)
 		{
 			outputQueue.Enqueue(StringTable.Lookup(1231841935) + ex.ToString());
+			// The loop has ended, so the worker no longer reports itself running.
+			MarkStopped();
 		}
 	}
 	
@@ -1089,13 +1096,13 @@ internal sealed class ChartWorker
 					// After a minimum is written its accumulator goes back to 50, above any
 					// expected level, so the next window starts fresh; the maximum accumulator
 					// keeps running until its own turn.
-					list.AddPoint(frequency, minValue);
+					list.Add(frequency, minValue);
 					minValue = 50.0;
 					phase++;
 				}
 				else
 				{
-					list.AddPoint(frequency, maxValue);
+					list.Add(frequency, maxValue);
 					// The maximum resets to -140, below any expected level, mirroring the minimum
 					// reset.
 					maxValue = -140.0;
@@ -1123,12 +1130,12 @@ internal sealed class ChartWorker
 				for (int i = 0; i < 5; i++)
 				{
 					ObveNia.PointPairList trace = traces[i];
-					if (trace != null && (int)settings.GetMarkerTrace() == i)
+					if (trace != null && trace.Count > 0 && (int)settings.GetMarkerTrace() == i)
 					{
 						// The peak frequency is taken from the trace chosen for markers. If that
 						// trace is hidden or empty, the frequency stays 0 and marker 0 is disabled
 						// below.
-						peakFrequency = trace[trace.GetPeakIndex()].X;
+						peakFrequency = trace[trace.IndexOfMaxY()].x;
 						break;
 					}
 				}
@@ -1152,6 +1159,8 @@ internal sealed class ChartWorker
 				markers.SetMarkerFrequency((ushort)0, peakFrequency);
 				markers.SetPeakAmplitude(peakAmplitude, settings.GetAmplitudeUnit());
 			}
+			// Tracking delta markers are moved first, so their levels are read where they are shown.
+			ApplyDeltaOffsets(markers);
 			for (ushort marker = 1; marker < 10; marker = (ushort)(marker + 1))
 			{
 				if (!settings.IsMarkerEnabled(marker))
@@ -1159,7 +1168,7 @@ internal sealed class ChartWorker
 					continue;
 				}
 				markers.SetMarkerEnabled(marker, true);
-				double frequency = settings.GetMarkerFrequency(marker);
+				double frequency = markers.IsDeltaSet(marker) && markers.GetMarkerFrequency(marker) != 0.0 ? markers.GetMarkerFrequency(marker) : settings.GetMarkerFrequency(marker);
 				markers.SetMarkerFrequency(marker, frequency);
 				for (int k = 0; k < 5; k++)
 				{
@@ -1178,7 +1187,6 @@ internal sealed class ChartWorker
 					}
 				}
 			}
-			ApplyDeltaOffsets(markers);
 			if (settings.AreMarkerLabelsVisible() && !settings.IsPeakTrackingEnabled())
 			{
 				BuildMarkerTexts(markers);
@@ -1368,9 +1376,9 @@ internal sealed class ChartWorker
 	
 	private bool IsInRange(double frequency, ObveNia.PointPairList trace)
 	{
-		if (frequency >= trace[0].X)
+		if (frequency >= trace[0].x)
 		{
-			return frequency <= trace[trace.Count - 1].X;
+			return frequency <= trace[trace.Count - 1].x;
 		}
 		return false;
 	}
@@ -1394,7 +1402,7 @@ internal sealed class ChartWorker
 							double maxValue = -140.0;
 							double minValue = 50.0;
 							int index = 0;
-							trace.GetMinMax(ref minValue, ref maxValue, out index, out index);
+							trace.FindExtremes(ref minValue, ref maxValue, out index, out index);
 							settings.SetScaleTop(Math.Max(settings.GetScaleTop(), (float)maxValue));
 							settings.SetScaleBottom(Math.Min(settings.GetScaleBottom(), (float)minValue));
 						}
@@ -1520,7 +1528,7 @@ internal sealed class ChartWorker
 			}
 			for (ushort point = 0; point < pointCount; point = (ushort)(point + 1))
 			{
-				double frequency = sweep.GetStartFrequency() + sweep.GetStepFrequency() * (int)point;
+				double frequency = sweep.GetStartFreq() + sweep.GetStepSize() * (int)point;
 				double amplitude = sweep.GetAmplitude(point, null, false);
 				double level = ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, amplitude + offset, settings.GetAmplitudeUnit());
 				if (decimate)
@@ -1529,7 +1537,7 @@ internal sealed class ChartWorker
 				}
 				else
 				{
-					rowTrace.AddPoint(frequency, level, -140.0);
+					rowTrace.Add(frequency, level, -140.0);
 				}
 			}
 			rows[row] = rowTrace;
