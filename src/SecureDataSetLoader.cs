@@ -60,7 +60,7 @@ internal sealed class SecureDataSetLoader
 
 		byte[] key = new byte[32];
 		byte[] inBytes = Encoding.UTF8.GetBytes(m_PrivateKey);
-		Array.Copy(inBytes, key, Math.Min(m_PrivateKey.Length, 32));
+		Array.Copy(inBytes, key, Math.Min(inBytes.Length, 32));
 		ChaChaEngine xch = new ChaChaEngine(20);
 		byte[] initialVector = _salt;
 		ICipherParameters cipherParameters = new ParametersWithIV(new KeyParameter(key), initialVector);
