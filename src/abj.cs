@@ -239,7 +239,7 @@ internal sealed partial class DeviceSession : IDisposable
                         try
                         {
                             Monitor.Enter(gate);
-                            gate.Configure(lastCommand.StartFrequency, lastCommand.StopFrequency, (ushort)(lastCommand.GetMaxIndex() + 1), accuracy);
+                            gate.Configure(lastCommand.StartFrequency, lastCommand.GetStepFrequency(), (ushort)(lastCommand.GetMaxIndex() + 1), accuracy);
                         }
                         finally
                         {
@@ -516,7 +516,7 @@ internal sealed partial class DeviceSession : IDisposable
 								startFrequency = 0.0;
 							}
 
-							Sweep sweep = new Sweep(startFrequency, lastCommand.StopFrequency, sweepPoints);
+							Sweep sweep = new Sweep(startFrequency, lastCommand.GetStepFrequency(), sweepPoints);
 							int gainStep = 0;
 							// The input stage is normalised to the stages this model really has
 							// before the gain step is chosen.
