@@ -104,11 +104,6 @@ internal sealed class ChartSettings2
 		peakUnit = unit;
 	}
 
-	public double GetPeakAmplitude()
-	{
-		return peakAmplitude;
-	}
-
 	public void SetDeltaEnabled(ushort marker, bool on)
 	{
 		deltaEnabled[marker] = on;
@@ -174,10 +169,5 @@ internal sealed class ChartSettings2
 			}
 		}
 		return text;
-	}
-
-	public Color? GetTextColor()
-	{
-		return textColor;
 	}
 }
