@@ -44,14 +44,15 @@ internal sealed class ConfigForm : Form
 
     public ConfigForm(string name) : base()
     {
-        FormBorderStyle = FormBorderStyle.FixedToolWindow;
-
         log += StringTable.Lookup(1231834750) + name + Environment.NewLine;
 
         productName = name;
 
         // Controls must exist before LocalizeForm reaches them.
         InitializeComponent();
+
+        // After InitializeComponent, which sets FixedDialog.
+        FormBorderStyle = FormBorderStyle.FixedToolWindow;
 
         log += StringTable.Lookup(1231834704) + Environment.NewLine;
 
@@ -108,7 +109,7 @@ internal sealed class ConfigForm : Form
             {
                 log += StringTable.Lookup(1231834950) + Environment.NewLine;
 
-                AppUtils.izo(
+                AppUtils.ShowMessage(
                     Localizer.Translate(StringTable.Lookup(1231835067)),
                     this,
                     default,
@@ -139,7 +140,7 @@ internal sealed class ConfigForm : Form
 
         // The box is cleared only while it still holds the marker text, so a key typed earlier
         // survives re-entering the field. The color moves off the blue set at start.
-        if (control.Text.Contains(StringTable.Lookup(1231833134)))
+        if (control.Text.Contains(StringTable.Lookup(1231834032)))
         {
             control.Text = string.Empty;
 
@@ -153,11 +154,11 @@ internal sealed class ConfigForm : Form
 
         try
         {
-            AppUtils.izi(this);
+            AppUtils.ShowLicense(this);
         }
         catch
         {
-            AppUtils.izo(
+            AppUtils.ShowMessage(
                 Localizer.Translate(StringTable.Lookup(1231833206)),
                 this,
                 default,
@@ -173,7 +174,7 @@ internal sealed class ConfigForm : Form
     {
         log += StringTable.Lookup(1231833194) + Environment.NewLine;
 
-        if (AppUtils.izo(
+        if (AppUtils.ShowMessage(
             Localizer.Translate(StringTable.Lookup(1231833162)) + registration.GetSerial() + Localizer.Translate(StringTable.Lookup(1231833273)),
             this,
             default,
@@ -201,7 +202,7 @@ internal sealed class ConfigForm : Form
         {
             registration.ShowReportDialog(this, true);
 
-            AppUtils.izo(
+            AppUtils.ShowMessage(
                 Localizer.Translate(StringTable.Lookup(1231833446)),
                 this,
                 default,
@@ -217,7 +218,7 @@ internal sealed class ConfigForm : Form
         {
             try
             {
-                if(!AppUtils.izo(
+                if(!AppUtils.ShowMessage(
                     Localizer.Translate(StringTable.Lookup(1231833568)),
                     this,
                     default,
@@ -247,7 +248,7 @@ internal sealed class ConfigForm : Form
                 {
                     log += StringTable.Lookup(1231833603) + Environment.NewLine;
 
-                    AppUtils.izo(
+                    AppUtils.ShowMessage(
                         Localizer.Translate(StringTable.Lookup(1231833677)),
                         this,
                         default,
@@ -422,11 +423,11 @@ internal sealed class ConfigForm : Form
         {
             try
             {
-                AppUtils.izj(this);
+                AppUtils.ShowHelp(this);
             }
             catch
             {
-                AppUtils.izo(
+                AppUtils.ShowMessage(
                     Localizer.Translate(StringTable.Lookup(1231833321)),
                     this,
                     default,

@@ -262,7 +262,7 @@ internal sealed class RegistrationForm : Form
 
         // Load language and apply it
         this.m_LanguageComboBox.SelectedIndex = (int)Localizer.GetLanguage();
-        Localizer.ApplyLanguage(this);
+        Localizer.LocalizeForm(this);
 
         this.ResizeDialog();
     }
@@ -705,7 +705,7 @@ internal sealed class RegistrationForm : Form
 
         // Set language
         Localizer.SetLanguage((Localizer.Language)this.m_LanguageComboBox.SelectedIndex);
-        Localizer.ApplyLanguage(this);
+        Localizer.LocalizeForm(this);
 
         this.m_Log = this.m_Log + StringTable.Lookup(1231831633) + Localizer.GetLanguage().ToString() + Environment.NewLine;
 

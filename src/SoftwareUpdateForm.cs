@@ -212,7 +212,8 @@ internal sealed class SoftwareUpdateForm : Form
             if (targetClientData != null && targetClientData.Length > 0)
             {
                 LogMessage(StringTable.Lookup(1231858283) + getAppAction);
-                bStatus = AppUtils.WriteFile(Path.GetFileName(getAppAction), targetClientData, sLocalFile, out sMsg, false);
+                bStatus = AppUtils.WriteFile(Path.GetFileName(getAppAction), targetClientData, sLocalFile, out string sWriteMsg, false);
+                sMsg += sWriteMsg;
                 if (bStatus)
                 {
                     LogMessage(StringTable.Lookup(1231858355) + m_ApplicationType.ToString() + StringTable.Lookup(1231858346) + sLocalFile);
@@ -238,7 +239,7 @@ internal sealed class SoftwareUpdateForm : Form
             }
             else
             {
-                AppUtils.ShowPopUpScreen(StringTable.Lookup(1231858434),
+                AppUtils.ShowMessage(StringTable.Lookup(1231858434),
                                                     this, AppUtils.MessageKind.Help, StringTable.Lookup(1231858519),
                                                     MessageBoxButtons.OK, MessageBoxIcon.None, false, MessageBoxDefaultButton.Button2);
             }
@@ -246,14 +247,14 @@ internal sealed class SoftwareUpdateForm : Form
         catch (Win32Exception exWin32)
         {
             bStatus = false;
-            if (exWin32.ErrorCode == -2147467259)
+            if (exWin32.NativeErrorCode == 1223)
             {
                 LogMessage(StringTable.Lookup(1231858501) + exWin32.ToString());
             }
             else
             {
                 LogMessage(StringTable.Lookup(1231858614) + getAppAction + StringTable.Lookup(1231858564) + exWin32.ToString());
-                AppUtils.ShowPopUpScreen(StringTable.Lookup(1231858570) + exWin32.Message,
+                AppUtils.ShowMessage(StringTable.Lookup(1231858570) + exWin32.Message,
                     this, AppUtils.MessageKind.Help, StringTable.Lookup(1231858519),
                     MessageBoxButtons.OK, MessageBoxIcon.None, false, MessageBoxDefaultButton.Button2);
             }
@@ -262,7 +263,7 @@ internal sealed class SoftwareUpdateForm : Form
         {
             bStatus = false;
             LogMessage(StringTable.Lookup(1231858614) + getAppAction + StringTable.Lookup(1231858564) + exx.ToString());
-            AppUtils.ShowPopUpScreen(StringTable.Lookup(1231858570) + exx.Message,
+            AppUtils.ShowMessage(StringTable.Lookup(1231858570) + exx.Message,
                 this, AppUtils.MessageKind.Help, StringTable.Lookup(1231858519),
                 MessageBoxButtons.OK, MessageBoxIcon.None, false, MessageBoxDefaultButton.Button2);
         }
@@ -405,7 +406,10 @@ internal sealed class SoftwareUpdateForm : Form
             LogMessage(StringTable.Lookup(1231857691));
         }
 
-        lblWaitForDownload.Text += (string)row[StringTable.Lookup(1231857750)];
+        if (row[StringTable.Lookup(1231857750)] != DBNull.Value)
+        {
+            lblWaitForDownload.Text += (string)row[StringTable.Lookup(1231857750)];
+        }
         LogMessage(StringTable.Lookup(1231857732) + lblWaitForDownload.Text);
         txtDescription.Text = m_sUpgradeRestoreMessageOriginal;
 
