@@ -65,7 +65,7 @@ internal abstract class ControlPainter
             }
         }
         int thumbRight = thumb.X + thumb.Width;
-        if (thumbRight < e.ClipRectangle.Width)
+        if (thumbRight < GetOwner().Width)
         {
             Rectangle right = new Rectangle(thumb.X + thumb.Width, 0, GetOwner().Width - thumb.X - thumb.Width, GetOwner().Height);
             if (right.Width > 0)
@@ -78,7 +78,7 @@ internal abstract class ControlPainter
 
     public void FillBackground(Graphics g, Rectangle bounds)
     {
-        Color color = !GetOwner().Enabled && GetOwner().qkw ? ColorExtensions.ToGrayscale(GetOwner().BackColor) : GetOwner().BackColor;
+        Color color = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetOwner().BackColor) : GetOwner().BackColor;
         Brush brush = new SolidBrush(color);
         try
         {
@@ -88,34 +88,5 @@ internal abstract class ControlPainter
         {
             brush.Dispose();
         }
-    }
-}
-
-internal sealed class CacheException : ItemEventArgs
-{
-    private Exception innerException;
-
-    private CacheException()
-    {
-    }
-
-    internal static CacheException Create(string text, EntryAttributes source, Exception exception)
-    {
-        CacheException result = new CacheException();
-        result.SetTarget(EntryKind.CacheError);
-        result.SetText(text);
-        result.SetSource(source);
-        result.innerException = exception;
-        return result;
-    }
-
-    public Exception GetInnerException()
-    {
-        return innerException;
-    }
-
-    public string GetMessage()
-    {
-        return GetSource().fdp();
     }
 }

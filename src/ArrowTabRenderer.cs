@@ -407,7 +407,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			Brush fillBrush;
 			// Every colour goes through the same test: greyed only when the owner is disabled and
 			// GrayscaleWhenDisabled is set. A disabled control without the flag keeps full colour.
-			Color color = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetBaseColor()) : GetBaseColor();
+			Color color = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetBaseColor()) : GetBaseColor();
 			fillBrush = new SolidBrush(color);
 			try
 			{
@@ -423,8 +423,8 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 		using (GraphicsPath innerPath = BuildRoundedPath(innerRect, GetCornerRadius()))
 		{
 			g.SetClip(innerPath);
-			Color topColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetInnerTopColor()) : GetInnerTopColor();
-			Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetInnerBottomColor()) : GetInnerBottomColor();
+			Color topColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetInnerTopColor()) : GetInnerTopColor();
+			Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetInnerBottomColor()) : GetInnerBottomColor();
 			// The gradient spans the full bounds rather than the inset rectangle, so its ends fall
 			// one pixel outside the filled shape.
 			Brush gradientBrush = new LinearGradientBrush(bounds, topColor, bottomColor, LinearGradientMode.Vertical);
@@ -444,6 +444,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 		// The previous path is overwritten without being disposed. The other painters fall back to
 		// plain rectangle clipping while this is still null, so they draw over the border if
 		// called first.
+		clipPath?.Dispose();
 		clipPath = BuildRoundedPath(clipRect, GetCornerRadius());
 	}
 
@@ -458,8 +459,8 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 		// pixels.
 		int width = bounds.Width + scrollPosition / 2;
 		Rectangle fillRect = new Rectangle(bounds.X, bounds.Y, width, bounds.Height);
-		Color topColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetLeftTopColor()) : GetLeftTopColor();
-		Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetLeftBottomColor()) : GetLeftBottomColor();
+		Color topColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetLeftTopColor()) : GetLeftTopColor();
+		Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetLeftBottomColor()) : GetLeftBottomColor();
 		if (clipPath != null)
 		{
 			g.SetClip(clipPath);
@@ -508,7 +509,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			separatorBrush.Dispose();
 		}
 		g.ResetClip();
-		if (GetOwner().LeftImage != null || !string.IsNullOrEmpty(GetOwner().LeftText))
+		if (GetOwner().OnSideImage != null || !string.IsNullOrEmpty(GetOwner().OnText))
 		{
 			// The content box is shifted left by however much the section is narrower than
 			// sectionWidth. Content therefore slides out to the left as the section shrinks
@@ -524,81 +525,81 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 				g.SetClip(contentRect);
 			}
 			// An image takes precedence; LeftText is drawn only when LeftImage is null.
-			if (GetOwner().LeftImage != null)
+			if (GetOwner().OnSideImage != null)
 			{
-				Size imageSize = GetOwner().LeftImage.Size;
+				Size imageSize = GetOwner().OnSideImage.Size;
 				int x = (int)contentRect.X;
-				if (GetOwner().LeftImageStretch)
+				if (GetOwner().OnSideScaleImageToFit)
 				{
 					// With stretch set, the image is scaled to fit the content box, and alignment
 					// is then applied to the fitted size rather than the source size.
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, new Size((int)contentRect.Width, (int)contentRect.Height));
-					if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+					if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (int)(contentRect.X + (contentRect.Width - fittedSize.Width) / 2f);
 					}
-					else if (GetOwner().LeftAlignment == Alignments.Alignment.Left)
+					else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 					{
 						x = (int)(contentRect.X + contentRect.Width - fittedSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(contentRect.Y + (contentRect.Height - fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
 						// The grey path uses the source-rectangle overload so image attributes can
 						// be applied. It draws into the same destination rectangle as the colour
 						// path.
-						g.DrawImage(GetOwner().LeftImage, imageRect, 0, 0, GetOwner().LeftImage.Width, GetOwner().LeftImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						g.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						g.DrawImage(GetOwner().LeftImage, imageRect);
+						g.DrawImage(GetOwner().OnSideImage, imageRect);
 					}
 				}
 				else
 				{
-					if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+					if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (int)(contentRect.X + (contentRect.Width - imageSize.Width) / 2f);
 					}
-					else if (GetOwner().LeftAlignment == Alignments.Alignment.Left)
+					else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 					{
 						x = (int)(contentRect.X + contentRect.Width - imageSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(contentRect.Y + (contentRect.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
-						g.DrawImage(GetOwner().LeftImage, imageRect, 0, 0, GetOwner().LeftImage.Width, GetOwner().LeftImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						g.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
 						// DrawImageUnscaled uses only the rectangle's position, so the image is
 						// drawn at its own size.
-						g.DrawImageUnscaled(GetOwner().LeftImage, imageRect);
+						g.DrawImageUnscaled(GetOwner().OnSideImage, imageRect);
 					}
 				}
 			}
-			else if (!string.IsNullOrEmpty(GetOwner().LeftText))
+			else if (!string.IsNullOrEmpty(GetOwner().OnText))
 			{
-				SizeF textSize = g.MeasureString(GetOwner().LeftText, GetOwner().LeftFont);
+				SizeF textSize = g.MeasureString(GetOwner().OnText, GetOwner().OnFont);
 				float x = contentRect.X;
-				if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 				{
 					x = contentRect.X + (contentRect.Width - textSize.Width) / 2f;
 				}
-				else if (GetOwner().LeftAlignment == Alignments.Alignment.Left)
+				else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 				{
 					x = contentRect.X + contentRect.Width - textSize.Width;
 				}
 				RectangleF textRect = new RectangleF(x, contentRect.Y + (contentRect.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
-				Color textColor = GetOwner().LeftForeColor;
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				Color textColor = GetOwner().OnForeColor;
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
 					textColor = ColorExtensions.ToGrayscale(textColor);
 				}
 				Brush brush = new SolidBrush(textColor);
 				try
 				{
-					g.DrawString(GetOwner().LeftText, GetOwner().LeftFont, brush, textRect);
+					g.DrawString(GetOwner().OnText, GetOwner().OnFont, brush, textRect);
 				}
 				finally
 				{
@@ -619,8 +620,8 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 		// The fill starts half the scroll position to the left of the section, so it reaches under
 		// the thumb from this side as well.
 		Rectangle fillRect = new Rectangle(bounds.X - scrollPosition / 2, bounds.Y, width, bounds.Height);
-		Color topColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetRightTopColor()) : GetRightTopColor();
-		Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled) ? ColorExtensions.ToGrayscale(GetRightBottomColor()) : GetRightBottomColor();
+		Color topColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetRightTopColor()) : GetRightTopColor();
+		Color bottomColor = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetRightBottomColor()) : GetRightBottomColor();
 		if (clipPath != null)
 		{
 			g.SetClip(clipPath);
@@ -666,7 +667,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			separatorBrush.Dispose();
 		}
 		g.ResetClip();
-		if (GetOwner().RightImage != null || !string.IsNullOrEmpty(GetOwner().RightText))
+		if (GetOwner().OffSideImage != null || !string.IsNullOrEmpty(GetOwner().OffText))
 		{
 			RectangleF contentRect = new RectangleF(bounds.X, 1f, sectionWidth - 1, GetOwner().Height - 2);
 			if (clipPath != null)
@@ -678,74 +679,74 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			{
 				g.SetClip(contentRect);
 			}
-			if (GetOwner().RightImage != null)
+			if (GetOwner().OffSideImage != null)
 			{
-				Size imageSize = GetOwner().RightImage.Size;
+				Size imageSize = GetOwner().OffSideImage.Size;
 				int x = (int)contentRect.X;
-				if (GetOwner().RightImageStretch)
+				if (GetOwner().OffSideScaleImageToFit)
 				{
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, new Size((int)contentRect.Width, (int)contentRect.Height));
-					if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+					if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (int)(contentRect.X + (contentRect.Width - fittedSize.Width) / 2f);
 					}
-					else if (GetOwner().RightAlignment == Alignments.Alignment.Right)
+					else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 					{
 						x = (int)(contentRect.X + contentRect.Width - fittedSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(contentRect.Y + (contentRect.Height - fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
-						g.DrawImage(GetOwner().RightImage, imageRect, 0, 0, GetOwner().RightImage.Width, GetOwner().RightImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						g.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						g.DrawImage(GetOwner().RightImage, imageRect);
+						g.DrawImage(GetOwner().OffSideImage, imageRect);
 					}
 				}
 				else
 				{
-					if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+					if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (int)(contentRect.X + (contentRect.Width - imageSize.Width) / 2f);
 					}
-					else if (GetOwner().RightAlignment == Alignments.Alignment.Right)
+					else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 					{
 						x = (int)(contentRect.X + contentRect.Width - imageSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(contentRect.Y + (contentRect.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
-						g.DrawImage(GetOwner().RightImage, imageRect, 0, 0, GetOwner().RightImage.Width, GetOwner().RightImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						g.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						g.DrawImageUnscaled(GetOwner().RightImage, imageRect);
+						g.DrawImageUnscaled(GetOwner().OffSideImage, imageRect);
 					}
 				}
 			}
-			else if (!string.IsNullOrEmpty(GetOwner().RightText))
+			else if (!string.IsNullOrEmpty(GetOwner().OffText))
 			{
-				SizeF textSize = g.MeasureString(GetOwner().RightText, GetOwner().RightFont);
+				SizeF textSize = g.MeasureString(GetOwner().OffText, GetOwner().OffFont);
 				float x = contentRect.X;
-				if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 				{
 					x = contentRect.X + (contentRect.Width - textSize.Width) / 2f;
 				}
-				else if (GetOwner().RightAlignment == Alignments.Alignment.Right)
+				else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 				{
 					x = contentRect.X + contentRect.Width - textSize.Width;
 				}
 				RectangleF textRect = new RectangleF(x, contentRect.Y + (contentRect.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
-				Color textColor = GetOwner().RightForeColor;
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				Color textColor = GetOwner().OffForeColor;
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
 					textColor = ColorExtensions.ToGrayscale(textColor);
 				}
 				Brush brush = new SolidBrush(textColor);
 				try
 				{
-					g.DrawString(GetOwner().RightText, GetOwner().RightFont, brush, textRect);
+					g.DrawString(GetOwner().OffText, GetOwner().OffFont, brush, textRect);
 				}
 				finally
 				{
@@ -777,17 +778,17 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			Color fillTop = GetFillTopColor();
 			Color fillBottom = GetFillBottomColor();
 			// Pressed wins over hovered, so a thumb that is both gets the darker hot colours.
-			if (GetOwner().IsThumbPressed)
+			if (GetOwner().IsButtonPressed)
 			{
 				fillTop = GetHotFillTopColor();
 				fillBottom = GetHotFillBottomColor();
 			}
-			else if (GetOwner().IsThumbHovered)
+			else if (GetOwner().IsButtonHovered)
 			{
 				fillTop = GetAltFillTopColor();
 				fillBottom = GetAltFillBottomColor();
 			}
-			if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				fillTop = ColorExtensions.ToGrayscale(fillTop);
 				fillBottom = ColorExtensions.ToGrayscale(fillBottom);
@@ -803,17 +804,17 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			}
 			Color outlineTop = GetOutlineTopColor();
 			Color outlineBottom = GetOutlineBottomColor();
-			if (GetOwner().IsThumbPressed)
+			if (GetOwner().IsButtonPressed)
 			{
 				outlineTop = GetHotOutlineTopColor();
 				outlineBottom = GetHotOutlineBottomColor();
 			}
-			else if (GetOwner().IsThumbHovered)
+			else if (GetOwner().IsButtonHovered)
 			{
 				outlineTop = GetAltOutlineTopColor();
 				outlineBottom = GetAltOutlineBottomColor();
 			}
-			if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				outlineTop = ColorExtensions.ToGrayscale(outlineTop);
 				outlineBottom = ColorExtensions.ToGrayscale(outlineBottom);
@@ -840,14 +841,14 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			g.ResetClip();
 			// An override image replaces both the checked and the unchecked image, and its own
 			// alignment and stretch flags apply with it.
-			Image image = GetOwner().ThumbOverrideImage ?? ((!GetOwner().Checked) ? GetOwner().ThumbImage : GetOwner().CheckedThumbImage);
+			Image image = GetOwner().ButtonImage ?? ((!GetOwner().Checked) ? GetOwner().OffButtonImage : GetOwner().OnButtonImage);
 			if (image != null)
 			{
 				g.SetClip(thumbPath);
-				Alignments.IconAlign align = (GetOwner().ThumbOverrideImage != null) ? GetOwner().ThumbOverrideImageAlign : ((!GetOwner().Checked) ? GetOwner().ThumbImageAlign : GetOwner().CheckedThumbImageAlign);
+				Alignments.IconAlign align = (GetOwner().ButtonImage != null) ? GetOwner().ButtonAlignment : ((!GetOwner().Checked) ? GetOwner().OffButtonAlignment : GetOwner().OnButtonAlignment);
 				Size imageSize = image.Size;
 				int x = bounds.X;
-				if ((GetOwner().ThumbOverrideImage != null) ? GetOwner().ThumbOverrideImageStretch : ((!GetOwner().Checked) ? GetOwner().ThumbImageStretch : GetOwner().CheckedThumbImageStretch))
+				if ((GetOwner().ButtonImage != null) ? GetOwner().ButtonScaleImageToFit : ((!GetOwner().Checked) ? GetOwner().OffButtonScaleImageToFit : GetOwner().OnButtonScaleImageToFit))
 				{
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, bounds.Size);
 					if (align == Alignments.IconAlign.Center)
@@ -859,7 +860,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 						x = bounds.X + bounds.Width - fittedSize.Width;
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(bounds.Y + (bounds.Height - fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
 						g.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -879,7 +880,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 						x = bounds.X + bounds.Width - imageSize.Width;
 					}
 					Rectangle imageRect = new Rectangle(x, (int)(bounds.Y + (bounds.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
 						g.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -940,7 +941,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 	{
 		// The thumb always spans the full owner height from y 0, with its x taken from
 		// ThumbPosition.
-		Rectangle rectangle = new Rectangle(GetOwner().ThumbPosition, 0, width, GetOwner().Height);
+		Rectangle rectangle = new Rectangle(GetOwner().ButtonValue, 0, width, GetOwner().Height);
 		Rectangle result = rectangle;
 		return result;
 	}

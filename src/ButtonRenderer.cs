@@ -452,8 +452,8 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		using (GraphicsPath graphicsPath = CreateRoundedPath(bounds, GetCornerRadius()))
 		{
 			g.SetClip(graphicsPath);
-			Color topColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetOuterTopColor() : ColorExtensions.ToGrayscale(GetOuterTopColor()));
-			Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetOuterBottomColor() : ColorExtensions.ToGrayscale(GetOuterBottomColor()));
+			Color topColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetOuterTopColor() : ColorExtensions.ToGrayscale(GetOuterTopColor()));
+			Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetOuterBottomColor() : ColorExtensions.ToGrayscale(GetOuterBottomColor()));
 			Brush brush = new LinearGradientBrush(bounds, topColor, bottomColor, LinearGradientMode.Vertical);
 			try
 			{
@@ -469,8 +469,8 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		using (GraphicsPath graphicsPath = CreateRoundedPath(innerRect, GetCornerRadius()))
 		{
 			g.SetClip(graphicsPath);
-			Color topColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetInnerTopColor() : ColorExtensions.ToGrayscale(GetInnerTopColor()));
-			Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetInnerBottomColor() : ColorExtensions.ToGrayscale(GetInnerBottomColor()));
+			Color topColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetInnerTopColor() : ColorExtensions.ToGrayscale(GetInnerTopColor()));
+			Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetInnerBottomColor() : ColorExtensions.ToGrayscale(GetInnerBottomColor()));
 			Brush brush = new LinearGradientBrush(bounds, topColor, bottomColor, LinearGradientMode.Vertical);
 			try
 			{
@@ -486,6 +486,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		// Kept for the section painters, which clip to it so their fills stay inside the two-pixel
 		// inset of the track. A new path replaces the field on every call without disposing the
 		// previous one, and it stays null until the track has been painted once.
+		innerClipPath?.Dispose();
 		innerClipPath = CreateRoundedPath(clipRect, GetCornerRadius());
 	}
 
@@ -500,8 +501,8 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		// 66 wide.
 		int fillWidth = bounds.Width + thumbWidth / 2;
 		Rectangle rect = new Rectangle(bounds.X, bounds.Y, fillWidth, bounds.Height);
-		Color topColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetLeftTopColor() : ColorExtensions.ToGrayscale(GetLeftTopColor()));
-		Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetLeftBottomColor() : ColorExtensions.ToGrayscale(GetLeftBottomColor()));
+		Color topColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetLeftTopColor() : ColorExtensions.ToGrayscale(GetLeftTopColor()));
+		Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetLeftBottomColor() : ColorExtensions.ToGrayscale(GetLeftBottomColor()));
 		if (innerClipPath != null)
 		{
 			g.SetClip(innerClipPath);
@@ -550,7 +551,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			((IDisposable)edgeBrush).Dispose();
 		}
 		g.ResetClip();
-		if (GetOwner().OnImage == null && string.IsNullOrEmpty(GetOwner().OnText))
+		if (GetOwner().OnSideImage == null && string.IsNullOrEmpty(GetOwner().OnText))
 		{
 			return;
 		}
@@ -567,52 +568,52 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		{
 			g.SetClip(contentRect);
 		}
-		if (GetOwner().OnImage != null)
+		if (GetOwner().OnSideImage != null)
 		{
-			Size imageSize = GetOwner().OnImage.Size;
+			Size imageSize = GetOwner().OnSideImage.Size;
 			int imageX = (int)contentRect.X;
 			Rectangle imageRect;
-			if (GetOwner().StretchOnImage)
+			if (GetOwner().OnSideScaleImageToFit)
 			{
 				Size fittedSize = GrayscaleHelper.FitSize(imageSize, new Size((int)contentRect.Width, (int)contentRect.Height));
 				// In the left section, Left alignment puts the image at the right end of the box,
 				// next to the thumb. Any other value that is not Center keeps it at the left end.
-				if (GetOwner().OnAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 				{
 					imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)fittedSize.Width) / 2f);
 				}
-				else if (GetOwner().OnAlignment == Alignments.Alignment.Left)
+				else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 				{
 					imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)fittedSize.Width);
 				}
 				imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
-					g.DrawImage(GetOwner().OnImage, imageRect, 0, 0, GetOwner().OnImage.Width, GetOwner().OnImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+					g.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 				}
 				else
 				{
-					g.DrawImage(GetOwner().OnImage, imageRect);
+					g.DrawImage(GetOwner().OnSideImage, imageRect);
 				}
 			}
 			else
 			{
-				if (GetOwner().OnAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 				{
 					imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)imageSize.Width) / 2f);
 				}
-				else if (GetOwner().OnAlignment == Alignments.Alignment.Left)
+				else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 				{
 					imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)imageSize.Width);
 				}
 				imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
-					g.DrawImage(GetOwner().OnImage, imageRect, 0, 0, GetOwner().OnImage.Width, GetOwner().OnImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+					g.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 				}
 				else
 				{
-					g.DrawImageUnscaled(GetOwner().OnImage, imageRect);
+					g.DrawImageUnscaled(GetOwner().OnSideImage, imageRect);
 				}
 			}
 		}
@@ -626,11 +627,11 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			SizeF textSize = g.MeasureString(GetOwner().OnText, GetOwner().OnFont);
 			float textX = contentRect.X;
-			if (GetOwner().OnAlignment == Alignments.Alignment.Center)
+			if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 			{
 				textX = (float)contentRect.X + ((float)contentRect.Width - (float)textSize.Width) / 2f;
 			}
-			else if (GetOwner().OnAlignment == Alignments.Alignment.Left)
+			else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 			{
 				// Left alignment puts the text against the right end, matching the image rule
 				// above.
@@ -638,7 +639,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			RectangleF layoutRectangle = new RectangleF(textX, (float)contentRect.Y + ((float)contentRect.Height - (float)textSize.Height) / 2f, textSize.Width, textSize.Height);
 			Color textColor = GetOwner().OnForeColor;
-			if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				textColor = ColorExtensions.ToGrayscale(textColor);
 			}
@@ -667,8 +668,8 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		// This rectangle starts half a thumb width left of the section so the red fill runs under
 		// the thumb. It is the mirror of the left section.
 		Rectangle rect = new Rectangle(bounds.X - thumbWidth / 2, bounds.Y, width, bounds.Height);
-		Color topColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetRightTopColor() : ColorExtensions.ToGrayscale(GetRightTopColor()));
-		Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayscaleWhenDisabled) ? GetRightBottomColor() : ColorExtensions.ToGrayscale(GetRightBottomColor()));
+		Color topColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetRightTopColor() : ColorExtensions.ToGrayscale(GetRightTopColor()));
+		Color bottomColor = ((GetOwner().Enabled || !GetOwner().GrayWhenDisabled) ? GetRightBottomColor() : ColorExtensions.ToGrayscale(GetRightBottomColor()));
 		if (innerClipPath != null)
 		{
 			g.SetClip(innerClipPath);
@@ -714,7 +715,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			((IDisposable)edgeBrush).Dispose();
 		}
 		g.ResetClip();
-		if (GetOwner().OffImage == null && string.IsNullOrEmpty(GetOwner().OffText))
+		if (GetOwner().OffSideImage == null && string.IsNullOrEmpty(GetOwner().OffText))
 		{
 			return;
 		}
@@ -730,50 +731,50 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		{
 			g.SetClip(contentRect);
 		}
-		if (GetOwner().OffImage != null)
+		if (GetOwner().OffSideImage != null)
 		{
-			Size imageSize = GetOwner().OffImage.Size;
+			Size imageSize = GetOwner().OffSideImage.Size;
 			int imageX = (int)contentRect.X;
 			Rectangle imageRect;
-			if (GetOwner().StretchOffImage)
+			if (GetOwner().OffSideScaleImageToFit)
 			{
 				Size fittedSize = GrayscaleHelper.FitSize(imageSize, new Size((int)contentRect.Width, (int)contentRect.Height));
-				if (GetOwner().OffAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 				{
 					imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)fittedSize.Width) / 2f);
 				}
-				else if (GetOwner().OffAlignment == Alignments.Alignment.Right)
+				else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 				{
 					imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)fittedSize.Width);
 				}
 				imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
-					g.DrawImage(GetOwner().OffImage, imageRect, 0, 0, GetOwner().OffImage.Width, GetOwner().OffImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+					g.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 				}
 				else
 				{
-					g.DrawImage(GetOwner().OffImage, imageRect);
+					g.DrawImage(GetOwner().OffSideImage, imageRect);
 				}
 			}
 			else
 			{
-				if (GetOwner().OffAlignment == Alignments.Alignment.Center)
+				if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 				{
 					imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)imageSize.Width) / 2f);
 				}
-				else if (GetOwner().OffAlignment == Alignments.Alignment.Right)
+				else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 				{
 					imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)imageSize.Width);
 				}
 				imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-				if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+				if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 				{
-					g.DrawImage(GetOwner().OffImage, imageRect, 0, 0, GetOwner().OffImage.Width, GetOwner().OffImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+					g.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 				}
 				else
 				{
-					g.DrawImageUnscaled(GetOwner().OffImage, imageRect);
+					g.DrawImageUnscaled(GetOwner().OffSideImage, imageRect);
 				}
 			}
 		}
@@ -785,17 +786,17 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			SizeF textSize = g.MeasureString(GetOwner().OffText, GetOwner().OffFont);
 			float textX = contentRect.X;
-			if (GetOwner().OffAlignment == Alignments.Alignment.Center)
+			if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 			{
 				textX = (float)contentRect.X + ((float)contentRect.Width - (float)textSize.Width) / 2f;
 			}
-			else if (GetOwner().OffAlignment == Alignments.Alignment.Right)
+			else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 			{
 				textX = (float)contentRect.X + (float)contentRect.Width - (float)textSize.Width;
 			}
 			RectangleF layoutRectangle = new RectangleF(textX, (float)contentRect.Y + ((float)contentRect.Height - (float)textSize.Height) / 2f, textSize.Width, textSize.Height);
 			Color textColor = GetOwner().OffForeColor;
-			if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				textColor = ColorExtensions.ToGrayscale(textColor);
 			}
@@ -824,21 +825,21 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		// Active takes priority over pressed, so when both flags are set the active colours are
 		// used. Grayscale is applied after this choice, so a disabled thumb still keeps the
 		// lightness of its state.
-		if (GetOwner().IsThumbActive)
+		if (GetOwner().IsButtonPressed)
 		{
 			upperTopColor = GetActiveTopColor();
 			upperBottomColor = GetActiveBottomColor();
 			lowerTop = GetActiveHalfTopColor();
 			lowerBottom = GetActiveHalfBottomColor();
 		}
-		else if (GetOwner().IsThumbPressed)
+		else if (GetOwner().IsButtonHovered)
 		{
 			upperTopColor = GetPressedTopColor();
 			upperBottomColor = GetPressedBottomColor();
 			lowerTop = GetPressedLowerTopColor();
 			lowerBottom = GetPressedLowerBottomColor();
 		}
-		if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+		if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 		{
 			upperTopColor = ColorExtensions.ToGrayscale(upperTopColor);
 			upperBottomColor = ColorExtensions.ToGrayscale(upperBottomColor);
@@ -885,17 +886,17 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			g.SetClip(graphicsPath);
 			Color borderTop = GetBorderTopColor();
 			Color borderBottom = GetBorderBottomColor();
-			if (GetOwner().IsThumbActive)
+			if (GetOwner().IsButtonPressed)
 			{
 				borderTop = GetActiveBorderTopColor();
 				borderBottom = GetActiveBorderBottomColor();
 			}
-			else if (GetOwner().IsThumbPressed)
+			else if (GetOwner().IsButtonHovered)
 			{
 				borderTop = GetAltBorderTopColor();
 				borderBottom = GetAltBorderBottomColor();
 			}
-			if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				borderTop = ColorExtensions.ToGrayscale(borderTop);
 				borderBottom = ColorExtensions.ToGrayscale(borderBottom);
@@ -921,15 +922,15 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			// A set ThumbImage always wins. Only when it is null does the checked state choose
 			// between the checked and unchecked images. The alignment and stretch settings below
 			// follow the same rule.
-			Image image = GetOwner().ThumbImage ?? (GetOwner().Checked ? GetOwner().ThumbCheckedImage : GetOwner().ThumbUncheckedImage);
+			Image image = GetOwner().ButtonImage ?? (GetOwner().Checked ? GetOwner().OnButtonImage : GetOwner().OffButtonImage);
 			if (image != null)
 			{
 				g.SetClip(graphicsPath);
-				Alignments.IconAlign imageAlign = ((GetOwner().ThumbImage != null) ? GetOwner().ThumbImageAlign : (GetOwner().Checked ? GetOwner().ThumbCheckedImageAlign : GetOwner().ThumbUncheckedImageAlign));
+				Alignments.IconAlign imageAlign = ((GetOwner().ButtonImage != null) ? GetOwner().ButtonAlignment : (GetOwner().Checked ? GetOwner().OnButtonAlignment : GetOwner().OffButtonAlignment));
 				Size imageSize = image.Size;
 				// Any IconAlign value other than Center or Right draws the image at the left edge.
 				int imageX = bounds.X;
-				bool stretch = ((GetOwner().ThumbImage != null) ? GetOwner().StretchThumbImage : (GetOwner().Checked ? GetOwner().StretchThumbCheckedImage : GetOwner().StretchThumbUncheckedImage));
+				bool stretch = ((GetOwner().ButtonImage != null) ? GetOwner().ButtonScaleImageToFit : (GetOwner().Checked ? GetOwner().OnButtonScaleImageToFit : GetOwner().OffButtonScaleImageToFit));
 				if (stretch)
 				{
 					Size areaSize = bounds.Size;
@@ -943,7 +944,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 						imageX = (int)((float)bounds.X + (float)bounds.Width - (float)fittedSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(imageX, (int)((float)bounds.Y + ((float)bounds.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
 						g.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -963,7 +964,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 						imageX = (int)((float)bounds.X + (float)bounds.Width - (float)imageSize.Width);
 					}
 					Rectangle imageRect = new Rectangle(imageX, (int)((float)bounds.Y + ((float)bounds.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					if (!GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled)
+					if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 					{
 						g.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -1012,17 +1013,17 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		return (int)thumbWidth;
 	}
 
-	public override Rectangle GetThumbRectangle()
+	public override Rectangle GetThumbBounds()
 	{
 		int thumbWidth = GetScrollPosition();
-		return GetThumbRectangle(thumbWidth);
+		return GetThumbBounds(thumbWidth);
 	}
 
-	public override Rectangle GetThumbRectangle(int thumbWidth)
+	public override Rectangle GetThumbBounds(int thumbWidth)
 	{
 		// The thumb always takes the owner's full height. Its horizontal place comes only from
 		// ThumbOffset, which this class never limits.
-		Rectangle rectangle = new Rectangle(GetOwner().ThumbOffset, 0, thumbWidth, GetOwner().Height);
+		Rectangle rectangle = new Rectangle(GetOwner().ButtonValue, 0, thumbWidth, GetOwner().Height);
 		return rectangle;
 	}
 }

@@ -347,7 +347,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		using (GraphicsPath graphicsPath = this.CreateRoundedPath(rect, this.GetArrowWidth()))
 		{
 			gdi.SetClip(graphicsPath);
-			Color color = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetBorderColor() : ColorExtensions.ToGrayscale(this.GetBorderColor());
+			Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBorderColor() : ColorExtensions.ToGrayscale(this.GetBorderColor());
 			Brush brush = new SolidBrush(color);
 			try
 			{
@@ -367,8 +367,8 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			try
 			{
 				gdi.SetClip(graphicsPath2);
-				Color color2 = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetInnerBorderColor() : ColorExtensions.ToGrayscale(this.GetInnerBorderColor());
-				Color color3 = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetTopFillColor() : ColorExtensions.ToGrayscale(this.GetTopFillColor());
+				Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetInnerBorderColor() : ColorExtensions.ToGrayscale(this.GetInnerBorderColor());
+				Color color3 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetTopFillColor() : ColorExtensions.ToGrayscale(this.GetTopFillColor());
 				// The gradient spans the full rectangle rather than the inset one, so its colours
 				// line up with the outer edge.
 				Brush brush2 = new LinearGradientBrush(rect, color2, color3, 90f);
@@ -392,6 +392,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			// Insets by 2 pixels so the later fills stay inside both the border and the inner
 			// ring. The path is kept in a field so the other passes can clip to it.
 			Rectangle rect3 = new Rectangle(rect.X + 2, rect.Y + 2, rect.Width - 4, rect.Height - 4);
+			this.clipPath?.Dispose();
 			this.clipPath = this.CreateRoundedPath(rect3, this.GetArrowWidth());
 		}
 	}
@@ -411,8 +412,8 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		// a 24-pixel-high owner the thumb is 33 pixels wide, so 16 pixels are added.
 		int num2 = rect.Width + num / 2;
 		Rectangle rect2 = new Rectangle(rect.X, rect.Y, num2, rect.Height);
-		Color color = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetBottomFillColor() : ColorExtensions.ToGrayscale(this.GetBottomFillColor());
-		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetLeftGradientStart() : ColorExtensions.ToGrayscale(this.GetLeftGradientStart());
+		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBottomFillColor() : ColorExtensions.ToGrayscale(this.GetBottomFillColor());
+		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientStart() : ColorExtensions.ToGrayscale(this.GetLeftGradientStart());
 		bool flag = this.clipPath != null;
 		if (flag)
 		{
@@ -459,7 +460,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.ResetClip();
 		// Only an image (qlm) or a non-empty caption (qll) gets the content pass. If both are set,
 		// the image wins and the caption is not drawn.
-		bool flag3 = base.GetOwner().qlm != null || !string.IsNullOrEmpty(base.GetOwner().qll);
+		bool flag3 = base.GetOwner().OnSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OnText);
 		if (flag3)
 		{
 			// Ends 1 pixel short of the section's right edge and keeps 1 pixel clear at the top
@@ -475,12 +476,12 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			{
 				gdi.SetClip(rect4);
 			}
-			bool flag5 = base.GetOwner().qlm != null;
+			bool flag5 = base.GetOwner().OnSideImage != null;
 			if (flag5)
 			{
-				Size size = base.GetOwner().qlm.Size;
+				Size size = base.GetOwner().OnSideImage.Size;
 				int num3 = (int)rect4.X;
-				bool qln = base.GetOwner().qln;
+				bool qln = base.GetOwner().OnSideScaleImageToFit;
 				if (qln)
 				{
 					// When qln is set, the image is scaled with FitSize to fit the content box.
@@ -489,14 +490,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 					Size size3 = GrayscaleHelper.FitSize(size, size2);
 					// Center centres horizontally. Left places the content against the box's right
 					// edge. Any other value leaves it at the box's left X.
-					bool flag6 = base.GetOwner().qlr == Alignments.Alignment.Center;
+					bool flag6 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (flag6)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
 					}
 					else
 					{
-						bool flag7 = base.GetOwner().qlr == Alignments.Alignment.Left;
+						bool flag7 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (flag7)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
@@ -504,70 +505,70 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 					}
 					// Always centred vertically within the content box.
 					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
-					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag8)
 					{
 						// The grey version is drawn through image attributes; the source bitmap is
 						// never changed.
-						gdi.DrawImage(base.GetOwner().qlm, rectangle, 0, 0, base.GetOwner().qlm.Width, base.GetOwner().qlm.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImage(base.GetOwner().qlm, rectangle);
+						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle);
 					}
 				}
 				else
 				{
-					bool flag9 = base.GetOwner().qlr == Alignments.Alignment.Center;
+					bool flag9 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (flag9)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
 					}
 					else
 					{
-						bool flag10 = base.GetOwner().qlr == Alignments.Alignment.Left;
+						bool flag10 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (flag10)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
 						}
 					}
 					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
-					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag11)
 					{
-						gdi.DrawImage(base.GetOwner().qlm, rectangle2, 0, 0, base.GetOwner().qlm.Width, base.GetOwner().qlm.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle2, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImageUnscaled(base.GetOwner().qlm, rectangle2);
+						gdi.DrawImageUnscaled(base.GetOwner().OnSideImage, rectangle2);
 					}
 				}
 			}
 			else
 			{
-				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().qll);
+				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().OnText);
 				if (flag12)
 				{
 					// Measured first so the caption can be aligned and centred vertically like an
 					// image.
-					SizeF sizeF = gdi.MeasureString(base.GetOwner().qll, base.GetOwner().qlk);
+					SizeF sizeF = gdi.MeasureString(base.GetOwner().OnText, base.GetOwner().OnFont);
 					float x = rect4.X;
-					bool flag13 = base.GetOwner().qlr == Alignments.Alignment.Center;
+					bool flag13 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (flag13)
 					{
 						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
 					}
 					else
 					{
-						bool flag14 = base.GetOwner().qlr == Alignments.Alignment.Left;
+						bool flag14 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (flag14)
 						{
 							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
 						}
 					}
 					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
-					Color color3 = base.GetOwner().qlj;
-					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					Color color3 = base.GetOwner().OnForeColor;
+					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag15)
 					{
 						color3 = ColorExtensions.ToGrayscale(color3);
@@ -575,7 +576,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 					Brush brush3 = new SolidBrush(color3);
 					try
 					{
-						gdi.DrawString(base.GetOwner().qll, base.GetOwner().qlk, brush3, layoutRectangle);
+						gdi.DrawString(base.GetOwner().OnText, base.GetOwner().OnFont, brush3, layoutRectangle);
 					}
 					finally
 					{
@@ -603,8 +604,8 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		Rectangle rect2 = new Rectangle(rect.X - num / 2, rect.Y, num2, rect.Height);
 		// The top of this gradient uses the left-gradient end colour, so both halves meet in
 		// matching tones.
-		Color color = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetLeftGradientEnd() : ColorExtensions.ToGrayscale(this.GetLeftGradientEnd());
-		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().qkw) ? this.GetRightGradientStart() : ColorExtensions.ToGrayscale(this.GetRightGradientStart());
+		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientEnd() : ColorExtensions.ToGrayscale(this.GetLeftGradientEnd());
+		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetRightGradientStart() : ColorExtensions.ToGrayscale(this.GetRightGradientStart());
 		bool flag = this.clipPath != null;
 		if (flag)
 		{
@@ -648,7 +649,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			((IDisposable)brush2).Dispose();
 		}
 		gdi.ResetClip();
-		bool flag3 = base.GetOwner().qld != null || !string.IsNullOrEmpty(base.GetOwner().qlc);
+		bool flag3 = base.GetOwner().OffSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OffText);
 		if (flag3)
 		{
 			// Starts at the section's left edge and is textRight - 1 wide, with a 1-pixel margin
@@ -664,90 +665,90 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			{
 				gdi.SetClip(rect4);
 			}
-			bool flag5 = base.GetOwner().qld != null;
+			bool flag5 = base.GetOwner().OffSideImage != null;
 			if (flag5)
 			{
-				Size size = base.GetOwner().qld.Size;
+				Size size = base.GetOwner().OffSideImage.Size;
 				int num3 = (int)rect4.X;
-				bool qle = base.GetOwner().qle;
+				bool qle = base.GetOwner().OffSideScaleImageToFit;
 				if (qle)
 				{
 					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
 					Size size3 = GrayscaleHelper.FitSize(size, size2);
-					bool flag6 = base.GetOwner().qlf == Alignments.Alignment.Center;
+					bool flag6 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (flag6)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
 					}
 					else
 					{
-						bool flag7 = base.GetOwner().qlf == Alignments.Alignment.Right;
+						bool flag7 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (flag7)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
 						}
 					}
 					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
-					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag8)
 					{
-						gdi.DrawImage(base.GetOwner().qld, rectangle, 0, 0, base.GetOwner().qld.Width, base.GetOwner().qld.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImage(base.GetOwner().qld, rectangle);
+						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle);
 					}
 				}
 				else
 				{
-					bool flag9 = base.GetOwner().qlf == Alignments.Alignment.Center;
+					bool flag9 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (flag9)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
 					}
 					else
 					{
-						bool flag10 = base.GetOwner().qlf == Alignments.Alignment.Right;
+						bool flag10 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (flag10)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
 						}
 					}
 					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
-					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag11)
 					{
-						gdi.DrawImage(base.GetOwner().qld, rectangle2, 0, 0, base.GetOwner().qld.Width, base.GetOwner().qld.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle2, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImageUnscaled(base.GetOwner().qld, rectangle2);
+						gdi.DrawImageUnscaled(base.GetOwner().OffSideImage, rectangle2);
 					}
 				}
 			}
 			else
 			{
-				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().qlc);
+				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().OffText);
 				if (flag12)
 				{
-					SizeF sizeF = gdi.MeasureString(base.GetOwner().qlc, base.GetOwner().qlb);
+					SizeF sizeF = gdi.MeasureString(base.GetOwner().OffText, base.GetOwner().OffFont);
 					float x = rect4.X;
-					bool flag13 = base.GetOwner().qlf == Alignments.Alignment.Center;
+					bool flag13 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (flag13)
 					{
 						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
 					}
 					else
 					{
-						bool flag14 = base.GetOwner().qlf == Alignments.Alignment.Right;
+						bool flag14 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (flag14)
 						{
 							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
 						}
 					}
 					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
-					Color color3 = base.GetOwner().qla;
-					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+					Color color3 = base.GetOwner().OffForeColor;
+					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 					if (flag15)
 					{
 						color3 = ColorExtensions.ToGrayscale(color3);
@@ -755,7 +756,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 					Brush brush3 = new SolidBrush(color3);
 					try
 					{
-						gdi.DrawString(base.GetOwner().qlc, base.GetOwner().qlb, brush3, layoutRectangle);
+						gdi.DrawString(base.GetOwner().OffText, base.GetOwner().OffFont, brush3, layoutRectangle);
 					}
 					finally
 					{
@@ -791,7 +792,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		{
 			Color color = this.GetArrowForeColor();
 			Color color2 = this.GetArrowBorderColor();
-			bool qmc = base.GetOwner().qmc;
+			bool qmc = base.GetOwner().IsButtonPressed;
 			if (qmc)
 			{
 				color = this.GetGlyphPressedColor();
@@ -799,14 +800,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			else
 			{
-				bool qmb = base.GetOwner().qmb;
+				bool qmb = base.GetOwner().IsButtonHovered;
 				if (qmb)
 				{
 					color = this.GetDisabledTopColor();
 					color2 = this.GetDisabledBottomColor();
 				}
 			}
-			bool flag2 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+			bool flag2 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 			if (flag2)
 			{
 				color = ColorExtensions.ToGrayscale(color);
@@ -823,7 +824,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			Color color3 = this.GetRightGradientEnd();
 			Color color4 = this.GetArrowBackColor();
-			bool qmc2 = base.GetOwner().qmc;
+			bool qmc2 = base.GetOwner().IsButtonPressed;
 			if (qmc2)
 			{
 				color3 = this.GetGlyphColor();
@@ -831,14 +832,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			else
 			{
-				bool qmb2 = base.GetOwner().qmb;
+				bool qmb2 = base.GetOwner().IsButtonHovered;
 				if (qmb2)
 				{
 					color3 = this.GetPressedTopColor();
 					color4 = this.GetPressedBottomColor();
 				}
 			}
-			bool flag3 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+			bool flag3 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 			if (flag3)
 			{
 				color3 = ColorExtensions.ToGrayscale(color3);
@@ -865,20 +866,20 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		// The clip is reset here so the arrow glyphs are drawn without the rounded clip.
 		gdi.ResetClip();
 		Color color5 = this.GetArrowHoverColor();
-		bool qmc3 = base.GetOwner().qmc;
+		bool qmc3 = base.GetOwner().IsButtonPressed;
 		if (qmc3)
 		{
 			color5 = this.GetFocusColor();
 		}
 		else
 		{
-			bool qmb3 = base.GetOwner().qmb;
+			bool qmb3 = base.GetOwner().IsButtonHovered;
 			if (qmb3)
 			{
 				color5 = this.GetShadowColor();
 			}
 		}
-		bool flag4 = !base.GetOwner().Enabled && base.GetOwner().qkw;
+		bool flag4 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
 		if (flag4)
 		{
 			color5 = ColorExtensions.ToGrayscale(color5);
@@ -998,19 +999,19 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// <summary>
 	/// Uses the default thumb width from GetScrollPosition.
 	/// </summary>
-	public override Rectangle __n125aa391f9fdec0b524f1f12()
+	public override Rectangle GetThumbBounds()
 	{
 		int num = this.GetScrollPosition();
-		return this.__n125aa391f9fdec0b524f1f12(num);
+		return this.GetThumbBounds(num);
 	}
 
 	/// <summary>
 	/// Returns a rectangle at x = qmh on the owner, spanning the owner's full height, with the
 	/// given width.
 	/// </summary>
-	public override Rectangle __n125aa391f9fdec0b524f1f12(int bodyWidth)
+	public override Rectangle GetThumbBounds(int bodyWidth)
 	{
-		return new Rectangle(base.GetOwner().qmh, 0, bodyWidth, base.GetOwner().Height);
+		return new Rectangle(base.GetOwner().ButtonValue, 0, bodyWidth, base.GetOwner().Height);
 	}
 
 	[DebuggerBrowsable(DebuggerBrowsableState.Never)]

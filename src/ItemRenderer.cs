@@ -107,11 +107,11 @@ sealed class ItemRenderer : ControlPainter
         {
             color = GetFillColor();
             // Pressed wins over hovered; with neither, the plain fill colour stays.
-            if (GetOwner().IsLeftPressed)
+            if (GetOwner().IsLeftSidePressed)
             {
                 color = GetCheckedFillColor();
             }
-            else if (GetOwner().IsLeftHovered)
+            else if (GetOwner().IsLeftSideHovered)
             {
                 color = GetSelectedFillColor();
             }
@@ -122,7 +122,7 @@ sealed class ItemRenderer : ControlPainter
             graphics.SetClip(area);
             using (fillBrush = new SolidBrush(color))
                 graphics.FillRectangle(fillBrush, area);
-            if (GetOwner().LeftImage != null || !string.IsNullOrEmpty(GetOwner().LeftText))
+            if (GetOwner().OnSideImage != null || !string.IsNullOrEmpty(GetOwner().OnText))
             {
                 // Anchors the content at its fully open position and shifts it left by the hidden
                 // width. For example, fullWidth 60 and a visible width of 40 puts the content 20
@@ -132,22 +132,22 @@ sealed class ItemRenderer : ControlPainter
                 // the right section.
                 graphics.IntersectClip(contentBounds);
                 // When an image is set it takes precedence and LeftText is not drawn.
-                if (GetOwner().LeftImage != null)
+                if (GetOwner().OnSideImage != null)
                 {
-                    Size imageSize = GetOwner().LeftImage.Size;
+                    Size imageSize = GetOwner().OnSideImage.Size;
                     x = (int)contentBounds.X;
-                    if (GetOwner().ScaleLeftImage)
+                    if (GetOwner().OnSideScaleImageToFit)
                     {
                         Size available = new Size((int)contentBounds.Width, (int)contentBounds.Height);
                         Size scaled = GrayscaleHelper.FitSize(imageSize, available);
                         // On this side Near puts the image at the right edge of the content (the
                         // side next to the thumb). Any other alignment keeps the left edge set
                         // just above.
-                        if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+                        if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
                         {
                             x = (int)(contentBounds.X + (contentBounds.Width - scaled.Width) / 2f);
                         }
-                        else if (GetOwner().LeftAlignment == Alignments.Alignment.Near)
+                        else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
                         {
                             x = (int)(contentBounds.X + contentBounds.Width - scaled.Width);
                         }
@@ -157,58 +157,58 @@ sealed class ItemRenderer : ControlPainter
                             // This overload of DrawImage is used because only it accepts
                             // ImageAttributes, which carry the grey matrix. The full source
                             // rectangle keeps the scaling identical to the coloured path.
-                            graphics.DrawImage(GetOwner().LeftImage, imageBounds, 0, 0, GetOwner().LeftImage.Width, GetOwner().LeftImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+                            graphics.DrawImage(GetOwner().OnSideImage, imageBounds, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
                         }
                         else
                         {
-                            graphics.DrawImage(GetOwner().LeftImage, imageBounds);
+                            graphics.DrawImage(GetOwner().OnSideImage, imageBounds);
                         }
                     }
                     else
                     {
-                        if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+                        if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
                         {
                             x = (int)(contentBounds.X + (contentBounds.Width - imageSize.Width) / 2f);
                         }
-                        else if (GetOwner().LeftAlignment == Alignments.Alignment.Near)
+                        else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
                         {
                             x = (int)(contentBounds.X + contentBounds.Width - imageSize.Width);
                         }
                         imageBounds = new Rectangle(x, (int)(contentBounds.Y + (contentBounds.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
                         if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                         {
-                            graphics.DrawImage(GetOwner().LeftImage, imageBounds, 0, 0, GetOwner().LeftImage.Width, GetOwner().LeftImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+                            graphics.DrawImage(GetOwner().OnSideImage, imageBounds, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
                         }
                         else
                         {
-                            graphics.DrawImageUnscaled(GetOwner().LeftImage, imageBounds);
+                            graphics.DrawImageUnscaled(GetOwner().OnSideImage, imageBounds);
                         }
                     }
                 }
-                else if (!string.IsNullOrEmpty(GetOwner().LeftText))
+                else if (!string.IsNullOrEmpty(GetOwner().OnText))
                 {
                     // The text is measured with the same font that draws it, so the computed
                     // centre or right-edge offset matches what is rendered.
-                    SizeF textSize = graphics.MeasureString(GetOwner().LeftText, GetOwner().LeftFont);
+                    SizeF textSize = graphics.MeasureString(GetOwner().OnText, GetOwner().OnFont);
                     textX = contentBounds.X;
-                    if (GetOwner().LeftAlignment == Alignments.Alignment.Center)
+                    if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
                     {
                         textX = contentBounds.X + (contentBounds.Width - textSize.Width) / 2f;
                     }
-                    else if (GetOwner().LeftAlignment == Alignments.Alignment.Near)
+                    else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
                     {
                         textX = contentBounds.X + contentBounds.Width - textSize.Width;
                     }
                     // The text is centred vertically in the content height. Text wider than the
                     // content gets a negative offset and is cut by the clip rather than wrapped.
                     RectangleF textBounds = new RectangleF(textX, contentBounds.Y + (contentBounds.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
-                    foreColor = GetOwner().LeftForeColor;
+                    foreColor = GetOwner().OnForeColor;
                     if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                     {
                         foreColor = ColorExtensions.ToGrayscale(foreColor);
                     }
                     using (textBrush = new SolidBrush(foreColor))
-                        graphics.DrawString(GetOwner().LeftText, GetOwner().LeftFont, textBrush, textBounds);
+                        graphics.DrawString(GetOwner().OnText, GetOwner().OnFont, textBrush, textBounds);
                 }
             }
             graphics.ResetClip();
@@ -234,11 +234,11 @@ sealed class ItemRenderer : ControlPainter
         {
             color = GetHoverFillColor();
             // Pressed wins over hovered.
-            if (GetOwner().IsRightPressed)
+            if (GetOwner().IsRightSidePressed)
             {
                 color = GetHoverTextColor();
             }
-            else if (GetOwner().IsRightHovered)
+            else if (GetOwner().IsRightSideHovered)
             {
                 color = GetHoverSelectedColor();
             }
@@ -249,77 +249,77 @@ sealed class ItemRenderer : ControlPainter
             graphics.SetClip(area);
             using (fillBrush = new SolidBrush(color))
                 graphics.FillRectangle(fillBrush, area);
-            if (GetOwner().RightImage != null || !string.IsNullOrEmpty(GetOwner().RightText))
+            if (GetOwner().OffSideImage != null || !string.IsNullOrEmpty(GetOwner().OffText))
             {
                 RectangleF contentBounds = new RectangleF(bounds.X, 2, fullWidth - 2, GetOwner().Height - 4);
                 graphics.IntersectClip(contentBounds);
-                if (GetOwner().RightImage != null)
+                if (GetOwner().OffSideImage != null)
                 {
-                    Size imageSize = GetOwner().RightImage.Size;
+                    Size imageSize = GetOwner().OffSideImage.Size;
                     x = (int)contentBounds.X;
-                    if (GetOwner().ScaleRightImage)
+                    if (GetOwner().OffSideScaleImageToFit)
                     {
                         Size available = new Size((int)contentBounds.Width, (int)contentBounds.Height);
                         Size scaled = GrayscaleHelper.FitSize(imageSize, available);
-                        if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+                        if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
                         {
                             x = (int)(contentBounds.X + (contentBounds.Width - scaled.Width) / 2f);
                         }
-                        else if (GetOwner().RightAlignment == Alignments.Alignment.Far)
+                        else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
                         {
                             x = (int)(contentBounds.X + contentBounds.Width - scaled.Width);
                         }
                         imageBounds = new Rectangle(x, (int)(contentBounds.Y + (contentBounds.Height - scaled.Height) / 2f), scaled.Width, scaled.Height);
                         if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                         {
-                            graphics.DrawImage(GetOwner().RightImage, imageBounds, 0, 0, GetOwner().RightImage.Width, GetOwner().RightImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+                            graphics.DrawImage(GetOwner().OffSideImage, imageBounds, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
                         }
                         else
                         {
-                            graphics.DrawImage(GetOwner().RightImage, imageBounds);
+                            graphics.DrawImage(GetOwner().OffSideImage, imageBounds);
                         }
                     }
                     else
                     {
-                        if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+                        if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
                         {
                             x = (int)(contentBounds.X + (contentBounds.Width - imageSize.Width) / 2f);
                         }
-                        else if (GetOwner().RightAlignment == Alignments.Alignment.Far)
+                        else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
                         {
                             x = (int)(contentBounds.X + contentBounds.Width - imageSize.Width);
                         }
                         imageBounds = new Rectangle(x, (int)(contentBounds.Y + (contentBounds.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
                         if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                         {
-                            graphics.DrawImage(GetOwner().RightImage, imageBounds, 0, 0, GetOwner().RightImage.Width, GetOwner().RightImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+                            graphics.DrawImage(GetOwner().OffSideImage, imageBounds, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
                         }
                         else
                         {
-                            graphics.DrawImageUnscaled(GetOwner().RightImage, imageBounds);
+                            graphics.DrawImageUnscaled(GetOwner().OffSideImage, imageBounds);
                         }
                     }
                 }
-                else if (!string.IsNullOrEmpty(GetOwner().RightText))
+                else if (!string.IsNullOrEmpty(GetOwner().OffText))
                 {
-                    SizeF textSize = graphics.MeasureString(GetOwner().RightText, GetOwner().RightFont);
+                    SizeF textSize = graphics.MeasureString(GetOwner().OffText, GetOwner().OffFont);
                     textX = contentBounds.X;
-                    if (GetOwner().RightAlignment == Alignments.Alignment.Center)
+                    if (GetOwner().OffSideAlignment == Alignments.Alignment.Center)
                     {
                         textX = contentBounds.X + (contentBounds.Width - textSize.Width) / 2f;
                     }
-                    else if (GetOwner().RightAlignment == Alignments.Alignment.Far)
+                    else if (GetOwner().OffSideAlignment == Alignments.Alignment.Far)
                     {
                         textX = contentBounds.X + contentBounds.Width - textSize.Width;
                     }
                     RectangleF textBounds = new RectangleF(textX, contentBounds.Y + (contentBounds.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
-                    foreColor = GetOwner().RightForeColor;
+                    foreColor = GetOwner().OffForeColor;
                     if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                     {
                         foreColor = ColorExtensions.ToGrayscale(foreColor);
                     }
                     using (textBrush = new SolidBrush(foreColor))
-                        graphics.DrawString(GetOwner().RightText, GetOwner().RightFont, textBrush, textBounds);
+                        graphics.DrawString(GetOwner().OffText, GetOwner().OffFont, textBrush, textBounds);
                 }
             }
         }
@@ -333,11 +333,11 @@ sealed class ItemRenderer : ControlPainter
     {
         Color color = GetTextColor();
         Brush brush;
-        if (GetOwner().IsThumbPressed)
+        if (GetOwner().IsButtonPressed)
         {
             color = GetPressedTextColor();
         }
-        else if (GetOwner().IsThumbHovered)
+        else if (GetOwner().IsButtonHovered)
         {
             color = GetCheckedTextColor();
         }
@@ -370,7 +370,7 @@ sealed class ItemRenderer : ControlPainter
     {
         // The thumb covers the full height with no inset, so it overlaps the top and bottom of the
         // border.
-        Rectangle bounds = new Rectangle(GetOwner().ThumbX, 0, width, GetOwner().Height);
+        Rectangle bounds = new Rectangle(GetOwner().ButtonValue, 0, width, GetOwner().Height);
         Rectangle result = bounds;
         return result;
     }

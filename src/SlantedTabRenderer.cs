@@ -171,7 +171,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
     {
         // Greyed only when the owner is disabled and qkw is set; every paint method repeats this
         // test.
-        Color color = !GetOwner().Enabled && GetOwner().qkw
+        Color color = !GetOwner().Enabled && GetOwner().GrayWhenDisabled
             ? ColorExtensions.ToGrayscale(GetBorderColor()) : GetBorderColor();
 
         graphics.SetClip(tabBoundaries);
@@ -195,7 +195,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
     {
         Color backColor = GetFillColor();
 
-        bool isGrayed = !GetOwner().Enabled && GetOwner().qkw;
+        bool isGrayed = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 
         if (isGrayed)
         {
@@ -240,7 +240,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
     {
         Color backColor = GetHoverFillColor();
 
-        bool isGrayed = !GetOwner().Enabled && GetOwner().qkw;
+        bool isGrayed = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 
         if (isGrayed)
         {
@@ -318,10 +318,10 @@ internal sealed class SlantedTabRenderer : ControlPainter
 
         // qks chooses within each pair. The fill uses an accent colour and the outline a disabled
         // colour, whatever the owner's enabled state.
-        Color backColor = GetOwner().qks ? GetAccentFillColor() : GetAccentBorderColor();
-        Color borderColor = GetOwner().qks ? GetDisabledFillColor() : GetDisabledBorderColor();
+        Color backColor = GetOwner().Checked ? GetAccentFillColor() : GetAccentBorderColor();
+        Color borderColor = GetOwner().Checked ? GetDisabledFillColor() : GetDisabledBorderColor();
 
-        bool isGrayed = !GetOwner().Enabled && GetOwner().qkw;
+        bool isGrayed = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 
         if (isGrayed)
         {
@@ -342,20 +342,20 @@ internal sealed class SlantedTabRenderer : ControlPainter
 
         // qlo takes precedence over the image chosen by qks; the same precedence picks alignment
         // and scaling below.
-        Image? image = GetOwner().qlo ?? (GetOwner().qks ? GetOwner().qls : GetOwner().qlg);
-        string text = GetOwner().qks ? GetOwner().qll : GetOwner().qlc;
+        Image? image = GetOwner().ButtonImage ?? (GetOwner().Checked ? GetOwner().OnButtonImage : GetOwner().OffButtonImage);
+        string text = GetOwner().Checked ? GetOwner().OnText : GetOwner().OffText;
 
         // Text is used only when no image is chosen, and an empty string draws nothing.
         if (image != null || !string.IsNullOrEmpty(text))
         {
-            Alignments.IconAlign align = GetOwner().qlo != null ? GetOwner().qlq : GetOwner().qks ? GetOwner().qlu : GetOwner().qli;
+            Alignments.IconAlign align = GetOwner().ButtonImage != null ? GetOwner().ButtonAlignment : GetOwner().Checked ? GetOwner().OnButtonAlignment : GetOwner().OffButtonAlignment;
 
             if (null != image)
             {
                 Size imageSize = image.Size;
 
                 int x = bounds.X;
-                bool scaleImage = GetOwner().qlo != null ? GetOwner().qlp : GetOwner().qks ? GetOwner().qlt : GetOwner().qlh;
+                bool scaleImage = GetOwner().ButtonImage != null ? GetOwner().ButtonScaleImageToFit : GetOwner().Checked ? GetOwner().OnButtonScaleImageToFit : GetOwner().OffButtonScaleImageToFit;
 
                 if (scaleImage)
                 {
@@ -376,7 +376,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
                     // The image is always centred vertically, whatever the horizontal alignment.
                     Rectangle targetBounds = new Rectangle(x, (int)(bounds.Y + ((float)bounds.Height - (float)size.Height) / 2f), size.Width, size.Height);
 
-                    if (!GetOwner().Enabled && GetOwner().qkw)
+                    if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                     {
                         // The grey draw maps the full source rectangle into targetBounds, and the
                         // ImageAttributes carry the greyscale conversion.
@@ -402,7 +402,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
                     // it.
                     Rectangle targetBounds = new Rectangle(x, (int)(bounds.Y + ((float)bounds.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
 
-                    if (!GetOwner().Enabled && GetOwner().qkw)
+                    if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                     {
                         graphics.DrawImage(image, targetBounds, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
                     }
@@ -414,10 +414,10 @@ internal sealed class SlantedTabRenderer : ControlPainter
             }
             else if (!string.IsNullOrEmpty(text))
             {
-                Font font = GetOwner().qks ? GetOwner().qlk : GetOwner().qlb;
-                Color foreColor = GetOwner().qks ? GetOwner().qlj : GetOwner().qla;
+                Font font = GetOwner().Checked ? GetOwner().OnFont : GetOwner().OffFont;
+                Color foreColor = GetOwner().Checked ? GetOwner().OnForeColor : GetOwner().OffForeColor;
 
-                if (!GetOwner().Enabled && GetOwner().qkw)
+                if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
                 {
                     foreColor = ColorExtensions.ToGrayscale(foreColor);
                 }
@@ -515,18 +515,18 @@ internal sealed class SlantedTabRenderer : ControlPainter
     }
 
     /// <inheritdoc/>
-    public override Rectangle __n125aa391f9fdec0b524f1f12()
+    public override Rectangle GetThumbBounds()
     {
         int width = GetScrollPosition();
 
-        return __n125aa391f9fdec0b524f1f12(width);
+        return GetThumbBounds(width);
     }
 
     /// <inheritdoc/>
-    public override Rectangle __n125aa391f9fdec0b524f1f12(int width)
+    public override Rectangle GetThumbBounds(int width)
     {
         // Starts at qmh and spans the given width and the owner's full height.
-        Rectangle result = new Rectangle(GetOwner().qmh, 0, width, GetOwner().Height);
+        Rectangle result = new Rectangle(GetOwner().ButtonValue, 0, width, GetOwner().Height);
 
         return result;
     }

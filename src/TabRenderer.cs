@@ -363,7 +363,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		{
 			graphics.SetClip(outerPath);
 			Brush outerBrush;
-			Color outerColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetOuterBorderColor()) : GetOuterBorderColor();
+			Color outerColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetOuterBorderColor()) : GetOuterBorderColor();
 			outerBrush = new SolidBrush(outerColor);
 			try
 			{
@@ -384,8 +384,8 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					try
 					{
 						graphics.SetClip(innerPath);
-						topColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetTopGradientStart()) : GetTopGradientStart();
-						bottomColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetTopGradientEnd()) : GetTopGradientEnd();
+						topColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetTopGradientStart()) : GetTopGradientStart();
+						bottomColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetTopGradientEnd()) : GetTopGradientEnd();
 						// The gradient spans the full bounds rather than the inset rect, so it
 						// lines up with the outer shape.
 						innerBrush = new LinearGradientBrush(bounds, topColor, bottomColor, LinearGradientMode.Vertical);
@@ -443,8 +443,8 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		// gap shows at the rounded ends.
 		int fillWidth = bounds.Width + buttonWidth / 2;
 		fillRect = new Rectangle(bounds.X, bounds.Y, fillWidth, bounds.Height);
-		Color startColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedBorderColor()) : GetPressedBorderColor();
-		Color endColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedGlowColor()) : GetPressedGlowColor();
+		Color startColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedBorderColor()) : GetPressedBorderColor();
+		Color endColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedGlowColor()) : GetPressedGlowColor();
 		bool hasFillClip = clipPath != null;
 		if (hasFillClip)
 		{
@@ -492,7 +492,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			shadowBrush.Dispose();
 		}
 		graphics.ResetClip();
-		bool hasContent = GetOwner().LeftSideImage != null || !string.IsNullOrEmpty(GetOwner().LeftSideText);
+		bool hasContent = GetOwner().OnSideImage != null || !string.IsNullOrEmpty(GetOwner().OnText);
 		if (hasContent)
 		{
 			// The content rect is shifted left by the hidden part of the section (totalWidth -
@@ -509,19 +509,19 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			{
 				graphics.SetClip(contentRect);
 			}
-			bool hasImage = GetOwner().LeftSideImage != null;
+			bool hasImage = GetOwner().OnSideImage != null;
 			Size imageSize;
 			bool scaleImage, alignCenter, alignFar, drawGray, alignCenterUnscaled, alignFarUnscaled, drawGrayUnscaled, hasText, alignCenterText, alignFarText, drawGrayText;
 			if (hasImage)
 			{
-				imageSize = GetOwner().LeftSideImage.Size;
+				imageSize = GetOwner().OnSideImage.Size;
 				imageX = (int)contentRect.X;
-				scaleImage = GetOwner().LeftSideScaleImage;
+				scaleImage = GetOwner().OnSideScaleImageToFit;
 				if (scaleImage)
 				{
 					Size availableSize = new Size((int)contentRect.Width, (int)contentRect.Height);
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, availableSize);
-					alignCenter = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenter = GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (alignCenter)
 					{
 						imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)fittedSize.Width) / 2f);
@@ -531,73 +531,73 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 						// For the left side, HorizontalAlignLeft moves the image to the far
 						// (right) edge of the content rect. Other values leave it at the left
 						// edge.
-						alignFar = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignLeft;
+						alignFar = GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (alignFar)
 						{
 							imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)fittedSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					drawGray = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGray = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGray)
 					{
-						graphics.DrawImage(GetOwner().LeftSideImage, imageRect, 0, 0, GetOwner().LeftSideImage.Width, GetOwner().LeftSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						graphics.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						graphics.DrawImage(GetOwner().LeftSideImage, imageRect);
+						graphics.DrawImage(GetOwner().OnSideImage, imageRect);
 					}
 				}
 				else
 				{
-					alignCenterUnscaled = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenterUnscaled = GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (alignCenterUnscaled)
 					{
 						imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)imageSize.Width) / 2f);
 					}
 					else
 					{
-						alignFarUnscaled = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignLeft;
+						alignFarUnscaled = GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (alignFarUnscaled)
 						{
 							imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)imageSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGrayUnscaled)
 					{
-						graphics.DrawImage(GetOwner().LeftSideImage, imageRect, 0, 0, GetOwner().LeftSideImage.Width, GetOwner().LeftSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						graphics.DrawImage(GetOwner().OnSideImage, imageRect, 0, 0, GetOwner().OnSideImage.Width, GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						graphics.DrawImageUnscaled(GetOwner().LeftSideImage, imageRect);
+						graphics.DrawImageUnscaled(GetOwner().OnSideImage, imageRect);
 					}
 				}
 			}
 			else
 			{
-				hasText = !string.IsNullOrEmpty(GetOwner().LeftSideText);
+				hasText = !string.IsNullOrEmpty(GetOwner().OnText);
 				if (hasText)
 				{
-					SizeF textSize = graphics.MeasureString(GetOwner().LeftSideText, GetOwner().LeftSideFont);
+					SizeF textSize = graphics.MeasureString(GetOwner().OnText, GetOwner().OnFont);
 					textX = contentRect.X;
-					alignCenterText = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenterText = GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (alignCenterText)
 					{
 						textX = (float)contentRect.X + ((float)contentRect.Width - (float)textSize.Width) / 2f;
 					}
 					else
 					{
-						alignFarText = GetOwner().LeftSideAlignment == Alignments.Alignment.HorizontalAlignLeft;
+						alignFarText = GetOwner().OnSideAlignment == Alignments.Alignment.Near;
 						if (alignFarText)
 						{
 							textX = (float)contentRect.X + (float)contentRect.Width - (float)textSize.Width;
 						}
 					}
 					RectangleF textRect = new RectangleF(textX, (float)contentRect.Y + ((float)contentRect.Height - (float)textSize.Height) / 2f, textSize.Width, textSize.Height);
-					foreColor = GetOwner().LeftSideForeColor;
-					drawGrayText = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					foreColor = GetOwner().OnForeColor;
+					drawGrayText = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGrayText)
 					{
 						foreColor = ColorExtensions.ToGrayscale(foreColor);
@@ -605,7 +605,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					textBrush = new SolidBrush(foreColor);
 					try
 					{
-						graphics.DrawString(GetOwner().LeftSideText, GetOwner().LeftSideFont, textBrush, textRect);
+						graphics.DrawString(GetOwner().OnText, GetOwner().OnFont, textBrush, textRect);
 					}
 					finally
 					{
@@ -634,8 +634,8 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		Brush fillBrush, shadowBrush, textBrush;
 		int fillWidth = bounds.Width + buttonWidth / 2;
 		fillRect = new Rectangle(bounds.X - buttonWidth / 2, bounds.Y, fillWidth, bounds.Height);
-		Color startColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledBorderColor()) : GetDisabledBorderColor();
-		Color endColor = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledFillColor()) : GetDisabledFillColor();
+		Color startColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledBorderColor()) : GetDisabledBorderColor();
+		Color endColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledFillColor()) : GetDisabledFillColor();
 		bool hasFillClip = clipPath != null;
 		if (hasFillClip)
 		{
@@ -683,7 +683,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			shadowBrush.Dispose();
 		}
 		graphics.ResetClip();
-		bool hasContent = GetOwner().RightSideImage != null || !string.IsNullOrEmpty(GetOwner().RightSideText);
+		bool hasContent = GetOwner().OffSideImage != null || !string.IsNullOrEmpty(GetOwner().OffText);
 		if (hasContent)
 		{
 			// The right-side content starts at the section's own X and is not shifted, unlike the
@@ -699,92 +699,92 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			{
 				graphics.SetClip(contentRect);
 			}
-			bool hasImage = GetOwner().RightSideImage != null;
+			bool hasImage = GetOwner().OffSideImage != null;
 			Size imageSize;
 			bool scaleImage, alignCenter, alignFar, drawGray, alignCenterUnscaled, alignFarUnscaled, drawGrayUnscaled, hasText, alignCenterText, alignFarText, drawGrayText;
 			if (hasImage)
 			{
-				imageSize = GetOwner().RightSideImage.Size;
+				imageSize = GetOwner().OffSideImage.Size;
 				imageX = (int)contentRect.X;
-				scaleImage = GetOwner().RightSideScaleImage;
+				scaleImage = GetOwner().OffSideScaleImageToFit;
 				if (scaleImage)
 				{
 					Size availableSize = new Size((int)contentRect.Width, (int)contentRect.Height);
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, availableSize);
-					alignCenter = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenter = GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (alignCenter)
 					{
 						imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)fittedSize.Width) / 2f);
 					}
 					else
 					{
-						alignFar = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignRight;
+						alignFar = GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (alignFar)
 						{
 							imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)fittedSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					drawGray = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGray = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGray)
 					{
-						graphics.DrawImage(GetOwner().RightSideImage, imageRect, 0, 0, GetOwner().RightSideImage.Width, GetOwner().RightSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						graphics.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						graphics.DrawImage(GetOwner().RightSideImage, imageRect);
+						graphics.DrawImage(GetOwner().OffSideImage, imageRect);
 					}
 				}
 				else
 				{
-					alignCenterUnscaled = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenterUnscaled = GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (alignCenterUnscaled)
 					{
 						imageX = (int)((float)contentRect.X + ((float)contentRect.Width - (float)imageSize.Width) / 2f);
 					}
 					else
 					{
-						alignFarUnscaled = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignRight;
+						alignFarUnscaled = GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (alignFarUnscaled)
 						{
 							imageX = (int)((float)contentRect.X + (float)contentRect.Width - (float)imageSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)contentRect.Y + ((float)contentRect.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGrayUnscaled)
 					{
-						graphics.DrawImage(GetOwner().RightSideImage, imageRect, 0, 0, GetOwner().RightSideImage.Width, GetOwner().RightSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						graphics.DrawImage(GetOwner().OffSideImage, imageRect, 0, 0, GetOwner().OffSideImage.Width, GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						graphics.DrawImageUnscaled(GetOwner().RightSideImage, imageRect);
+						graphics.DrawImageUnscaled(GetOwner().OffSideImage, imageRect);
 					}
 				}
 			}
 			else
 			{
-				hasText = !string.IsNullOrEmpty(GetOwner().RightSideText);
+				hasText = !string.IsNullOrEmpty(GetOwner().OffText);
 				if (hasText)
 				{
-					SizeF textSize = graphics.MeasureString(GetOwner().RightSideText, GetOwner().RightSideFont);
+					SizeF textSize = graphics.MeasureString(GetOwner().OffText, GetOwner().OffFont);
 					textX = contentRect.X;
-					alignCenterText = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignCenter;
+					alignCenterText = GetOwner().OffSideAlignment == Alignments.Alignment.Center;
 					if (alignCenterText)
 					{
 						textX = (float)contentRect.X + ((float)contentRect.Width - (float)textSize.Width) / 2f;
 					}
 					else
 					{
-						alignFarText = GetOwner().RightSideAlignment == Alignments.Alignment.HorizontalAlignRight;
+						alignFarText = GetOwner().OffSideAlignment == Alignments.Alignment.Far;
 						if (alignFarText)
 						{
 							textX = (float)contentRect.X + (float)contentRect.Width - (float)textSize.Width;
 						}
 					}
 					RectangleF textRect = new RectangleF(textX, (float)contentRect.Y + ((float)contentRect.Height - (float)textSize.Height) / 2f, textSize.Width, textSize.Height);
-					foreColor = GetOwner().RightSideForeColor;
-					drawGrayText = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					foreColor = GetOwner().OffForeColor;
+					drawGrayText = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGrayText)
 					{
 						foreColor = ColorExtensions.ToGrayscale(foreColor);
@@ -792,7 +792,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					textBrush = new SolidBrush(foreColor);
 					try
 					{
-						graphics.DrawString(GetOwner().RightSideText, GetOwner().RightSideFont, textBrush, textRect);
+						graphics.DrawString(GetOwner().OffText, GetOwner().OffFont, textBrush, textRect);
 					}
 					finally
 					{
@@ -841,7 +841,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					fillEnd = GetLowerShadowEnd();
 				}
 			}
-			bool grayFill = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+			bool grayFill = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 			if (grayFill)
 			{
 				fillStart = ColorExtensions.ToGrayscale(fillStart);
@@ -874,7 +874,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					borderEnd = GetSeparatorColor();
 				}
 			}
-			bool grayBorder = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+			bool grayBorder = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 			if (grayBorder)
 			{
 				borderStart = ColorExtensions.ToGrayscale(borderStart);
@@ -909,7 +909,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 				Size imageSize;
 				imageSize = image.Size;
 				imageX = bounds.X;
-				bool scaleSetting = GetOwner().ButtonImage != null ? GetOwner().ButtonScaleImage : GetOwner().Checked ? GetOwner().OnButtonScaleImage : GetOwner().OffButtonScaleImage;
+				bool scaleSetting = GetOwner().ButtonImage != null ? GetOwner().ButtonScaleImageToFit : GetOwner().Checked ? GetOwner().OnButtonScaleImageToFit : GetOwner().OffButtonScaleImageToFit;
 				bool scaleImage = scaleSetting;
 				Size availableSize;
 				bool alignCenter, alignRight, drawGray, alignCenterUnscaled, alignRightUnscaled, drawGrayUnscaled;
@@ -917,21 +917,21 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 				{
 					availableSize = bounds.Size;
 					Size fittedSize = GrayscaleHelper.FitSize(imageSize, availableSize);
-					alignCenter = imageAlign == Alignments.IconAlign.HorizontalAlignCenter;
+					alignCenter = imageAlign == Alignments.IconAlign.Center;
 					if (alignCenter)
 					{
 						imageX = (int)((float)bounds.X + ((float)bounds.Width - (float)fittedSize.Width) / 2f);
 					}
 					else
 					{
-						alignRight = imageAlign == Alignments.IconAlign.HorizontalAlignRight;
+						alignRight = imageAlign == Alignments.IconAlign.Right;
 						if (alignRight)
 						{
 							imageX = (int)((float)bounds.X + (float)bounds.Width - (float)fittedSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)bounds.Y + ((float)bounds.Height - (float)fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
-					drawGray = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGray = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGray)
 					{
 						graphics.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
@@ -943,21 +943,21 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 				}
 				else
 				{
-					alignCenterUnscaled = imageAlign == Alignments.IconAlign.HorizontalAlignCenter;
+					alignCenterUnscaled = imageAlign == Alignments.IconAlign.Center;
 					if (alignCenterUnscaled)
 					{
 						imageX = (int)((float)bounds.X + ((float)bounds.Width - (float)imageSize.Width) / 2f);
 					}
 					else
 					{
-						alignRightUnscaled = imageAlign == Alignments.IconAlign.HorizontalAlignRight;
+						alignRightUnscaled = imageAlign == Alignments.IconAlign.Right;
 						if (alignRightUnscaled)
 						{
 							imageX = (int)((float)bounds.X + (float)bounds.Width - (float)imageSize.Width);
 						}
 					}
 					imageRect = new Rectangle(imageX, (int)((float)bounds.Y + ((float)bounds.Height - (float)imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
-					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayscaleWhenDisabled;
+					drawGrayUnscaled = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
 					if (drawGrayUnscaled)
 					{
 						graphics.DrawImage(image, imageRect, 0, 0, image.Width, image.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
@@ -1018,17 +1018,17 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		return result;
 	}
 
-	public override Rectangle GetButtonRectangle()
+	public override Rectangle GetThumbBounds()
 	{
 		int buttonWidth = GetScrollPosition();
-		Rectangle result = GetButtonRectangle(buttonWidth);
+		Rectangle result = GetThumbBounds(buttonWidth);
 		return result;
 	}
 
-	public override Rectangle GetButtonRectangle(int buttonWidth)
+	public override Rectangle GetThumbBounds(int buttonWidth)
 	{
 		// The button always spans the owner's full height, starting at ButtonLeft.
-		Rectangle rect = new Rectangle(GetOwner().ButtonLeft, 0, buttonWidth, GetOwner().Height);
+		Rectangle rect = new Rectangle(GetOwner().ButtonValue, 0, buttonWidth, GetOwner().Height);
 		Rectangle result = rect;
 		return result;
 	}

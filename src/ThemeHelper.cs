@@ -106,11 +106,11 @@ internal sealed class ThemeHelper
 		button.Size = new Size(100, 35);
 		button.AutoSize = false;
 		button.ShiftPosition = s_ButtonStyle;
-		button.DefaultStateTextFont = new Font(StringTable.Lookup(1231837570), 9.75F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
-		button.DefaultStateText = StringTable.Lookup(1231843713);
-		button.HoverStateTextFont = new Font(StringTable.Lookup(1231837570), 9.75F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
-		button.HoverStateTextColor = Color.White;
-		button.HoverStateText = StringTable.Lookup(1231843831);
+		button.OffFont = new Font(StringTable.Lookup(1231837570), 9.75F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+		button.OffText = StringTable.Lookup(1231843713);
+		button.OnFont = new Font(StringTable.Lookup(1231837570), 9.75F, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
+		button.OnForeColor = Color.White;
+		button.OnText = StringTable.Lookup(1231843831);
 		button.ShowToolTips = false;
 		ApplyColorScheme(button);
 	}

@@ -388,8 +388,10 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         // The outline path is built again here for the edge lines. The earlier clips were reset,
         // and the lines must be limited to the pill shape only.
         controlRectangle = new Rectangle(0, 0, GetOwner().Width, GetOwner().Height);
+        controlPath.Dispose();
         controlPath = CreateRoundedPath(controlRectangle);
         g.SetClip(controlPath);
+        controlPath.Dispose();
         var topColor = GetTopLineColor();
         var grayTopLine = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
         if (grayTopLine) {
@@ -517,7 +519,7 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         {
             upperHeight = (int)(0.8 * (bounds.Height - 2));
         }
-        Rectangle thumbRectangle = GetThumbRectangle();
+        Rectangle thumbRectangle = GetThumbBounds();
 
         Rectangle controlRectangle = new Rectangle(0, 0, GetOwner().Width, GetOwner().Height);
         var controlPath = CreateRoundedPath(controlRectangle);
@@ -572,8 +574,10 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         g.ResetClip();
 
         controlRectangle = new Rectangle(0, 0, GetOwner().Width, GetOwner().Height);
+        controlPath.Dispose();
         controlPath = CreateRoundedPath(controlRectangle);
         g.SetClip(controlPath);
+        controlPath.Dispose();
         var topColor = GetRightTopLineColor();
         var grayTopLine = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
         if (grayTopLine) {
@@ -695,11 +699,11 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
 
         // While a side is pressed, the knob moves 1 px toward the other side as press feedback.
         // This applies only to the local bounds, not to GetThumbRectangle.
-        bool leftPressed = GetOwner().IsLeftSidePressed;
+        bool leftPressed = GetOwner().IsButtonOnLeftSide;
         if (leftPressed) {
             bounds.X = bounds.X + 1;
         } else {
-            bool rightPressed = GetOwner().IsRightSidePressed;
+            bool rightPressed = GetOwner().IsButtonOnRightSide;
             if (rightPressed) {
                 bounds.X = bounds.X - 1;
             }
@@ -718,12 +722,12 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         var outlineClip = new Rectangle(bounds.Location, bounds.Size);
         outlineClip.Inflate(0, -1);
 
-        var clipLeftPressed = GetOwner().IsLeftSidePressed;
+        var clipLeftPressed = GetOwner().IsButtonOnLeftSide;
         if (clipLeftPressed) {
             outlineClip.X = outlineClip.X + outlineClip.Width / 2;
             outlineClip.Width = outlineClip.Width / 2;
         } else {
-            bool clipRightPressed = GetOwner().IsRightSidePressed;
+            bool clipRightPressed = GetOwner().IsButtonOnRightSide;
             if (clipRightPressed) {
                 outlineClip.Width = outlineClip.Width / 2;
             }
@@ -847,9 +851,9 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         var hasButtonImage = buttonImage != null;
         if (hasButtonImage) {
             var imageSize = buttonImage.Size;
-            // The clip is the circle at GetThumbRectangle(), not the shifted bounds. While a side
+            // The clip is the circle at GetThumbBounds(), not the shifted bounds. While a side
             // is pressed, the image can lose up to a pixel at one edge.
-            g.SetClip(CreateCirclePath());
+            using (var circlePath = CreateCirclePath()) g.SetClip(circlePath);
             imageAlignment = GetOwner().ButtonImage != null ? GetOwner().ButtonAlignment : GetOwner().Checked ? GetOwner().OnButtonAlignment : GetOwner().OffButtonAlignment;
             // The image is placed within the innermost bounds, 2 px inside the knob. Left
             // alignment keeps this X, Center centres it, and Right puts it against the right edge.
@@ -921,7 +925,7 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
     /// position. The caller owns the path.
     /// </summary>
     public GraphicsPath CreateCirclePath() {
-        Rectangle thumbRectangle = GetThumbRectangle();
+        Rectangle thumbRectangle = GetThumbBounds();
         var gp = new GraphicsPath();
 
         gp.AddArc(thumbRectangle.X, thumbRectangle.Y, thumbRectangle.Height, thumbRectangle.Height, 0F, 360F);
@@ -937,12 +941,12 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         int size = GetOwner().Height - 2;
         return size;
     }
-    public override Rectangle GetThumbRectangle() {
+    public override Rectangle GetThumbBounds() {
         int size = GetScrollPosition();
-        Rectangle rectangle = GetThumbRectangle(size);
+        Rectangle rectangle = GetThumbBounds(size);
         return rectangle;
     }
-    public override Rectangle GetThumbRectangle(int size) {
+    public override Rectangle GetThumbBounds(int size) {
         // The thumb is a square placed at x = ButtonValue and y = 1, one pixel inside the top
         // edge. With size Height - 2 it leaves one pixel below as well, so on a 20 px switch it
         // spans y 1 to 19.
