@@ -41,18 +41,18 @@ internal sealed partial class DeviceSession : IDisposable
 				Monitor.Enter(this.gate);
 				try
 				{
-					for (i = 0; i < this.gate.nwo(); i++)
+					for (i = 0; i < this.gate.GetPointCount(); i++)
 					{
 						if (i < this.gate.GetProgress())
 						{
-							if (this.gate.hvh(i) >= startFreq && this.gate.hvh(i) < stopFreq)
+							if (this.gate.GetFrequency(i) >= startFreq && this.gate.GetFrequency(i) < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.hva(i));
+								sum += ChartMath.nxh(this.gate.GetAmplitude(i));
 							}
 						}
-						else if (sweep != null && sweep.hvh(i) >= startFreq && sweep.hvh(i) < stopFreq)
+						else if (sweep != null && sweep.GetFrequency(i) >= startFreq && sweep.GetFrequency(i) < stopFreq)
 						{
-							sum += ChartMath.nxh(sweep.hva(i));
+							sum += ChartMath.nxh(sweep.GetAmplitude(i));
 						}
 					}
 				}
@@ -79,18 +79,18 @@ internal sealed partial class DeviceSession : IDisposable
 				Monitor.Enter(this.gate);
 				try
 				{
-					for (j = 0; j < this.gate.nwo(); j++)
+					for (j = 0; j < this.gate.GetPointCount(); j++)
 					{
 						if (j < this.gate.GetProgress())
 						{
-							if (this.gate.hvh(j) >= startFreq && this.gate.hvh(j) < stopFreq)
+							if (this.gate.GetFrequency(j) >= startFreq && this.gate.GetFrequency(j) < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.hva(j));
+								sum += ChartMath.nxh(this.gate.GetAmplitude(j));
 							}
 						}
-						else if (sweep != null && sweep.hvh(j) >= startFreq && sweep.hvh(j) < stopFreq)
+						else if (sweep != null && sweep.GetFrequency(j) >= startFreq && sweep.GetFrequency(j) < stopFreq)
 						{
-							sum += ChartMath.nxh(sweep.hva(j));
+							sum += ChartMath.nxh(sweep.GetAmplitude(j));
 						}
 					}
 				}
@@ -105,7 +105,7 @@ internal sealed partial class DeviceSession : IDisposable
 			}
 			else
 			{
-				result = ChartMath.nxg(this.GetLowerLimit());
+				result = ChartMath.nxh(this.GetLowerLimit());
 			}
 		}
 		return result;
@@ -128,25 +128,25 @@ internal sealed partial class DeviceSession : IDisposable
 				Monitor.Enter(this.gate);
 				try
 				{
-					for (i = 0; i < this.gate.nwo(); i++)
+					for (i = 0; i < this.gate.GetPointCount(); i++)
 					{
 						freq = 0.0;
 						if (useLive && this.gate != null && i < this.gate.GetProgress())
 						{
-							freq = this.gate.hvh(i);
+							freq = this.gate.GetFrequency(i);
 							// The band is half-open: start included, stop excluded, so adjacent
 							// bands never count a point twice.
 							if (freq >= startFreq && freq < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.hva(i));
+								sum += ChartMath.nxh(this.gate.GetAmplitude(i));
 							}
 						}
 						else if (sweep != null)
 						{
-							freq = sweep.hvh(i);
+							freq = sweep.GetFrequency(i);
 							if (freq >= startFreq && freq < stopFreq)
 							{
-								sum += ChartMath.nxh(sweep.hva(i));
+								sum += ChartMath.nxh(sweep.GetAmplitude(i));
 							}
 						}
 					}
@@ -158,12 +158,12 @@ internal sealed partial class DeviceSession : IDisposable
 			}
 			else
 			{
-				for (k = 0; k < sweep.nwo(); k++)
+				for (k = 0; k < sweep.GetPointCount(); k++)
 				{
-					double pointFreq = sweep.hvh(k);
+					double pointFreq = sweep.GetFrequency(k);
 					if (pointFreq >= startFreq && pointFreq < stopFreq)
 					{
-						sum += ChartMath.nxh(sweep.hva(k));
+						sum += ChartMath.nxh(sweep.GetAmplitude(k));
 					}
 				}
 			}
@@ -186,7 +186,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			// Values are converted to linear power before summing, since dB values cannot be
 			// added.
-			sum += ChartMath.nxk(GetResultMode(), values[(int)i], ChartMath.MeasureKind.DATA_LOG);
+			sum += ChartMath.ConvertAmplitude(GetResultMode(), values[(int)i], ChartMath.MeasureKind.DATA_LOG);
 		}
 
 		if (sum > 0.0)
@@ -323,7 +323,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		catch (Exception ex)
 		{
-			this.lfk(ex.ToString() + StringTable.Lookup(1231893705) + version.ToString() + StringTable.Lookup(1231825145) + this.firmwareVersion2, true);
+			this.WriteLog(ex.ToString() + StringTable.Lookup(1231893705) + version.ToString() + StringTable.Lookup(1231825145) + this.firmwareVersion2, true);
 		}
 		return result;
 	}
@@ -345,7 +345,7 @@ internal sealed partial class DeviceSession : IDisposable
 	public string BuildStatusSummary()
 	{
 		string result = StringTable.Lookup(1231893819);
-		if (this.connected || this.counter.qej() > 0u)
+		if (this.connected || this.counter.GetCount() > 0u)
 		{
 			string mainModel = modelNames[(int)this.primaryModel];
 			if (this.deviceModel != this.secondaryModel)
@@ -373,9 +373,9 @@ internal sealed partial class DeviceSession : IDisposable
 	{
 		string result = StringTable.Lookup(1231893819);
 		CultureInfo invariantCulture = CultureInfo.InvariantCulture;
-		if (this.lfd(false))
+		if (this.IsDeviceReady(false))
 		{
-			if (this.connected || this.counter.qej() > 0u)
+			if (this.connected || this.counter.GetCount() > 0u)
 			{
 				result = StringTable.Lookup(1231893889) + GetStartFreqAdjusted().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894003) + GetStopFreq().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231893985) + GetMarkerFreq().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231893981) + GetSweepWidth().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231893963) + (this.bandwidth * 1000.0).ToString(StringTable.Lookup(1231880121), invariantCulture) + StringTable.Lookup(1231894051);
 				if (this.markerOffset > 0.0)
@@ -972,7 +972,7 @@ internal sealed partial class DeviceSession : IDisposable
 				// Waits up to 2 s for the reader thread before aborting it.
 				if (this.readerThread != null && this.readerThread.IsAlive && !this.readerThread.Join(2000))
 				{
-					this.lfk(StringTable.Lookup(1231894300), true);
+					this.WriteLog(StringTable.Lookup(1231894300), true);
 					this.readerThread.Abort();
 				}
 			}
@@ -1075,7 +1075,7 @@ internal sealed partial class DeviceSession : IDisposable
 				}
 				else
 				{
-					this.lfk(StringTable.Lookup(1231894450) + stepKhz.ToString() + StringTable.Lookup(1231894433), false);
+					this.WriteLog(StringTable.Lookup(1231894450) + stepKhz.ToString() + StringTable.Lookup(1231894433), false);
 				}
 			}
 			this.SendMessage(command);
@@ -1104,12 +1104,12 @@ internal sealed partial class DeviceSession : IDisposable
 			if (points > 65534u)
 			{
 				points = 65534u;
-				this.lfk(StringTable.Lookup(1231894423) + points.ToString(), false);
+				this.WriteLog(StringTable.Lookup(1231894423) + points.ToString(), false);
 			}
 			else if (points < 100u)
 			{
 				points = 100u;
-				this.lfk(StringTable.Lookup(1231894408) + points.ToString(), false);
+				this.WriteLog(StringTable.Lookup(1231894408) + points.ToString(), false);
 			}
 			if ((points & 1u) != 0u)
 			{
@@ -1192,13 +1192,13 @@ internal sealed partial class DeviceSession : IDisposable
 				this.records.Remove(this.GetRecord(index));
 				return result;
 			}
-			this.lfk(StringTable.Lookup(1231894481) + index.ToString(), true);
+			this.WriteLog(StringTable.Lookup(1231894481) + index.ToString(), true);
 			return result;
 		}
 		catch (Exception ex)
 		{
 			result = false;
-			this.lfk(StringTable.Lookup(1231892499) + ex.ToString(), true);
+			this.WriteLog(StringTable.Lookup(1231892499) + ex.ToString(), true);
 		}
 		return result;
 	}
@@ -1223,14 +1223,14 @@ internal sealed partial class DeviceSession : IDisposable
 				{
 					this.records.Add(entry);
 					this.allRecords.Add(entry);
-					this.lfk(StringTable.Lookup(1231892580) + prefix + entry.ToString(), true);
+					this.WriteLog(StringTable.Lookup(1231892580) + prefix + entry.ToString(), true);
 					this.lastRecordTime = DateTime.Now;
 				}
 				else
 				{
 					string message = StringTable.Lookup(1231892544);
 					byte level = entry.Level();
-					this.lfk(message + level.ToString(), true);
+					this.WriteLog(message + level.ToString(), true);
 				}
 				this.errorCount2 = 0u;
 				this.recordsParsed += 1;
@@ -1242,11 +1242,11 @@ internal sealed partial class DeviceSession : IDisposable
 				this.annotations.Add(item);
 				if (this.ParseSweepRecord(ref data, start + offset, size - offset, recordIndex))
 				{
-					this.lfk(StringTable.Lookup(1231892626) + prefix + item.ToString(), true);
+					this.WriteLog(StringTable.Lookup(1231892626) + prefix + item.ToString(), true);
 				}
 				else
 				{
-					this.lfk(StringTable.Lookup(1231892723) + recordIndex.ToString(), true);
+					this.WriteLog(StringTable.Lookup(1231892723) + recordIndex.ToString(), true);
 				}
 				break;
 			}
@@ -1257,20 +1257,20 @@ internal sealed partial class DeviceSession : IDisposable
 				this.allRecords.Add(group);
 				string message = StringTable.Lookup(1231892672);
 				byte level = group.Level();
-				this.lfk(message + level.ToString() + StringTable.Lookup(1231892758) + group.Name(), true);
+				this.WriteLog(message + level.ToString() + StringTable.Lookup(1231892758) + group.Name(), true);
 				break;
 			}
 			case HeaderMode.Empty:
-				this.lfk(prefix + StringTable.Lookup(1231892742), true);
+				this.WriteLog(prefix + StringTable.Lookup(1231892742), true);
 				break;
 			default:
-				this.lfk(prefix + StringTable.Lookup(1231892837), true);
+				this.WriteLog(prefix + StringTable.Lookup(1231892837), true);
 				break;
 			}
 		}
 		catch (Exception ex)
 		{
-			this.lfk(StringTable.Lookup(1231839299) + ex.ToString(), false);
+			this.WriteLog(StringTable.Lookup(1231839299) + ex.ToString(), false);
 		}
 	}
 	/// <summary>
@@ -1290,7 +1290,7 @@ internal sealed partial class DeviceSession : IDisposable
 		if (entry.Status() == 0)
 		{
 			entry.SetStatus(10);
-			this.lfk(StringTable.Lookup(1231892827), true);
+			this.WriteLog(StringTable.Lookup(1231892827), true);
 		}
 		// Status is used as sweeps per second; for example 4 gives round(1/4*1000) = 250 ms
 		// between consecutive sweep timestamps.
@@ -1306,7 +1306,7 @@ internal sealed partial class DeviceSession : IDisposable
 				// an error rather than decoded.
 				if (block[position] != 0)
 				{
-					this.lfk(StringTable.Lookup(1231892888) + block[position].ToString(), true);
+					this.WriteLog(StringTable.Lookup(1231892888) + block[position].ToString(), true);
 					this.errorCount2 += 1u;
 					position += rowSize;
 				}
@@ -1321,7 +1321,7 @@ internal sealed partial class DeviceSession : IDisposable
 				// of the row (rowSize - 1 bytes) is skipped.
 				if (rowSize != block[position] * 16)
 				{
-					this.lfk(StringTable.Lookup(1231892976) + block[position].ToString(), true);
+					this.WriteLog(StringTable.Lookup(1231892976) + block[position].ToString(), true);
 					this.errorCount2 += 1u;
 					position += rowSize - 1;
 				}
@@ -1357,7 +1357,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		if (this.errorCount2 > 0u)
 		{
-			this.lfk(StringTable.Lookup(1231892951) + entry.Level().ToString() + StringTable.Lookup(1231893041) + entry.Width().ToString() + StringTable.Lookup(1231893032) + this.errorCount2.ToString(), true);
+			this.WriteLog(StringTable.Lookup(1231892951) + entry.Level().ToString() + StringTable.Lookup(1231893041) + entry.Width().ToString() + StringTable.Lookup(1231893032) + this.errorCount2.ToString(), true);
 		}
 		return flag;
 	}
@@ -1387,7 +1387,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			Thread.Sleep(100);
 			string text;
-			this.lou(false, out text);
+			this.ReadResponse(false, out text);
 			flag = this.TakeResponseFlag();
 		}
 		while (!flag && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
@@ -1398,7 +1398,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		else
 		{
-			this.lfk(StringTable.Lookup(1231892993), true);
+			this.WriteLog(StringTable.Lookup(1231892993), true);
 		}
 		// A data block met during a header scan (mode Empty) is not parsed, since the record it
 		// belongs to may not be known yet.
@@ -1474,26 +1474,26 @@ internal sealed partial class DeviceSession : IDisposable
 		short status = -1;
 		FlashImage image = this.Bands[1];
 		string text;
-		this.lou(true, out text);
-		this.lfk(StringTable.Lookup(1231893078), false);
+		this.ReadResponse(true, out text);
+		this.WriteLog(StringTable.Lookup(1231893078), false);
 		this.les(4096u, 0, true);
 		DateTime now = DateTime.Now;
 		do
 		{
 			Thread.Sleep(100);
 			string reply;
-			this.lou(false, out reply);
+			this.ReadResponse(false, out reply);
 			flag = this.TakeResponseFlag();
 		}
 		while (!flag && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
 		if (flag)
 		{
 			status = image.GetData()[0];
-			this.lfk(StringTable.Lookup(1231893156) + status.ToString(), false);
+			this.WriteLog(StringTable.Lookup(1231893156) + status.ToString(), false);
 		}
 		else
 		{
-			this.lfk(StringTable.Lookup(1231893132), true);
+			this.WriteLog(StringTable.Lookup(1231893132), true);
 		}
 		return status;
 	}
@@ -1505,7 +1505,7 @@ internal sealed partial class DeviceSession : IDisposable
 	{
 		this.recordsParsed = 0;
 		string text;
-		this.lou(true, out text);
+		this.ReadResponse(true, out text);
 		int auxIndex = 0;
 		bool flag = true;
 		for (ushort i = 256; i < this.Bands.Length && flag; i += 1)
@@ -1524,7 +1524,7 @@ internal sealed partial class DeviceSession : IDisposable
 		bool result = this.recordsParsed == this.GetRecordCount();
 		if (!result)
 		{
-			this.lfk(StringTable.Lookup(1231893197), true);
+			this.WriteLog(StringTable.Lookup(1231893197), true);
 		}
 		return result;
 	}
@@ -1600,7 +1600,7 @@ internal sealed partial class DeviceSession : IDisposable
 				}
 				if (flag)
 				{
-					this.lfk(StringTable.Lookup(1231893353) + path, false);
+					this.WriteLog(StringTable.Lookup(1231893353) + path, false);
 					this.messages.Add(path);
 					number += 1;
 				}

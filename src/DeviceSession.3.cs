@@ -575,7 +575,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         while ((object)eventHandler != eventHandler2);
     }
-    private void OnConnectionChanged(Channel channel)
+    private void OnConnectionChanged(LogEventArgs channel)
     {
         if (connectionChanged != null)
         {
@@ -612,7 +612,7 @@ internal sealed partial class DeviceSession : IDisposable
     /// order, then releases it. Buffering does not resume after that, because channels is then
     /// null.
     /// </summary>
-    private void OnDataReceived(Channel channel)
+    private void OnDataReceived(LogEventArgs channel)
     {
         if (dataReceived != null)
         {

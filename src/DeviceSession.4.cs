@@ -7,125 +7,125 @@ internal sealed partial class DeviceSession : IDisposable
 {
 	public void AddStateChanged(EventHandler handler)
 	{
-		EventHandler current = this.ktx;
+		EventHandler current = this.StatusChanged;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Combine(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.ktx, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.StatusChanged, value, expected);
 		}
 		while (current != expected);
 	}
 
 	public void RemoveStateChanged(EventHandler handler)
 	{
-		EventHandler current = this.ktx;
+		EventHandler current = this.StatusChanged;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Remove(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.ktx, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.StatusChanged, value, expected);
 		}
 		while (current != expected);
 	}
 
 	protected void OnStateChanged2(EventArgs e)
 	{
-		if (this.ktx != null)
+		if (this.StatusChanged != null)
 		{
-			this.ktx(this, e);
+			this.StatusChanged(this, e);
 		}
 	}
 
 	public void AddDataReceived2(EventHandler handler)
 	{
-		EventHandler current = this.kty;
+		EventHandler current = this.ConnectionFailed;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Combine(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.kty, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.ConnectionFailed, value, expected);
 		}
 		while (current != expected);
 	}
 
 	public void RemoveDataReceived2(EventHandler handler)
 	{
-		EventHandler current = this.kty;
+		EventHandler current = this.ConnectionFailed;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Remove(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.kty, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.ConnectionFailed, value, expected);
 		}
 		while (current != expected);
 	}
 
 	private void OnDataReceived2(EventArgs e)
 	{
-		if (this.kty != null)
+		if (this.ConnectionFailed != null)
 		{
-			this.kty(this, e);
+			this.ConnectionFailed(this, e);
 		}
 	}
 
 	public void AddErrorOccurred(EventHandler handler)
 	{
-		EventHandler current = this.ktz;
+		EventHandler current = this.DataUpdated;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Combine(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.ktz, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.DataUpdated, value, expected);
 		}
 		while (current != expected);
 	}
 
 	public void RemoveErrorOccurred(EventHandler handler)
 	{
-		EventHandler current = this.ktz;
+		EventHandler current = this.DataUpdated;
 		EventHandler expected;
 		do
 		{
 			expected = current;
 			EventHandler value = (EventHandler)Delegate.Remove(expected, handler);
-			current = Interlocked.CompareExchange<EventHandler>(ref this.ktz, value, expected);
+			current = Interlocked.CompareExchange<EventHandler>(ref this.DataUpdated, value, expected);
 		}
 		while (current != expected);
 	}
 
 	private void OnErrorOccurred(EventArgs e)
 	{
-		if (this.ktz != null)
+		if (this.DataUpdated != null)
 		{
-			this.ktz(this, e);
+			this.DataUpdated(this, e);
 		}
 	}
 
 	public string TakeLogText()
 	{
-		string result = this.kua;
-		this.kua = string.Empty;
+		string result = this.deviceName;
+		this.deviceName = string.Empty;
 		return result;
 	}
 
 	public void SetLogging(bool enabled)
 	{
-		this.kub = enabled;
+		this.isQuiet = enabled;
 	}
 
 	public void AppendLog(DeviceSession.ConnectionEvent eventType, string details)
 	{
-		if (this.kub)
+		if (this.isQuiet)
 		{
-			this.kua = string.Concat(new string[]
+			this.deviceName = string.Concat(new string[]
 			{
-				this.kua,
+				this.deviceName,
 				StringTable.Lookup(1231834444),
 				eventType.ToString(),
 				StringTable.Lookup(1231825129),
@@ -137,110 +137,110 @@ internal sealed partial class DeviceSession : IDisposable
 
 	private void AppendIdentityLog()
 	{
-		this.kua = string.Concat(new string[]
+		this.deviceName = string.Concat(new string[]
 		{
-			this.kua,
+			this.deviceName,
 			StringTable.Lookup(1231890248),
 			this.GetFullModelName(),
 			StringTable.Lookup(1231825129),
-			this.kpe,
+			this.firmwareVersion2,
 			Environment.NewLine
 		});
 	}
 
 	public void AdvanceStep(bool markPending)
 	{
-		this.kqg.Reset();
+		this.counter.Reset();
 		try
 		{
-			Monitor.Enter(this.ksh);
-			this.ksh.SetProgress(0);
-			this.ksh.nxd((ushort)((int)this.knu + 1));
+			Monitor.Enter(this.gate);
+			this.gate.SetProgress(0);
+			this.gate.nxd((ushort)((int)this.speed + 1));
 			if (markPending)
 			{
-				this.kux = true;
+				this.isRefreshing = true;
 			}
 		}
 		finally
 		{
-			Monitor.Exit(this.ksh);
+			Monitor.Exit(this.gate);
 		}
 	}
 
 	private void UpdateSweepTiming(uint sweepCount, DateTime time)
 	{
-		this.kph = time.ToString(StringTable.Lookup(1231844301));
-		this.kpi = sweepCount.ToString() + StringTable.Lookup(1231891463);
-		this.kpg = this.kph + StringTable.Lookup(1231858564) + this.kpi;
-		TimeSpan elapsed = time - this.kpf;
+		this.serialNumber2 = time.ToString(StringTable.Lookup(1231844301));
+		this.angleText = sweepCount.ToString() + StringTable.Lookup(1231891463);
+		this.productName = this.serialNumber2 + StringTable.Lookup(1231858564) + this.angleText;
+		TimeSpan elapsed = time - this.lastSampleTime;
 		if (elapsed.TotalSeconds < 60.0)
 		{
-			this.krd++;
-			this.kre += elapsed;
-			if (this.krd >= 10 || (this.krd >= 1 && this.krf <= 0.0))
+			this.frameCount++;
+			this.elapsed += elapsed;
+			if (this.frameCount >= 10 || (this.frameCount >= 1 && this.averageInterval <= 0.0))
 			{
-				this.krf = this.kre.TotalSeconds / (double)this.krd;
-				this.krd = 0;
-				this.kre = TimeSpan.Zero;
+				this.averageInterval = this.elapsed.TotalSeconds / (double)this.frameCount;
+				this.frameCount = 0;
+				this.elapsed = TimeSpan.Zero;
 			}
-			if (this.krf > 0.0)
+			if (this.averageInterval > 0.0)
 			{
-				this.kpg = this.kpg + StringTable.Lookup(1231890364) + this.krf.ToString(StringTable.Lookup(1231841293)) + StringTable.Lookup(1231890346);
-				if (this.krf < 1.0)
+				this.productName = this.productName + StringTable.Lookup(1231890364) + this.averageInterval.ToString(StringTable.Lookup(1231841293)) + StringTable.Lookup(1231890346);
+				if (this.averageInterval < 1.0)
 				{
-					this.kpi = StringTable.Lookup(1231891469) + (this.krf * 1000.0).ToString(StringTable.Lookup(1231880121)) + StringTable.Lookup(1231891568) + this.kpi;
-					this.kpg = this.kpg + StringTable.Lookup(1231890321) + (1.0 / this.krf).ToString(StringTable.Lookup(1231841293));
+					this.angleText = StringTable.Lookup(1231891469) + (this.averageInterval * 1000.0).ToString(StringTable.Lookup(1231880121)) + StringTable.Lookup(1231891568) + this.angleText;
+					this.productName = this.productName + StringTable.Lookup(1231890321) + (1.0 / this.averageInterval).ToString(StringTable.Lookup(1231841293));
 				}
 				else
 				{
-					this.kpi = StringTable.Lookup(1231891469) + this.krf.ToString(StringTable.Lookup(1231841293)) + StringTable.Lookup(1231891559) + this.kpi;
+					this.angleText = StringTable.Lookup(1231891469) + this.averageInterval.ToString(StringTable.Lookup(1231841293)) + StringTable.Lookup(1231891559) + this.angleText;
 				}
 			}
 		}
 		else
 		{
-			this.krd = 0;
-			this.kre = TimeSpan.Zero;
-			this.krf = 0.0;
+			this.frameCount = 0;
+			this.elapsed = TimeSpan.Zero;
+			this.averageInterval = 0.0;
 		}
-		this.kpf = time;
+		this.lastSampleTime = time;
 	}
 
 	public string GetIdentity()
 	{
-		if (string.IsNullOrEmpty(this.kpe) || !this.kvh)
+		if (string.IsNullOrEmpty(this.firmwareVersion2) || !this.connected)
 		{
 			return StringTable.Lookup(1231896242);
 		}
-		return this.kuc;
+		return this.identity;
 	}
 
 	public void SetIdentity(string identity)
 	{
-		this.kuc = identity;
+		this.identity = identity;
 	}
 
 	public bool IsKnownModel()
 	{
-		return this.kow.Length == 16 && this.kow.StartsWith(StringTable.Lookup(1231857477));
+		return this.lastError.Length == 16 && this.lastError.StartsWith(StringTable.Lookup(1231857477));
 	}
 
 	public void WriteBytes(byte[] buffer, ushort length)
 	{
-		this.kvn.Write(buffer, 0, (int)length);
+		this.serialPort.Write(buffer, 0, (int)length);
 	}
 
 	public void DiscardPendingInput()
 	{
-		if (this.kvn.BytesToRead > 0)
+		if (this.serialPort.BytesToRead > 0)
 		{
-			this.kvn.ReadExisting();
+			this.serialPort.ReadExisting();
 		}
 	}
 
 	public bool IsPortOpen()
 	{
-		return this.kvn.IsOpen;
+		return this.serialPort.IsOpen;
 	}
 
 	public int WaitForReply(int timeoutMs)
@@ -249,27 +249,27 @@ internal sealed partial class DeviceSession : IDisposable
 		string line = string.Empty;
 		try
 		{
-			Monitor.Enter(this.kvn);
+			Monitor.Enter(this.serialPort);
 			int remaining = timeoutMs / 100;
 			do
 			{
-				while (this.kvn.BytesToRead <= 4 && remaining > 0)
+				while (this.serialPort.BytesToRead <= 4 && remaining > 0)
 				{
 					Thread.Sleep(100);
 					remaining--;
 				}
-				if (this.kvn.BytesToRead > 0)
+				if (this.serialPort.BytesToRead > 0)
 				{
-					line = this.kvn.ReadLine();
+					line = this.serialPort.ReadLine();
 				}
 				if (line.StartsWith(StringTable.Lookup(1231890418)))
 				{
-					this.lfk(StringTable.Lookup(1231890425), false);
+					this.WriteLog(StringTable.Lookup(1231890425), false);
 					result = 0;
 				}
 				else
 				{
-					this.lfk(Environment.NewLine + StringTable.Lookup(1231890413) + line, true);
+					this.WriteLog(Environment.NewLine + StringTable.Lookup(1231890413) + line, true);
 					result = 1;
 				}
 			}
@@ -277,108 +277,108 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		catch (Exception ex)
 		{
-			this.lfk(StringTable.Lookup(1231890397) + ex.ToString(), true);
-			this.kvh = false;
+			this.WriteLog(StringTable.Lookup(1231890397) + ex.ToString(), true);
+			this.connected = false;
 		}
 		finally
 		{
-			Monitor.Exit(this.kvn);
+			Monitor.Exit(this.serialPort);
 		}
 		return result;
 	}
 
 	public bool IsBusy3()
 	{
-		return this.kud;
+		return this.busy2;
 	}
 
 	public ushort GetStepSize()
 	{
-		return this.kue;
+		return this.minFrequencyKhz;
 	}
 
 	public void SetStepSize(ushort value)
 	{
-		this.kue = value;
+		this.minFrequencyKhz = value;
 	}
 
 	public uint GetStepRange()
 	{
-		return (uint)((this.kuf - 1) * (int)this.kue);
+		return (uint)((this.maxFrequencyKhz - 1) * (int)this.minFrequencyKhz);
 	}
 
 	public ushort GetStepCountA()
 	{
-		return this.kuf;
+		return this.maxFrequencyKhz;
 	}
 
 	public void SetStepCountA(ushort value)
 	{
-		this.kuf = value;
+		this.maxFrequencyKhz = value;
 	}
 
 	public ushort GetStepSizeB()
 	{
-		return this.kug;
+		return this.minSpan;
 	}
 
 	public void SetStepSizeB(ushort value)
 	{
-		this.kug = value;
+		this.minSpan = value;
 	}
 
 	public uint GetStepRangeB()
 	{
-		return (uint)((this.kuh - 1) * (int)this.kug);
+		return (uint)((this.maxSpan - 1) * (int)this.minSpan);
 	}
 
 	public ushort GetStepCountB()
 	{
-		return this.kuh;
+		return this.maxSpan;
 	}
 
 	public void SetStepCountB(ushort value)
 	{
-		this.kuh = value;
+		this.maxSpan = value;
 	}
 
 	public string GetStringA()
 	{
-		return this.kui;
+		return this.serialText;
 	}
 
 	public string GetStringB()
 	{
-		return this.kuj;
+		return this.productCode;
 	}
 
 	public string GetStringC()
 	{
-		return this.kuk;
+		return this.hardwareRevision;
 	}
 
 	public ushort GetRawCode()
 	{
-		if (string.IsNullOrEmpty(this.kul))
+		if (string.IsNullOrEmpty(this.pendingText))
 		{
 			return 0;
 		}
-		return Convert.ToUInt16(this.kul);
+		return Convert.ToUInt16(this.pendingText);
 	}
 
 	public ushort GetRawValue()
 	{
-		return this.kum;
+		return this.rawValue;
 	}
 
 	public void SetRawValue(ushort value)
 	{
-		this.kum = value;
+		this.rawValue = value;
 	}
 
 	public string GetStatusText2()
 	{
-		return this.kun;
+		return this.defaultLabel;
 	}
 
 	private string ParseCoordinates(string latitude, string longitude)
@@ -433,28 +433,28 @@ internal sealed partial class DeviceSession : IDisposable
 			else
 			{
 				text = StringTable.Lookup(1231896242);
-				this.lfk(StringTable.Lookup(1231888441) + latitude + StringTable.Lookup(1231825129) + longitude, false);
+				this.WriteLog(StringTable.Lookup(1231888441) + latitude + StringTable.Lookup(1231825129) + longitude, false);
 			}
 		}
 		catch (Exception ex)
 		{
-			this.lfk(StringTable.Lookup(1231888387) + ex.ToString(), false);
+			this.WriteLog(StringTable.Lookup(1231888387) + ex.ToString(), false);
 		}
 		return text;
 	}
 
 	public bool HasFlag()
 	{
-		return this.kuo;
+		return this.hasFlag;
 	}
 
 	public void ResetStrings()
 	{
-		this.kul = string.Empty;
-		this.kuk = string.Empty;
-		this.kuj = string.Empty;
-		this.kui = string.Empty;
-		this.kun = StringTable.Lookup(1231896242);
+		this.pendingText = string.Empty;
+		this.hardwareRevision = string.Empty;
+		this.productCode = string.Empty;
+		this.serialText = string.Empty;
+		this.defaultLabel = StringTable.Lookup(1231896242);
 	}
 
 	public void NotifyChanged()
@@ -498,7 +498,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			text = StringTable.Lookup(1231888551);
 		}
-		this.lfk(StringTable.Lookup(1231888557) + (this.IsPortClosedMode() ? StringTable.Lookup(1231888513) : StringTable.Lookup(1231888541)), true);
+		this.WriteLog(StringTable.Lookup(1231888557) + (this.IsPortClosedMode() ? StringTable.Lookup(1231888513) : StringTable.Lookup(1231888541)), true);
 		this.SendMessage(text);
 	}
 
@@ -513,7 +513,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			text = StringTable.Lookup(1231888561);
 		}
-		this.lfk(StringTable.Lookup(1231888629) + (this.IsPortClosedMode() ? StringTable.Lookup(1231888513) : StringTable.Lookup(1231888541)), true);
+		this.WriteLog(StringTable.Lookup(1231888629) + (this.IsPortClosedMode() ? StringTable.Lookup(1231888513) : StringTable.Lookup(1231888541)), true);
 		this.SendMessage(text);
 	}
 
@@ -534,8 +534,8 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			this.SendMessage(StringTable.Lookup(1231888593));
 		}
-		this.lfk(StringTable.Lookup(1231888583) + starting.ToString(), false);
-		this.lfk(StringTable.Lookup(1231893412), false);
+		this.WriteLog(StringTable.Lookup(1231888583) + starting.ToString(), false);
+		this.WriteLog(StringTable.Lookup(1231893412), false);
 		int maxAttempts;
 		if ((!starting && this.IsAdvancedAddon()) || this.IsW5Model())
 		{
@@ -549,10 +549,10 @@ internal sealed partial class DeviceSession : IDisposable
 		while (attempt < maxAttempts)
 		{
 			Thread.Sleep(50);
-			this.lou(false, out reply);
+			this.ReadResponse(false, out reply);
 			if (reply == StringTable.Lookup(1231888647) || reply == StringTable.Lookup(1231888650))
 			{
-				this.lfk(StringTable.Lookup(1231893502) + reply, false);
+				this.WriteLog(StringTable.Lookup(1231893502) + reply, false);
 				if (starting)
 				{
 					this.SendStartConfirm();
@@ -560,17 +560,17 @@ internal sealed partial class DeviceSession : IDisposable
 					for (int i = 0; i < 5; i++)
 					{
 						Thread.Sleep(100);
-						this.lou(true, out discarded);
+						this.ReadResponse(true, out discarded);
 					}
 				}
-				this.lfk(StringTable.Lookup(1231888753), false);
+				this.WriteLog(StringTable.Lookup(1231888753), false);
 				result = true;
 				if (starting)
 				{
-					this.koh = false;
+					this.calibratedLow = false;
 					break;
 				}
-				this.koi = false;
+				this.calibratedHigh = false;
 				break;
 			}
 			else
@@ -662,21 +662,21 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public void ReportPosition()
 	{
-		if (this.lfc(false))
+		if (this.IsConnected(false))
 		{
-			if (this.kpc)
+			if (this.hasDevice)
 			{
 				this.SendMessage(StringTable.Lookup(1231888875) + ((uint)(this.GetUpperLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349)) + StringTable.Lookup(1231844216) + this.GetMinLevel().ToString(StringTable.Lookup(1231890918)));
 				return;
 			}
 			this.SendMessage(StringTable.Lookup(1231888863) + ((uint)(this.GetUpperLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349)) + this.lgp());
-			this.kqu = true;
+			this.isInverted = true;
 		}
 	}
 
 	public void ReportMoveStatus(bool reset)
 	{
-		if (this.lfc(false))
+		if (this.IsConnected(false))
 		{
 			string separator = StringTable.Lookup(1231844216);
 			ushort count = this.GetPointCount();
@@ -687,14 +687,14 @@ internal sealed partial class DeviceSession : IDisposable
 				return;
 			}
 			string command = StringTable.Lookup(1231888835);
-			if (this.kpc)
+			if (this.hasDevice)
 			{
 				command = StringTable.Lookup(1231888841);
 			}
 			if (reset)
 			{
 				command += StringTable.Lookup(1231888959);
-				this.kpj = ChartMath.OperatingMode.MODE_NONE;
+				this.operatingMode = ChartMath.OperatingMode.MODE_NONE;
 			}
 			else
 			{
@@ -717,12 +717,12 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public void ReportFullStatus()
 	{
-		if (this.lfc(false))
+		if (this.IsConnected(false))
 		{
 			string command = StringTable.Lookup(1231888935);
 			ushort count = this.GetPointCount();
 			string pointText = count.ToString(StringTable.Lookup(1231894323));
-			if (this.kpc)
+			if (this.hasDevice)
 			{
 				string[] parts = new string[10];
 				parts[0] = StringTable.Lookup(1231888939);
@@ -776,18 +776,18 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public void StopTracking()
 	{
-		if (this.lfc(false))
+		if (this.IsConnected(false))
 		{
-			this.kqu = false;
+			this.isInverted = false;
 			this.SendMessage(StringTable.Lookup(1231888927));
 		}
 	}
 
 	public void StartTracking()
 	{
-		if (this.lfc(false))
+		if (this.IsConnected(false))
 		{
-			this.kqu = true;
+			this.isInverted = true;
 			this.SendMessage(StringTable.Lookup(1231888901));
 		}
 	}
@@ -838,68 +838,68 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public void SendText(string text)
 	{
-		if (this.kvo)
+		if (this.echoSend)
 		{
-			this.lfk(StringTable.Lookup(1231888978) + text[0].ToString(), true);
+			this.WriteLog(StringTable.Lookup(1231888978) + text[0].ToString(), true);
 		}
-		if (!this.kvh)
+		if (!this.connected)
 		{
 			return;
 		}
-		if (this.kvo)
+		if (this.echoSend)
 		{
-			this.lfk(StringTable.Lookup(1231888971), true);
+			this.WriteLog(StringTable.Lookup(1231888971), true);
 		}
 		try
 		{
-			Monitor.Enter(this.kvn);
-			this.kvn.Write(text[0].ToString());
+			Monitor.Enter(this.serialPort);
+			this.serialPort.Write(text[0].ToString());
 			text = text.Substring(1);
 		}
 		catch (Exception ex)
 		{
-			this.lfk(StringTable.Lookup(1231889040) + ex.Message, false);
+			this.WriteLog(StringTable.Lookup(1231889040) + ex.Message, false);
 		}
 		finally
 		{
-			Monitor.Exit(this.kvn);
+			Monitor.Exit(this.serialPort);
 		}
-		if (this.kvp || this.kvo)
+		if (this.echoReceive || this.echoSend)
 		{
-			this.lfk(StringTable.Lookup(1231889139), false);
+			this.WriteLog(StringTable.Lookup(1231889139), false);
 		}
 		this.SendMessage(text);
 	}
 
 	public void SetBusy3(bool busy)
 	{
-		this.kud = busy;
+		this.busy2 = busy;
 		this.SendMessage(StringTable.Lookup(1231889110) + (busy ? StringTable.Lookup(1231852744) : StringTable.Lookup(1231830117)));
 	}
 
 	public void ClearKnownCodes()
 	{
-		this.kup.Clear();
+		this.indexList.Clear();
 	}
 
 	public bool IsKnownCode(ushort code)
 	{
-		return this.kup.Contains(code);
+		return this.indexList.Contains(code);
 	}
 
 	public ushort GetLastCrc()
 	{
-		return this.kuq;
+		return this.lastCrc;
 	}
 
 	public bool IsCrcEnabled()
 	{
-		return this.kur;
+		return this.crcEnabled;
 	}
 
 	public void SetCrcEnabled(bool enabled)
 	{
-		this.kur = enabled;
+		this.crcEnabled = enabled;
 	}
 
 	private ushort ComputeCrc(string frame)
@@ -907,47 +907,47 @@ internal sealed partial class DeviceSession : IDisposable
 		byte[] bytes = Encoding.GetEncoding(28591).GetBytes(frame);
 		DeviceSession.Crc16Calculator calculator = new DeviceSession.Crc16Calculator(DeviceSession.ChecksumSeed.MODEM);
 		ushort crc = calculator.ComputeChecksum(bytes);
-		this.lfk(StringTable.Lookup(1231889119) + crc.ToString(StringTable.Lookup(1231852856)) + StringTable.Lookup(1231889089) + frame + StringTable.Lookup(1231838450), true);
+		this.WriteLog(StringTable.Lookup(1231889119) + crc.ToString(StringTable.Lookup(1231852856)) + StringTable.Lookup(1231889089) + frame + StringTable.Lookup(1231838450), true);
 		return crc;
 	}
 
 	public void SendMessage(string message)
 	{
-		if (this.kvo)
+		if (this.echoSend)
 		{
-			this.lfk(StringTable.Lookup(1231888978) + message[0].ToString(), true);
+			this.WriteLog(StringTable.Lookup(1231888978) + message[0].ToString(), true);
 		}
-		if (!this.kvh)
+		if (!this.connected)
 		{
 			return;
 		}
-		if (this.kvp && this.krk == 0)
+		if (this.echoReceive && this.debugLevel == 0)
 		{
-			this.lfk(StringTable.Lookup(1231888971), true);
+			this.WriteLog(StringTable.Lookup(1231888971), true);
 		}
 		try
 		{
 			string frame = StringTable.Lookup(1231889204) + Convert.ToChar(message.Length + 2).ToString() + message;
-			Monitor.Enter(this.kvn);
-			this.kvn.Write(frame);
-			if (this.kur)
+			Monitor.Enter(this.serialPort);
+			this.serialPort.Write(frame);
+			if (this.crcEnabled)
 			{
-				this.kuq = this.ComputeCrc(frame);
+				this.lastCrc = this.ComputeCrc(frame);
 			}
 		}
 		catch (Exception ex)
 		{
-			this.lfk(StringTable.Lookup(1231889212) + message + StringTable.Lookup(1231878844) + ex.ToString(), false);
+			this.WriteLog(StringTable.Lookup(1231889212) + message + StringTable.Lookup(1231878844) + ex.ToString(), false);
 		}
 		finally
 		{
-			Monitor.Exit(this.kvn);
-			if (this.kvp && this.krk == 0)
+			Monitor.Exit(this.serialPort);
+			if (this.echoReceive && this.debugLevel == 0)
 			{
-				this.lfk(StringTable.Lookup(1231889170), true);
+				this.WriteLog(StringTable.Lookup(1231889170), true);
 			}
 		}
-		if (this.kvp || this.kvo)
+		if (this.echoReceive || this.echoSend)
 		{
 			string readable = string.Empty;
 			string source = message;
@@ -964,7 +964,7 @@ internal sealed partial class DeviceSession : IDisposable
 					readable += c.ToString();
 				}
 			}
-			this.lfk(StringTable.Lookup(1231889253) + (message.Length + 2).ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231838450) + readable, false);
+			this.WriteLog(StringTable.Lookup(1231889253) + (message.Length + 2).ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231838450) + readable, false);
 		}
 	}
 
@@ -1011,44 +1011,44 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public byte GetSlewLow()
 	{
-		return this.kus;
+		return this.baseIndex;
 	}
 
 	public void SetSlewLow(byte value)
 	{
-		this.kus = value;
+		this.baseIndex = value;
 	}
 
 	public byte GetSlewHigh()
 	{
-		return this.kut;
+		return this.attenuation2;
 	}
 
 	public void SetSlewHigh(byte value)
 	{
-		this.kut = value;
+		this.attenuation2 = value;
 	}
 
 	public float GetSensorValue()
 	{
-		return this.kuv;
+		return this.gainValue;
 	}
 
 	public bool GetReverseFlag()
 	{
-		return this.kuw;
+		return this.isScanning;
 	}
 
 	public void SetReverseFlag(bool value)
 	{
-		this.kuw = value;
+		this.isScanning = value;
 	}
 
 	public DeviceSession.Angle GetAngleValue()
 	{
 		if (this.SupportsAngle())
 		{
-			return this.kuy;
+			return this.angleValue;
 		}
 		return DeviceSession.Angle.NONE;
 	}
@@ -1060,58 +1060,58 @@ internal sealed partial class DeviceSession : IDisposable
 
 	public void TakeSnapshot()
 	{
-		this.kuu = default(DeviceSession.SettingsSnapshot);
-		this.kuu.Frequency = this.kqk;
-		this.kuu.Level = this.GetSpanFreq();
-		this.kuu.Offset = this.kps;
-		this.kuu.Threshold = this.kpt;
-		this.kuu.Sequence = (ushort)this.knu;
-		this.kuu.Dsp = this.knz;
-		this.kuu.Input = this.koe;
-		this.kuu.Lna = this.koc;
-		this.kuu.Stability = this.kqa;
-		this.kuu.Timestamp = this.kqb;
+		this.snapshot = default(DeviceSession.SettingsSnapshot);
+		this.snapshot.Frequency = this.frequencyMhz;
+		this.snapshot.Level = this.GetSpanFreq();
+		this.snapshot.Offset = this.offsetA;
+		this.snapshot.Threshold = this.lowerLimitAlt;
+		this.snapshot.Sequence = (ushort)this.speed;
+		this.snapshot.Dsp = this.dspMode;
+		this.snapshot.Input = this.holdMode;
+		this.snapshot.Lna = this.connectionMode;
+		this.snapshot.Stability = this.gainOffset;
+		this.snapshot.Timestamp = this.accuracy;
 	}
 
 	public void RestoreSnapshot()
 	{
-		if (this.kvh)
+		if (this.connected)
 		{
-			if (this.kqb != this.kuu.Timestamp)
+			if (this.accuracy != this.snapshot.Timestamp)
 			{
-				this.kqb = this.kuu.Timestamp;
+				this.accuracy = this.snapshot.Timestamp;
 			}
-			if (this.knu != this.kuu.Sequence)
+			if (this.speed != this.snapshot.Sequence)
 			{
-				this.SendResolution((int)this.kuu.Sequence + 1);
+				this.SendResolution((int)this.snapshot.Sequence + 1);
 				Thread.Sleep(100);
 			}
-			if (this.koe != this.kuu.Input && this.kuu.Input == ChartMath.HoldMode.MAX_HOLD)
+			if (this.holdMode != this.snapshot.Input && this.snapshot.Input == ChartMath.HoldMode.MAX_HOLD)
 			{
 				this.SendMaxHold();
 				Thread.Sleep(100);
 			}
-			if (this.knz != this.kuu.Dsp)
+			if (this.dspMode != this.snapshot.Dsp)
 			{
-				this.LogStatus(this.kuu.Dsp);
+				this.LogStatus(this.snapshot.Dsp);
 				Thread.Sleep(100);
 			}
-			if (this.kqa != this.kuu.Stability)
+			if (this.gainOffset != this.snapshot.Stability)
 			{
-				this.SetSlew((double)this.kuu.Stability);
+				this.SetSlew((double)this.snapshot.Stability);
 				Thread.Sleep(100);
 			}
-			if (this.koc != this.kuu.Lna)
+			if (this.connectionMode != this.snapshot.Lna)
 			{
-				this.SetGainSetting(this.kuu.Lna);
+				this.SetGainSetting(this.snapshot.Lna);
 				Thread.Sleep(100);
 			}
-			this.SendStepSweep(this.kuu.Frequency, this.kuu.Level, this.kuu.Offset, this.kuu.Threshold, 0.0, 500);
+			this.SendStepSweep(this.snapshot.Frequency, this.snapshot.Level, this.snapshot.Offset, this.snapshot.Threshold, 0.0, 500);
 			this.SendFlag(false);
 			Thread.Sleep(100);
 			return;
 		}
-		this.lfk(StringTable.Lookup(1231889318), false);
+		this.WriteLog(StringTable.Lookup(1231889318), false);
 	}
 
 	public DeviceSession.MeasureResult RunCoarseSearch(double frequency, int span, byte step, int delaySeconds, out double offset, bool useHighByte)
@@ -1119,12 +1119,12 @@ internal sealed partial class DeviceSession : IDisposable
 		this.BeginMeasurement();
 		string text = StringTable.Lookup(1231889390) + span.ToString() + StringTable.Lookup(1231894051);
 		this.PostMessage(StringTable.Lookup(1231889350) + text);
-		byte original = this.kus;
-		byte current = this.kus;
+		byte original = this.baseIndex;
+		byte current = this.baseIndex;
 		this.StopMotion();
 		if (useHighByte)
 		{
-			current = this.kut;
+			current = this.attenuation2;
 			frequency = this.GetTargetFrequency();
 		}
 		double lower = this.RoundToMilli((frequency - span / 2) / 1000.0);
@@ -1148,19 +1148,19 @@ internal sealed partial class DeviceSession : IDisposable
 		do
 		{
 			Thread.Sleep(1000 * delaySeconds);
-			this.lou(true, out text);
+			this.ReadResponse(true, out text);
 			this.OnStateChanged(null);
-			int deviation = Convert.ToInt32(this.kpq * 1000.0 * 1000.0 - frequency * 1000.0);
+			int deviation = Convert.ToInt32(this.currentPosition * 1000.0 * 1000.0 - frequency * 1000.0);
 			offset = (double)deviation / 1000.0;
 			if (deviation > 500000)
 			{
 				text = StringTable.Lookup(1231889352);
-				this.lfk(text, false);
+				this.WriteLog(text, false);
 				this.PostError(text);
 				return DeviceSession.MeasureResult.FAILED;
 			}
-			text = StringTable.Lookup(1231887609) + ((double)deviation / 1000.0).ToString() + StringTable.Lookup(1231887573) + this.kus.ToString(StringTable.Lookup(1231837187));
-			this.lfk(string.Concat(new string[]
+			text = StringTable.Lookup(1231887609) + ((double)deviation / 1000.0).ToString() + StringTable.Lookup(1231887573) + this.baseIndex.ToString(StringTable.Lookup(1231837187));
+			this.WriteLog(string.Concat(new string[]
 			{
 				text,
 				StringTable.Lookup(1231887555),
@@ -1170,7 +1170,7 @@ internal sealed partial class DeviceSession : IDisposable
 				StringTable.Lookup(1231887649),
 				step.ToString(),
 				StringTable.Lookup(1231887647),
-				this.kpr.ToString()
+				this.bottomLevel.ToString()
 			}), true);
 			this.PostMessage(text);
 			if (Math.Abs(deviation) <= 2000)
@@ -1203,7 +1203,7 @@ internal sealed partial class DeviceSession : IDisposable
 							{
 								current += step;
 							}
-							this.kus = current;
+							this.baseIndex = current;
 							this.NotifyChanged();
 						}
 					}
@@ -1221,8 +1221,8 @@ internal sealed partial class DeviceSession : IDisposable
 						{
 							current -= step;
 						}
-						this.kut = current;
-						this.kus = original;
+						this.attenuation2 = current;
+						this.baseIndex = original;
 						this.NotifyChanged();
 					}
 				}
@@ -1250,7 +1250,7 @@ internal sealed partial class DeviceSession : IDisposable
 						{
 							current -= step;
 						}
-						this.kus = current;
+						this.baseIndex = current;
 						this.NotifyChanged();
 					}
 				}
@@ -1268,8 +1268,8 @@ internal sealed partial class DeviceSession : IDisposable
 					{
 						current += step;
 					}
-					this.kut = current;
-					this.kus = original;
+					this.attenuation2 = current;
+					this.baseIndex = original;
 					this.NotifyChanged();
 				}
 			}
@@ -1289,14 +1289,14 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			result = DeviceSession.MeasureResult.WAITING;
 		}
-		this.ReportResult(this.kpq, result);
+		this.ReportResult(this.currentPosition, result);
 		return result;
 	}
 
 	public DeviceSession.MeasureResult RunFineSearch(double frequency, int span, out double offset, ref byte trim, bool useHighByte)
 	{
 		DeviceSession.MeasureResult result = DeviceSession.MeasureResult.OK;
-		this.lfk(StringTable.Lookup(1231887617), true);
+		this.WriteLog(StringTable.Lookup(1231887617), true);
 		string text = StringTable.Lookup(1231889390) + span.ToString() + StringTable.Lookup(1231894051);
 		this.PostMessage(StringTable.Lookup(1231889350) + text);
 		this.StopMotion();
@@ -1307,7 +1307,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		double lower = this.RoundToMilli((frequency - span / 2) / 1000.0);
 		double upper = this.RoundToMilli((frequency + span / 2) / 1000.0);
-		this.lfk(text + StringTable.Lookup(1231887724) + frequency.ToString() + StringTable.Lookup(1231894051), true);
+		this.WriteLog(text + StringTable.Lookup(1231887724) + frequency.ToString() + StringTable.Lookup(1231894051), true);
 		if (!this.WaitForLevel(lower, upper))
 		{
 			offset = 100.0;
@@ -1318,9 +1318,9 @@ internal sealed partial class DeviceSession : IDisposable
 		int attemptsLeft = 2;
 		bool firstPass = true;
 		double measured = 0.0;
-		double tolerance = this.kql * 1000.0 * 1000.0 * 2.0;
+		double tolerance = this.bandwidth * 1000.0 * 1000.0 * 2.0;
 		double toleranceKhz = tolerance / 1000.0;
-		this.lfk(StringTable.Lookup(1231887708) + toleranceKhz.ToString(StringTable.Lookup(1231841297)), false);
+		this.WriteLog(StringTable.Lookup(1231887708) + toleranceKhz.ToString(StringTable.Lookup(1231841297)), false);
 		int deviation = 0;
 		if (useHighByte)
 		{
@@ -1329,7 +1329,7 @@ internal sealed partial class DeviceSession : IDisposable
 			this.StartMotion();
 			Thread.Sleep(500);
 		}
-		this.lfk(StringTable.Lookup(1231887795) + trim.ToString(StringTable.Lookup(1231837187)), true);
+		this.WriteLog(StringTable.Lookup(1231887795) + trim.ToString(StringTable.Lookup(1231837187)), true);
 		do
 		{
 			this.ReportProgress(attemptsLeft);
@@ -1341,13 +1341,13 @@ internal sealed partial class DeviceSession : IDisposable
 				int waits = 30;
 				while (applied != trim && waits > 0)
 				{
-					this.lou(true, out text);
+					this.ReadResponse(true, out text);
 					Thread.Sleep(100);
 					waits--;
 				}
 				if (applied != trim)
 				{
-					this.lfk(StringTable.Lookup(1231887785), true);
+					this.WriteLog(StringTable.Lookup(1231887785), true);
 					offset = 100.0;
 					return DeviceSession.MeasureResult.FAILED;
 				}
@@ -1378,7 +1378,7 @@ internal sealed partial class DeviceSession : IDisposable
 					if ((int)trim - (int)delta < 0)
 					{
 						trim = 0;
-						this.lfk(StringTable.Lookup(1231887865), true);
+						this.WriteLog(StringTable.Lookup(1231887865), true);
 					}
 					else
 					{
@@ -1388,7 +1388,7 @@ internal sealed partial class DeviceSession : IDisposable
 				else if ((int)trim + (int)delta > 255)
 				{
 					trim = byte.MaxValue;
-					this.lfk(StringTable.Lookup(1231887931), true);
+					this.WriteLog(StringTable.Lookup(1231887931), true);
 				}
 				else
 				{
@@ -1403,7 +1403,7 @@ internal sealed partial class DeviceSession : IDisposable
 		while (!found && attemptsLeft > 0);
 		if (!useHighByte && (int)(trim & 128) >> 7 != 1)
 		{
-			this.lfk(StringTable.Lookup(1231887997) + trim.ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231829435), true);
+			this.WriteLog(StringTable.Lookup(1231887997) + trim.ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231829435), true);
 		}
 		if (!this.CheckLimitReached(trim, false))
 		{
@@ -1411,7 +1411,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		else if (!found || attemptsLeft == 0)
 		{
-			this.lfk(StringTable.Lookup(1231888061), true);
+			this.WriteLog(StringTable.Lookup(1231888061), true);
 			result = DeviceSession.MeasureResult.NO_ACCURATE;
 		}
 		this.ReportResult(measured, result);

@@ -6,7 +6,7 @@ internal sealed partial class DeviceSession : IDisposable
 {
     public MeasureResult TuneAttenuation(double f, int w, out double CalcOffset)
     {
-        LogFile(StringTable.Lookup(1231888028), true);
+        WriteLog(StringTable.Lookup(1231888028), true);
         return RunFineSearch(f, w, out CalcOffset, ref attenuation2, true);
     }
     public MeasureResult TuneBaseIndex(double f, int w, out double CalcOffset)
@@ -33,7 +33,7 @@ internal sealed partial class DeviceSession : IDisposable
         // 112 gives 56, and f1 = RoundToMilli(539944 / 1000.0) = 539.944 and f2 = 540.056.
         double f1 = RoundToMilli((evalue - PointsValue / 2) / 1000.0);
         double f2 = RoundToMilli((evalue + PointsValue / 2) / 1000.0);
-        LogFile(Prefix + StringTable.Lookup(1231888100) + evalue.ToString() + StringTable.Lookup(1231894051), true);
+        WriteLog(Prefix + StringTable.Lookup(1231888100) + evalue.ToString() + StringTable.Lookup(1231894051), true);
         Thread.Sleep(1000);
         SendStepSweep(f1, f2, -10, -120, 0, 500);
 
@@ -43,7 +43,7 @@ internal sealed partial class DeviceSession : IDisposable
         {
             Thread.Sleep(1000 * w);
             string OUTString;
-            ReadSAAndYorigin(true, out OUTString);
+            ReadResponse(true, out OUTString);
             OnStateChanged(null);
             // currentPosition is in MHz, so scaling it by 1e6 and the kHz target by 1e3 gives the
             // offset in Hz. For example, 540.0025 MHz against 540000 kHz gives k = 2500.
@@ -54,7 +54,7 @@ internal sealed partial class DeviceSession : IDisposable
             if (k > 100000)
             {
                 string X = StringTable.Lookup(1231889352);
-                LogFile(X, false);
+                WriteLog(X, false);
                 PostError(X);
                 return MeasureResult.FAILED;
             }
@@ -62,7 +62,7 @@ internal sealed partial class DeviceSession : IDisposable
             string Prefix2 = StringTable.Lookup(1231887609);
             double val_k = k / 1000.0;
             Prefix = Prefix2 + val_k.ToString() + StringTable.Lookup(1231887573) + attenuation2.ToString(StringTable.Lookup(1231837187));
-            LogFile(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
+            WriteLog(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
             PostMessage(Prefix);
 
             int increment = Math.Abs(k);
@@ -143,14 +143,14 @@ internal sealed partial class DeviceSession : IDisposable
         MeasureResult result = MeasureResult.OK;
         int PointsValue = 112;
         int Y = 1000;
-        LogFile(StringTable.Lookup(1231888087), true);
+        WriteLog(StringTable.Lookup(1231888087), true);
         string Prefix = StringTable.Lookup(1231889390) + PointsValue.ToString() + StringTable.Lookup(1231894051);
         PostMessage(StringTable.Lookup(1231889350) + Prefix);
         StopMotion();
         double evalue = 540.0 * 1000; // Частота в кГц
         double f1 = RoundToMilli((evalue - PointsValue / 2) / 1000.0);
         double f2 = RoundToMilli((evalue + PointsValue / 2) / 1000.0);
-        LogFile(Prefix + StringTable.Lookup(1231887724) + evalue.ToString() + StringTable.Lookup(1231894051), true);
+        WriteLog(Prefix + StringTable.Lookup(1231887724) + evalue.ToString() + StringTable.Lookup(1231894051), true);
         Thread.Sleep(1000);
         if (!WaitForLevel(f1, f2))
         {
@@ -167,7 +167,7 @@ internal sealed partial class DeviceSession : IDisposable
         // The tolerance is in Hz, the same unit as the offset from TryReadSample. Here it is 5
         // kHz.
         double max_shift = 5000;
-        LogFile(StringTable.Lookup(1231887708) + (max_shift / 1000).ToString(StringTable.Lookup(1231841297)), false);
+        WriteLog(StringTable.Lookup(1231887708) + (max_shift / 1000).ToString(StringTable.Lookup(1231841297)), false);
         do
         {
             ReportProgress(i);
@@ -195,7 +195,7 @@ internal sealed partial class DeviceSession : IDisposable
                     if (attenuation2 + x > 31)
                     {
                         attenuation2 = (byte)31;
-                        LogFile(StringTable.Lookup(1231887931), true);
+                        WriteLog(StringTable.Lookup(1231887931), true);
                     }
                     else
                     {
@@ -205,7 +205,7 @@ internal sealed partial class DeviceSession : IDisposable
                 else if (attenuation2 - x < 0)
                 {
                     attenuation2 = (byte)0;
-                    LogFile(StringTable.Lookup(1231887865), true);
+                    WriteLog(StringTable.Lookup(1231887865), true);
                 }
                 else
                 {
@@ -220,7 +220,7 @@ internal sealed partial class DeviceSession : IDisposable
         // spent.
         if (!opt || i == 0)
         {
-            LogFile(StringTable.Lookup(1231888061), true);
+            WriteLog(StringTable.Lookup(1231888061), true);
             result = MeasureResult.NO_ACCURATE;
         }
         ReportResult(frq_optimisation, result);
@@ -230,7 +230,7 @@ internal sealed partial class DeviceSession : IDisposable
     public MeasureResult SearchFullRange(int PointsValue, int w)
     {
         BeginMeasurement();
-        LogFile(StringTable.Lookup(1231888186), true);
+        WriteLog(StringTable.Lookup(1231888186), true);
         string Prefix = StringTable.Lookup(1231889390) + PointsValue.ToString() + StringTable.Lookup(1231894051);
         PostMessage(StringTable.Lookup(1231889350) + Prefix);
         StartMotion();
@@ -244,7 +244,7 @@ internal sealed partial class DeviceSession : IDisposable
         double evalue = GetTargetFrequency();
         double f1 = RoundToMilli((evalue - PointsValue / 2) / 1000.0);
         double f2 = RoundToMilli((evalue + PointsValue / 2) / 1000.0);
-        LogFile(Prefix + StringTable.Lookup(1231888100) + evalue.ToString() + StringTable.Lookup(1231894051), true);
+        WriteLog(Prefix + StringTable.Lookup(1231888100) + evalue.ToString() + StringTable.Lookup(1231894051), true);
         Thread.Sleep(1000);
         SendStepSweep(f1, f2, -10, -120, 0, 500);
 
@@ -252,7 +252,7 @@ internal sealed partial class DeviceSession : IDisposable
         {
             Thread.Sleep(1000 * w);
             string OUTString;
-            ReadSAAndYorigin(true, out OUTString);
+            ReadResponse(true, out OUTString);
             OnStateChanged(null);
             // This is the same Hz offset as in SearchLowRange, but taken against the
             // firmware-dependent target from GetTargetFrequency.
@@ -261,14 +261,14 @@ internal sealed partial class DeviceSession : IDisposable
             if (k > 100000)
             {
                 string X = StringTable.Lookup(1231889352);
-                LogFile(X, false);
+                WriteLog(X, false);
                 PostError(X);
                 return MeasureResult.FAILED;
             }
             string Prefix2 = StringTable.Lookup(1231887609);
             double val_k = k / 1000.0;
             Prefix = Prefix2 + val_k.ToString() + StringTable.Lookup(1231887573) + attenuation2.ToString(StringTable.Lookup(1231837187));
-            LogFile(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
+            WriteLog(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
 
             if (Math.Abs(k) <= 2000)
             {
@@ -335,14 +335,14 @@ internal sealed partial class DeviceSession : IDisposable
     public MeasureResult AlignLevelWide(int PointsValue)
     {
         MeasureResult result = MeasureResult.OK;
-        LogFile(StringTable.Lookup(1231888130), true);
+        WriteLog(StringTable.Lookup(1231888130), true);
         string Prefix = StringTable.Lookup(1231889390) + PointsValue.ToString() + StringTable.Lookup(1231894051);
         PostMessage(StringTable.Lookup(1231889350) + Prefix);
         StartMotion();
         double evalue = GetTargetFrequency();
         double f1 = RoundToMilli((evalue - PointsValue / 2) / 1000.0);
         double f2 = RoundToMilli((evalue + PointsValue / 2) / 1000.0);
-        LogFile(Prefix + StringTable.Lookup(1231887724) + evalue.ToString() + StringTable.Lookup(1231894051), true);
+        WriteLog(Prefix + StringTable.Lookup(1231887724) + evalue.ToString() + StringTable.Lookup(1231894051), true);
         Thread.Sleep(1000);
         if (!WaitForLevel(f1, f2))
         {
@@ -358,7 +358,7 @@ internal sealed partial class DeviceSession : IDisposable
         // bandwidth is multiplied by 2e6, so a bandwidth taken in MHz becomes twice that width in
         // Hz. For example, 0.0025 gives 5000.
         double max_shift = bandwidth * 1000 * 1000 * 2;
-        LogFile(StringTable.Lookup(1231887708) + (max_shift / 1000).ToString(StringTable.Lookup(1231841297)), false);
+        WriteLog(StringTable.Lookup(1231887708) + (max_shift / 1000).ToString(StringTable.Lookup(1231841297)), false);
         do
         {
             ReportProgress(i);
@@ -383,7 +383,7 @@ internal sealed partial class DeviceSession : IDisposable
                     if (attenuation2 + x > 127)
                     {
                         attenuation2 = (byte)127;
-                        LogFile(StringTable.Lookup(1231887931), true);
+                        WriteLog(StringTable.Lookup(1231887931), true);
                     }
                     else
                     {
@@ -393,7 +393,7 @@ internal sealed partial class DeviceSession : IDisposable
                 else if (attenuation2 - x < 0)
                 {
                     attenuation2 = (byte)0;
-                    LogFile(StringTable.Lookup(1231887865), true);
+                    WriteLog(StringTable.Lookup(1231887865), true);
                 }
                 else
                 {
@@ -412,7 +412,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         else if (!gotOptimizedFrq || i == 0)
         {
-            LogFile(StringTable.Lookup(1231888061), true);
+            WriteLog(StringTable.Lookup(1231888061), true);
             result = MeasureResult.NO_ACCURATE;
         }
         ReportResult(frq_optimisation, result);
@@ -423,7 +423,7 @@ internal sealed partial class DeviceSession : IDisposable
     {
         // cicle counts down from 2, so this logs pass number 1 for cicle 2 and pass number 2 for
         // cicle 1.
-        LogFile(StringTable.Lookup(1231888234) + (2 - cicle + 1).ToString(), true);
+        WriteLog(StringTable.Lookup(1231888234) + (2 - cicle + 1).ToString(), true);
     }
 
     /// <summary>
@@ -435,12 +435,12 @@ internal sealed partial class DeviceSession : IDisposable
     {
         string Suffix = StringTable.Lookup(1231888194) + res.ToString() + StringTable.Lookup(1231888288) + baseIndex.ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231888275)
                         + attenuation2.ToString(StringTable.Lookup(1231837187)) + StringTable.Lookup(1231887724) + frqCode.ToString(StringTable.Lookup(1231841297)) + StringTable.Lookup(1231841971);
-        LogFile(Suffix, true);
+        WriteLog(Suffix, true);
     }
 
     private void BeginMeasurement()
     {
-        LogFile(StringTable.Lookup(1231888281), true);
+        WriteLog(StringTable.Lookup(1231888281), true);
     }
 
     private double GetTargetFrequency()
@@ -472,12 +472,12 @@ internal sealed partial class DeviceSession : IDisposable
             // 10 ms apart, so roughly 3 s plus the read time.
             for (; counter.GetCount() < 3u && attempts > 0; attempts--)
             {
-                ReadSAAndYorigin(true, out text);
+                ReadResponse(true, out text);
                 Thread.Sleep(10);
             }
             if (attempts <= 0)
             {
-                LogFile(StringTable.Lookup(1231888348), true);
+                WriteLog(StringTable.Lookup(1231888348), true);
                 return false;
             }
             // The peak is taken over the last three sweeps, indexes count-3 to count-1, which
@@ -522,7 +522,7 @@ internal sealed partial class DeviceSession : IDisposable
             {
                 step = LookupCodeNarrow(offset / 1000.0);
             }
-            LogFile(StringTable.Lookup(1231886363) + (offset / 1000.0).ToString() + StringTable.Lookup(1231887573) + code.ToString(StringTable.Lookup(1231837187))
+            WriteLog(StringTable.Lookup(1231886363) + (offset / 1000.0).ToString() + StringTable.Lookup(1231887573) + code.ToString(StringTable.Lookup(1231837187))
                 + StringTable.Lookup(1231886454) + step.ToString() + StringTable.Lookup(1231886436) + counter.GetCount().ToString()
                 + StringTable.Lookup(1231886418) + amplitude.ToString(StringTable.Lookup(1231843201)) + StringTable.Lookup(1231886404)
                 + peakFrequency.ToString(StringTable.Lookup(1231841297)) + StringTable.Lookup(1231841971), true);
@@ -531,7 +531,7 @@ internal sealed partial class DeviceSession : IDisposable
             if (distance > 500000 || amplitude < threshold)
             {
                 string message = StringTable.Lookup(1231886518) + (frequency / 1000.0).ToString(StringTable.Lookup(1231841297)) + StringTable.Lookup(1231886465);
-                LogFile(StringTable.Lookup(1231886691) + message, false);
+                WriteLog(StringTable.Lookup(1231886691) + message, false);
                 PostError(message);
                 result = false;
             }
@@ -542,7 +542,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         catch (Exception ex)
         {
-            LogFile(StringTable.Lookup(1231886691) + ex.ToString(), false);
+            WriteLog(StringTable.Lookup(1231886691) + ex.ToString(), false);
             result = false;
         }
         return result;
@@ -680,7 +680,7 @@ internal sealed partial class DeviceSession : IDisposable
         {
             result = false;
             string message = StringTable.Lookup(1231886673) + code.ToString(StringTable.Lookup(1231837187));
-            LogFile(message, true);
+            WriteLog(message, true);
             PostError(message);
         }
         return result;
@@ -744,7 +744,7 @@ internal sealed partial class DeviceSession : IDisposable
         // NotifyChanged.
         Thread.Sleep(500);
         string test = string.Empty;
-        ReadSAAndYorigin(true, out test);
+        ReadResponse(true, out test);
     }
     public void SaveLogFile()
     {
@@ -785,7 +785,7 @@ internal sealed partial class DeviceSession : IDisposable
             {
                 PostMessage(string.Empty);
             }
-            ReadSAAndYorigin(true, out test);
+            ReadResponse(true, out test);
             mem = GetSweepWidth();
             double Yor = Math.Abs(mem - delta);
             // The tolerance 0.005 is in the same units as f1 and f2, that is 5 kHz when they are
@@ -801,7 +801,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         if (!opt)
         {
-            LogFile(StringTable.Lookup(1231886731) + mem.ToString(StringTable.Lookup(1231841297)) + StringTable.Lookup(1231825145)
+            WriteLog(StringTable.Lookup(1231886731) + mem.ToString(StringTable.Lookup(1231841297)) + StringTable.Lookup(1231825145)
                 + delta.ToString(StringTable.Lookup(1231841297)), true);
         }
         return opt;
@@ -838,7 +838,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         while ((object)handler != comparand);
     }
-    private void OnMessage(Channel e)
+    private void OnMessage(LogEventArgs e)
     {
         // Handlers run on the calling thread, which here is the measurement thread, not the UI
         // thread.
@@ -849,7 +849,7 @@ internal sealed partial class DeviceSession : IDisposable
     }
     private void PostMessage(string str)
     {
-        OnMessage(new Channel(str));
+        OnMessage(new LogEventArgs(str));
     }
     public void AddErrorListener(EventHandler value)
     {
@@ -875,7 +875,7 @@ internal sealed partial class DeviceSession : IDisposable
         }
         while ((object)handler != comparand);
     }
-    private void OnError(Channel e)
+    private void OnError(LogEventArgs e)
     {
         if (errorHandler != null)
         {
@@ -884,7 +884,7 @@ internal sealed partial class DeviceSession : IDisposable
     }
     private void PostError(string str)
     {
-        OnError(new Channel(str));
+        OnError(new LogEventArgs(str));
     }
     public void AddStateListener(EventHandler value)
     {

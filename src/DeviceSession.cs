@@ -204,7 +204,7 @@ internal sealed partial class DeviceSession : IDisposable
     private bool useSerial = true;
     private ProfileData calibration = new ProfileData();
     private bool isRetryEnabled = true;
-    private Channel[] channels = new Channel[100];
+    private LogEventArgs[] channels = new LogEventArgs[100];
     private bool isActive2 = true;
     private string deviceName = string.Empty;
     private ushort minFrequencyKhz = 100;

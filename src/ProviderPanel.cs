@@ -55,7 +55,7 @@ internal sealed class ProviderPanel : UserControl
 		this._session = value;
 		if (this._session != null)
 		{
-            this._session.lka(Session_BaudRateChanged);
+            this._session.AddOpened(Session_BaudRateChanged);
 		}
 
         this.UpdateButtons();

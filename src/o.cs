@@ -1,338 +1,3 @@
-internal sealed class FileSizeFilter : FilterBase
-{
-	internal Ionic.ComparisonOperator Operator;
-
-	internal long Threshold;
-
-	public FileSizeFilter()
-	{
-	}
-
-	public override string ToString()
-	{
-		System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder(StringTable.Lookup(1231825684));
-		stringBuilder.Append(it.dwo(Operator)).Append(' ').Append(Threshold.ToString());
-		return stringBuilder.ToString();
-	}
-
-	/// <summary>
-	/// The size is read from disk, so a file that does not exist raises an exception here rather
-	/// than failing the match.
-	/// </summary>
-	internal override bool Matches(string fileName)
-	{
-		System.IO.FileInfo fileInfo = new System.IO.FileInfo(fileName);
-		return CompareSize(fileInfo.Length);
-	}
-
-	private bool CompareSize(long size)
-	{
-		bool result = false;
-		switch (Operator)
-		{
-			case Ionic.ComparisonOperator.GreaterThanOrEqualTo:
-				result = size >= Threshold;
-				break;
-			case Ionic.ComparisonOperator.GreaterThan:
-				result = size > Threshold;
-				break;
-			case Ionic.ComparisonOperator.LesserThanOrEqualTo:
-				result = size <= Threshold;
-				break;
-			case Ionic.ComparisonOperator.LesserThan:
-				result = size < Threshold;
-				break;
-			case Ionic.ComparisonOperator.EqualTo:
-				result = size == Threshold;
-				break;
-			case Ionic.ComparisonOperator.NotEqualTo:
-				result = size != Threshold;
-				break;
-			// Any operator outside the six comparisons is rejected rather than treated as no
-			// match.
-			default:
-				throw new System.ArgumentException(StringTable.Lookup(1231825688));
-		}
-
-		return result;
-	}
-
-	internal override bool Matches(EntryAttributes entry)
-	{
-		return CompareSize(entry.feh());
-	}
-}
-internal sealed class UnblockMessage : MessageHandlerBase
-{
-	private byte[] payload;
-
-	private ulong startTick;
-
-	private ulong endTick;
-
-	[System.Runtime.CompilerServices.SpecialName]
-	public override SftpPacketType __nddb2eacc7ff52db6551661d3()
-	{
-		return SftpPacketType.Unblock;
-	}
-
-	public UnblockMessage(uint protocolVersion, uint requestId, byte[] data, ulong start, ulong end, System.Action<ErrorInfo> errorHandler)
-		: base(protocolVersion, requestId, errorHandler)
-	{
-		SetPayload(data);
-		SetStartTick(start);
-		SetEndTick(end);
-	}
-
-	public byte[] GetPayload()
-	{
-		return payload;
-	}
-
-	private void SetPayload(byte[] value)
-	{
-		payload = value;
-	}
-
-	public ulong GetStartTick()
-	{
-		return startTick;
-	}
-
-	private void SetStartTick(ulong value)
-	{
-		startTick = value;
-	}
-
-	public ulong GetEndTick()
-	{
-		return endTick;
-	}
-
-	private void SetEndTick(ulong value)
-	{
-		endTick = value;
-	}
-
-	[System.Runtime.CompilerServices.SpecialName]
-	protected override int GetHeaderLength()
-	{
-		// The header adds a 4-byte length prefix and the payload bytes, then two 8-byte tick
-		// values. For example, a 6-byte payload adds 4 + 6 + 8 + 8 = 26 bytes to the base length.
-		return base.GetHeaderLength() + 4 + GetPayload().Length + 8 + 8;
-	}
-
-	/// <summary>
-	/// Fields are read back in the same order WriteTag writes them: payload, start tick, end tick.
-	/// Changing one order without the other shifts every field.
-	/// </summary>
-	protected override void ResetState()
-	{
-		base.ResetState();
-		SetPayload(deg());
-		SetStartTick(dee());
-		SetEndTick(dee());
-	}
-
-	protected override void WriteTag()
-	{
-		base.WriteTag();
-		dek(GetPayload());
-		dej(GetStartTick());
-		dej(GetEndTick());
-	}
-}
-internal abstract class BidirectionalCodec : CodecBase, System.IDisposable
-{
-	private readonly StreamCodec encoder;
-
-	private readonly StreamCodec decoder;
-
-	private System.IO.MemoryStream encodeBuffer;
-
-	private System.IO.MemoryStream decodeBuffer;
-
-	private bool enabled;
-
-	private MessageVisitor listener;
-
-	private bool disposed;
-
-	protected BidirectionalCodec()
-	{
-		encodeBuffer = new System.IO.MemoryStream();
-		decodeBuffer = new System.IO.MemoryStream();
-		encoder = new StreamCodec(encodeBuffer, CodecMode.Encode);
-		decoder = new StreamCodec(decodeBuffer, CodecMode.Decode);
-	}
-
-	protected bool IsEnabled()
-	{
-		return enabled;
-	}
-
-	protected void SetEnabled(bool value)
-	{
-		enabled = value;
-	}
-
-	protected MessageVisitor GetListener()
-	{
-		return listener;
-	}
-
-	private void SetListener(MessageVisitor value)
-	{
-		listener = value;
-	}
-
-	public virtual void AttachListener(MessageVisitor visitor)
-	{
-		SetListener(visitor);
-	}
-
-	public virtual byte[] Encode(byte[] data)
-	{
-		return Encode(data, 0, data.Length);
-	}
-
-	/// <summary>
-	/// When the codec is disabled the data passes through unchanged. For a whole array the same
-	/// instance is returned, so a caller that changes the result also changes its input.
-	/// </summary>
-	public virtual byte[] Encode(byte[] data, int offset, int count)
-	{
-		if (IsEnabled())
-		{
-			// The shared buffer is emptied first so output from an earlier call does not leak in.
-			// ToArray copies, so the result stays valid after the buffer is reused.
-			encodeBuffer.SetLength(0L);
-			encoder.ltl(data, offset, count);
-			return encodeBuffer.ToArray();
-		}
-		if (offset == 0 && count == data.Length)
-		{
-			return data;
-		}
-		byte[] array = new byte[count];
-		System.Buffer.BlockCopy(data, offset, array, 0, count);
-		return array;
-	}
-
-	public virtual byte[] Decode(byte[] data)
-	{
-		return Decode(data, 0, data.Length);
-	}
-
-	public virtual byte[] Decode(byte[] data, int offset, int count)
-	{
-		if (IsEnabled())
-		{
-			decodeBuffer.SetLength(0L);
-			decoder.ltl(data, offset, count);
-			return decodeBuffer.ToArray();
-		}
-		if (offset == 0 && count == data.Length)
-		{
-			return data;
-		}
-		byte[] array = new byte[count];
-		System.Buffer.BlockCopy(data, offset, array, 0, count);
-		return array;
-	}
-
-	public void Dispose()
-	{
-		ReleaseResources(disposing: true);
-		System.GC.SuppressFinalize(this);
-	}
-
-	/// <summary>
-	/// Only managed streams are held, so the finalizer path, where disposing is false, releases
-	/// nothing. The disposed flag makes repeated Dispose calls harmless.
-	/// </summary>
-	protected virtual void ReleaseResources(bool disposing)
-	{
-		if (!disposed && disposing)
-		{
-			encodeBuffer?.Dispose();
-			encodeBuffer = null;
-			decodeBuffer?.Dispose();
-			decodeBuffer = null;
-			disposed = true;
-		}
-	}
-
-	~BidirectionalCodec()
-	{
-		ReleaseResources(disposing: false);
-	}
-}
-internal sealed class FStatMessage : MessageHandlerBase
-{
-	private readonly System.Action<StatResponse> statusHandler;
-
-	private byte[] payload;
-
-	[System.Runtime.CompilerServices.SpecialName]
-	public override SftpPacketType __nddb2eacc7ff52db6551661d3()
-	{
-		return SftpPacketType.FStat;
-	}
-
-	public FStatMessage(uint protocolVersion, uint requestId, byte[] data, System.Action<StatResponse> statusAction, System.Action<ErrorInfo> errorHandler)
-		: base(protocolVersion, requestId, errorHandler)
-	{
-		SetPayload(data);
-		statusHandler = statusAction;
-	}
-
-	public byte[] GetPayload()
-	{
-		return payload;
-	}
-
-	private void SetPayload(byte[] value)
-	{
-		payload = value;
-	}
-
-	[System.Runtime.CompilerServices.SpecialName]
-	protected override int GetHeaderLength()
-	{
-		// The header adds a 4-byte length prefix plus the payload bytes. For example, a 10-byte
-		// payload adds 14 bytes.
-		return base.GetHeaderLength() + 4 + GetPayload().Length;
-	}
-
-	protected override void ResetState()
-	{
-		base.ResetState();
-		SetPayload(deg());
-	}
-
-	protected override void WriteTag()
-	{
-		base.WriteTag();
-		dek(GetPayload());
-	}
-
-	/// <summary>
-	/// A StatResponse goes to the stat callback; every other reply, including errors, falls through
-	/// to the base handling.
-	/// </summary>
-	public override void __n09e28948ed6bcecec7988601(MessageBase message)
-	{
-		if (message is StatResponse obj)
-		{
-			statusHandler(obj);
-		}
-		else
-		{
-			base.__n09e28948ed6bcecec7988601(message);
-		}
-	}
-}
 internal sealed class RecordStore
 {
 	private System.EventHandler changed;
@@ -345,7 +10,7 @@ internal sealed class RecordStore
 
 	public RecordStore()
 	{
-		Record.obv(this);
+		Record.SetLog(this);
 	}
 
 	public void AddChanged(System.EventHandler handler)
@@ -380,7 +45,7 @@ internal sealed class RecordStore
 		}
 	}
 
-	private void OnChanged(Channel args)
+	private void OnChanged(LogEventArgs args)
 	{
 		// Errors reach subscribers as change events carrying a Channel. Without subscribers they
 		// are dropped.
@@ -467,17 +132,17 @@ internal sealed class RecordStore
 					// Each record produces two lines: this summary line, and below it one line of
 					// its point values joined by the separator. Numbers use the invariant culture
 					// so the decimal mark does not depend on the machine's locale.
-					streamWriter.WriteLine(record.obx().ToShortDateString() + separator.ToString() + record.obx().ToString(StringTable.Lookup(1231841551)) + separator.ToString() + record.oby().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.ocd() + separator.ToString() + record.ocb().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.occ().ToString(StringTable.Lookup(1231841293), System.Globalization.CultureInfo.InvariantCulture));
+					streamWriter.WriteLine(record.GetCreatedAt().ToShortDateString() + separator.ToString() + record.GetCreatedAt().ToString(StringTable.Lookup(1231841551)) + separator.ToString() + record.GetPeriod().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.GetFrequency() + separator.ToString() + record.GetScale().ToString(StringTable.Lookup(1231841297), System.Globalization.CultureInfo.InvariantCulture) + separator.ToString() + record.GetGain().ToString(StringTable.Lookup(1231841293), System.Globalization.CultureInfo.InvariantCulture));
 					string text = string.Empty;
 					// A record with no points still writes an empty line, so the file keeps two
 					// lines per record.
-					for (ushort num = 0; num < record.obz(); num++)
+					for (ushort num = 0; num < record.GetBitCount(); num++)
 					{
 						if (num != 0)
 						{
 							text += separator.ToString();
 						}
-						text += record.ocl(num).ToString();
+						text += record.GetBit(num).ToString();
 					}
 					streamWriter.WriteLine(text);
 				}
@@ -519,26 +184,26 @@ internal sealed class RecordStore
 				text = string.Empty;
 				System.Data.DataRow dataRow = dataSet.Tables[StringTable.Lookup(1231864776)].NewRow();
 				dataRow[StringTable.Lookup(1231895609)] = GetRowKind();
-				if (records[i].ocf() != null)
+				if (records[i].GetDescription() != null)
 				{
-					dataRow[StringTable.Lookup(1231895595)] = records[i].ocf();
+					dataRow[StringTable.Lookup(1231895595)] = records[i].GetDescription();
 				}
 				else
 				{
 					dataRow[StringTable.Lookup(1231895595)] = string.Empty;
 				}
-				dataRow[StringTable.Lookup(1231895583)] = records[i].obx();
-				dataRow[StringTable.Lookup(1231895565)] = records[i].obz();
-				dataRow[StringTable.Lookup(1231895672)] = records[i].oby();
-				dataRow[StringTable.Lookup(1231895639)] = records[i].ocb();
-				dataRow[StringTable.Lookup(1231895640)] = records[i].ocd();
-				dataRow[StringTable.Lookup(1231895717)] = records[i].occ();
+				dataRow[StringTable.Lookup(1231895583)] = records[i].GetCreatedAt();
+				dataRow[StringTable.Lookup(1231895565)] = records[i].GetBitCount();
+				dataRow[StringTable.Lookup(1231895672)] = records[i].GetPeriod();
+				dataRow[StringTable.Lookup(1231895639)] = records[i].GetScale();
+				dataRow[StringTable.Lookup(1231895640)] = records[i].GetFrequency();
+				dataRow[StringTable.Lookup(1231895717)] = records[i].GetGain();
 				// The index column is left unset for records without points. On load it reads as
 				// DBNull and maps to a null entry in the index list.
-				if (records[i].ocj() > 0)
+				if (records[i].GetPulseCount() > 0)
 				{
 					int j;
-					for (j = 0; j < records[i].ocj(); j++)
+					for (j = 0; j < records[i].GetPulseCount(); j++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
@@ -553,149 +218,149 @@ internal sealed class RecordStore
 					dataRow[StringTable.Lookup(1231895692)] = text;
 				}
 				text = string.Empty;
-				for (int k = 0; k < records[i].obd.Length; k++)
+				for (int k = 0; k < records[i].Bits.Length; k++)
 				{
 					if (!string.IsNullOrEmpty(text))
 					{
-						text = text + StringTable.Lookup(1231896017) + records[i].obd[k];
+						text = text + StringTable.Lookup(1231896017) + records[i].Bits[k];
 					}
 					else
 					{
-						text += records[i].obd[k];
+						text += records[i].Bits[k];
 					}
 				}
 				dataRow[StringTable.Lookup(1231895782)] = text;
 				text = string.Empty;
 				// A null array leaves its column unset rather than empty, and LoadXml keeps those
 				// columns null.
-				if (records[i].obu != null)
+				if (records[i].RunStarts != null)
 				{
-					for (int l = 0; l < records[i].obu.Length; l++)
+					for (int l = 0; l < records[i].RunStarts.Length; l++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obu[l];
+							text = text + StringTable.Lookup(1231896017) + records[i].RunStarts[l];
 						}
 						else
 						{
-							text += records[i].obu[l];
+							text += records[i].RunStarts[l];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895767)] = text;
 				}
 				text = string.Empty;
-				if (records[i].obt != null)
+				if (records[i].RunValues != null)
 				{
-					for (int m = 0; m < records[i].obt.Length; m++)
+					for (int m = 0; m < records[i].RunValues.Length; m++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obt[m];
+							text = text + StringTable.Lookup(1231896017) + records[i].RunValues[m];
 						}
 						else
 						{
-							text += records[i].obt[m];
+							text += records[i].RunValues[m];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895749)] = text;
 				}
 				text = string.Empty;
-				if (records[i].obe != null)
+				if (records[i].Symbols != null)
 				{
-					for (int n = 0; n < records[i].obe.Length; n++)
+					for (int n = 0; n < records[i].Symbols.Length; n++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obe[n];
+							text = text + StringTable.Lookup(1231896017) + records[i].Symbols[n];
 						}
 						else
 						{
-							text += records[i].obe[n];
+							text += records[i].Symbols[n];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895871)] = text;
 				}
 				text = string.Empty;
-				if (records[i].obf != null)
+				if (records[i].Positions != null)
 				{
-					for (int num2 = 0; num2 < records[i].obf.Length; num2++)
+					for (int num2 = 0; num2 < records[i].Positions.Length; num2++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obf[num2];
+							text = text + StringTable.Lookup(1231896017) + records[i].Positions[num2];
 						}
 						else
 						{
-							text += records[i].obf[num2];
+							text += records[i].Positions[num2];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895853)] = text;
 				}
 				text = string.Empty;
-				if (records[i].obg != null)
+				if (records[i].Labels != null)
 				{
-					for (int num3 = 0; num3 < records[i].obg.Length; num3++)
+					for (int num3 = 0; num3 < records[i].Labels.Length; num3++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obg[num3];
+							text = text + StringTable.Lookup(1231896017) + records[i].Labels[num3];
 						}
 						else
 						{
-							text += records[i].obg[num3];
+							text += records[i].Labels[num3];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895814)] = text;
 				}
 				text = string.Empty;
-				if (records[i].obh != null)
+				if (records[i].LabelPositions != null)
 				{
-					for (int num4 = 0; num4 < records[i].obh.Length; num4++)
+					for (int num4 = 0; num4 < records[i].LabelPositions.Length; num4++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].obh[num4];
+							text = text + StringTable.Lookup(1231896017) + records[i].LabelPositions[num4];
 						}
 						else
 						{
-							text += records[i].obh[num4];
+							text += records[i].LabelPositions[num4];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895925)] = text;
 				}
 				// Only the four known encodings are written. Any other value leaves the column
 				// unset, and LoadXml then falls back to its default encoding text.
-				if (records[i].odb() == Record.RecordEncoding.PT2264)
+				if (records[i].GetChip() == Record.RecordEncoding.Pt2264)
 				{
-					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.PT2264.ToString();
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.Pt2264.ToString();
 				}
-				else if (Record.RecordEncoding.HT12 == records[i].odb())
+				else if (Record.RecordEncoding.Ht12 == records[i].GetChip())
 				{
-					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.HT12.ToString();
+					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.Ht12.ToString();
 				}
-				else if (Record.RecordEncoding.EXTERNAL == records[i].odb())
+				else if (Record.RecordEncoding.EXTERNAL == records[i].GetChip())
 				{
 					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.EXTERNAL.ToString();
 				}
-				else if (Record.RecordEncoding.NONE == records[i].odb())
+				else if (Record.RecordEncoding.NONE == records[i].GetChip())
 				{
 					dataRow[StringTable.Lookup(1231895919)] = Record.RecordEncoding.NONE.ToString();
 				}
 				dataSet.Tables[StringTable.Lookup(1231864776)].Rows.Add(dataRow);
 				// Point rows are added after their record row, so the running ids match the index
 				// list built above.
-				if (records[i].ocj() <= 0)
+				if (records[i].GetPulseCount() <= 0)
 				{
 					continue;
 				}
-				for (int num5 = 0; num5 < records[i].ocj(); num5++)
+				for (int num5 = 0; num5 < records[i].GetPulseCount(); num5++)
 				{
 					System.Data.DataRow dataRow2 = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
 					dataRow2[StringTable.Lookup(1231895885)] = num;
 					dataRow2[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
-					dataRow2[StringTable.Lookup(1231844084)] = records[i].obj[num5].gmg();
-					dataRow2[StringTable.Lookup(1231844092)] = records[i].obj[num5].gmi();
-					dataRow2[StringTable.Lookup(1231895981)] = records[i].obj[num5].gmk();
+					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[num5].gmg();
+					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[num5].gmi();
+					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[num5].gmk();
 					dataRow2[StringTable.Lookup(1231895952)] = string.Empty;
 					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(dataRow2);
 					num++;
@@ -862,34 +527,34 @@ internal sealed class RecordStore
 					// The record is built before the encoding and arrays are applied. An unknown
 					// encoding text leaves whatever encoding the constructor sets.
 					Record record = new Record(num2, num3, num, num4, num5);
-					record.obl = ldt;
-					if (text == Record.RecordEncoding.PT2264.ToString())
+					record.CreatedAt = ldt;
+					if (text == Record.RecordEncoding.Pt2264.ToString())
 					{
-						record.oda(Record.RecordEncoding.PT2264);
+						record.SetChip(Record.RecordEncoding.Pt2264);
 					}
-					else if (text == Record.RecordEncoding.HT12.ToString())
+					else if (text == Record.RecordEncoding.Ht12.ToString())
 					{
-						record.oda(Record.RecordEncoding.HT12);
+						record.SetChip(Record.RecordEncoding.Ht12);
 					}
 					else if (text == Record.RecordEncoding.EXTERNAL.ToString())
 					{
-						record.oda(Record.RecordEncoding.EXTERNAL);
+						record.SetChip(Record.RecordEncoding.EXTERNAL);
 					}
 					else if (text == Record.RecordEncoding.NONE.ToString())
 					{
-						record.oda(Record.RecordEncoding.NONE);
+						record.SetChip(Record.RecordEncoding.NONE);
 					}
 					if (array2 != null)
 					{
-						record.obu = array2;
+						record.RunStarts = array2;
 					}
-					record.obd = areaID;
-					record.obt = array7;
-					record.obe = array6;
-					record.obf = alarmLevel;
-					record.obg = presetFrequency;
-					record.obh = speed;
-					record.ocg(lastEditor);
+					record.Bits = areaID;
+					record.RunValues = array7;
+					record.Symbols = array6;
+					record.Positions = alarmLevel;
+					record.Labels = presetFrequency;
+					record.LabelPositions = speed;
+					record.SetDescription(lastEditor);
 					AddRecord(record);
 				}
 			}
@@ -909,7 +574,7 @@ internal sealed class RecordStore
 						// Each stored index is used as a position in the point table's row order.
 						// This relies on SaveXml writing the point rows in id order.
 						System.Data.DataRow dataRow2 = array3[list[j][k]];
-						records[j].oci((float)dataRow2[StringTable.Lookup(1231844084)], (float)dataRow2[StringTable.Lookup(1231844092)], (string)dataRow2[StringTable.Lookup(1231895981)]);
+						records[j].AddPulse((float)dataRow2[StringTable.Lookup(1231844084)], (float)dataRow2[StringTable.Lookup(1231844092)], (string)dataRow2[StringTable.Lookup(1231895981)]);
 					}
 				}
 			}
@@ -974,6 +639,6 @@ internal sealed class RecordStore
 
 	public void ReportError(string message)
 	{
-		OnChanged(new Channel(message));
+		OnChanged(new LogEventArgs(message));
 	}
 }
