@@ -29,7 +29,8 @@ internal sealed partial class DeviceSession : IDisposable
 	/// The reply handler: takes what the worker passed on and turns it into the session's state.
 	/// Sweeps go to the stored series, a configuration sets the range, a page goes to the page
 	/// store, a flash block ('C' 'b') goes to Bands and sets the response flag, a key ('C' 'c')
-	/// becomes the handshake key. reply is the last text reply. With all, everything waiting is
+	/// becomes the handshake key, and a text reply is logged (the last message). reply is the last
+	/// text reply. With all, everything waiting is
 	/// taken; without, it stops after the first text reply. Returns whether anything came.
 	/// </summary>
 	public bool ReadResponse(bool all, out string reply)
@@ -70,6 +71,7 @@ internal sealed partial class DeviceSession : IDisposable
 				else
 				{
 					reply = text;
+					WriteLog(text, false);
 					if (!all)
 					{
 						break;
