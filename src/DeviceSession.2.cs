@@ -1299,7 +1299,7 @@ internal sealed partial class DeviceSession : IDisposable
 		int column = 0;
 		while (position < block.Length)
 		{
-			column = (byte)(position % rowSize);
+			column = position % rowSize;
 			if (column == 0)
 			{
 				// A nonzero marker means the row is bad; the whole row is skipped and counted as
@@ -1344,9 +1344,9 @@ internal sealed partial class DeviceSession : IDisposable
 				Sweep sweep = new Sweep(entry.Length() / 1000.0, entry.Crc() / 1000000.0, ref values, this.lastRecordTime);
 				this.measurements.Add(sweep);
 				this.lastRecordTime = this.lastRecordTime.Add(interval);
-				// Skips the padding; with rowSize 128 and 112 values this is 128 % 114 = 14 bytes,
-				// which only lands on the next row start when the padding is exactly that long.
-				position += rowSize % (valueCount + 2);
+				// Skips the padding to the next row start; with rowSize 128 and 112 values this is
+				// 14 bytes.
+				position += rowSize - (valueCount + 2);
 			}
 		}
 		bool flag = this.measurements.Count > 0;

@@ -419,7 +419,11 @@ internal sealed partial class DeviceSession : IDisposable
 					double degrees = Convert.ToDouble(longitude.Substring(0, degreesLength), CultureInfo.InvariantCulture);
 					double minutes = Convert.ToDouble(longitude.Substring(degreesLength, longitude.Length - degreesLength - 1), CultureInfo.InvariantCulture);
 					longitudeValue = degrees + minutes / 60.0;
-					longitudeValue *= -1.0;
+					// West of Greenwich is negative.
+					if (longitude.EndsWith("W"))
+					{
+						longitudeValue *= -1.0;
+					}
 					if (longitudeValue > maxLongitude || longitudeValue < -1.0 * maxLongitude)
 					{
 						valid = false;

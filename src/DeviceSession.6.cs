@@ -27,7 +27,7 @@ internal sealed partial class DeviceSession : IDisposable
 
 	/// <summary>
 	/// The reply handler: takes what the worker passed on and turns it into the session's state.
-	/// Sweeps go to the stored series, a configuration sets the range, a page goes to the page
+	/// Sweeps go to the stored series and give the peak position, a configuration sets the range, a page goes to the page
 	/// store, a flash block ('C' 'b') goes to Bands and sets the response flag, a key ('C' 'c')
 	/// becomes the handshake key, and a text reply is logged (the last message). reply is the last
 	/// text reply. With all, everything waiting is
@@ -44,12 +44,13 @@ internal sealed partial class DeviceSession : IDisposable
 			if (item is Sweep sweep)
 			{
 				counter.TryAdd(sweep, false);
+				currentPosition = sweep.GetFrequency(sweep.GetPeakIndex());
 			}
 			else if (item is Command command)
 			{
-				speed = (ushort)command.GetMaxIndex();
+				frequencyMhz = command.StartFrequency;
 				bandwidth = command.GetStepFrequency();
-				frequencyMhz = command.StartFrequency + bandwidth * speed / 2;
+				speed = (ushort)command.GetMaxIndex();
 			}
 			else if (item is Page page)
 			{

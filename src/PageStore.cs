@@ -59,9 +59,9 @@ internal sealed class PageStore
     /// </summary>
     public bool IsFull()
     {
-        // A full store has pages in slots 1 through 64000. Slot 64000 is one past the end of the
-        // 64000-element array unless Grow has been called.
-        return this.storeWord >= 64000;
+        // A full store has pages in slots 1 through the array's last slot (63999 unless Grow has
+        // been called).
+        return this.storeWord >= waveStore.Length - 1;
     }
 
     public void Grow(int bytes)

@@ -792,7 +792,8 @@ internal sealed partial class Record
         PulseKind[] act;
         bool failed = false;
 
-        b = 0;
+        // Pairs follow the sync pulse at 0.
+        b = 1;
 
         int count;
 
@@ -816,7 +817,8 @@ internal sealed partial class Record
         {
             if ((b + 1) < count)
             {
-                if (result.Count <= 11)
+                // The sync marker and up to 12 symbols.
+                if (result.Count <= 12)
                 {
                     if (act[b] == PulseKind.C && act[b + 1] == PulseKind.CW)
                     {

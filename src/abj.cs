@@ -448,7 +448,7 @@ internal sealed partial class DeviceSession : IDisposable
 
 		bool result = false;
 		Buffer2<byte> header = buffer.ReadSegment(4, true).ToBuffer();
-		if (header != null && header[1] == 83 || header[1] == 115 || header[1] == 122)
+		if (header != null && (header[1] == 83 || header[1] == 115 || header[1] == 122))
 		{
 			result = true;
 			ushort pointCount = header[2];
@@ -742,7 +742,7 @@ internal sealed partial class DeviceSession : IDisposable
 						}
 
 						SegmentPair partialData;
-						if (lastCommand != null && buffer.Count() > 50 && buffer.TryReadSegments(out partialData, available, headerLength, true))
+						if (lastCommand != null && buffer.Count() > 50 && buffer.TryReadSegments(out partialData, available + headerLength, headerLength, true))
 						{
 							try
 							{

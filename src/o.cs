@@ -604,7 +604,7 @@ internal sealed class RecordStore
 	public bool IsFull()
 	{
 		// Capacity is 10240 slots, which fits in the ushort returned by GetCount.
-		return lastIndex >= 10240;
+		return lastIndex >= records.Length - 1;
 	}
 
 	public void Clear()
