@@ -907,6 +907,12 @@ internal sealed partial class DeviceSession : IDisposable
                             }
                         }
                     }
+
+                    // A poll that brought nothing waits too, so an idle link does not keep a core busy.
+                    if (!received)
+                    {
+                        Thread.Sleep(2);
+                    }
                 }
                 else
                 {
