@@ -275,6 +275,9 @@ public class DeviceTests
 		try
 		{
 			Assert.Equal(DeviceSession.MeasureResult.OK, session.AlignLevel());
+			session.SetSlewLow(175);
+			Assert.Equal(DeviceSession.MeasureResult.OK, session.TuneBaseIndex(540000, 112, out double offset));
+			Assert.Equal(2.0, offset, 3);
 			// A peak 20 kHz off cannot be pulled in (the device ignores the trim codes here), so
 			// the search steps the code to its bound and gives up.
 			peak = 540.020;
