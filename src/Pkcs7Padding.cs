@@ -6,13 +6,13 @@ internal sealed class Pkcs7Padding : PaddingBase
 	{
 	}
 
-	public override byte[] Pad(int blockSize, byte[] data, int offset, int count)
+	public override byte[] Transform(int blockSize, byte[] data, int offset, int count)
 	{
 		int padLength = blockSize - count % blockSize;
-		return jtr(data, offset, count, padLength);
+		return Transform(data, offset, count, padLength);
 	}
 
-	public override byte[] Pad(byte[] data, int offset, int count, int padLength)
+	public override byte[] Transform(byte[] data, int offset, int count, int padLength)
 	{
 		byte[] result = new byte[count + padLength];
 		System.Buffer.BlockCopy(data, offset, result, 0, count);

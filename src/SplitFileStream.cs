@@ -266,7 +266,7 @@ sealed class SplitFileStream : Stream
         {
             try
             {
-                tempPath = Path.Combine(Path.GetDirectoryName(GetCurrentPath()), FileNames.GetRandomFileName());
+                tempPath = Path.Combine(Path.GetDirectoryName(GetCurrentPath()), FileNames.GenerateTempFileName());
                 File.Move(GetCurrentPath(), tempPath);
             }
             catch (IOException)

@@ -25,6 +25,6 @@ internal sealed class TruncatedHmacSha1 : HMACSHA1
     /// </summary>
     protected override byte[] HashFinal()
 	{
-		return ArgumentChecks.eua(base.HashFinal(), this.HashSize / 8);
+		return ArgumentChecks.Truncate(base.HashFinal(), this.HashSize / 8);
 	}
 }
