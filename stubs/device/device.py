@@ -5,7 +5,7 @@
 # what it is asked on standard input: "text <line>" sends the line and CR LF, "hex <bytes>" sends
 # the bytes. It does not answer by itself. Run it as root (it writes /dev and /etc/mono/registry);
 # start the program with LD_PRELOAD=stubs/device/ptyserial.so (see README).
-import os, select, sys, termios, tty
+import os, select, shutil, sys, tty
 
 PORT = sys.argv[1] if len(sys.argv) > 1 else '/dev/ttyUSB9'
 REGISTRY = '/etc/mono/registry/LocalMachine/1231889840'
@@ -37,3 +37,4 @@ try:
             os.write(master, body.encode('latin-1') + b'\r\n' if kind == 'text' else bytes.fromhex(body))
 finally:
     os.remove(PORT)
+    shutil.rmtree(device)
