@@ -58,8 +58,6 @@ internal class Alignments : Control
 	public bool IsLeftSideHovered { get; private set; }
 	public bool IsRightSidePressed { get; private set; }
 	public bool IsRightSideHovered { get; private set; }
-	public bool IsButtonOnLeftSide => ButtonValue <= 0;
-	public bool IsButtonOnRightSide => ButtonValue >= Width - renderer.GetScrollPosition();
 	public string OnText { get; set; } = "";
 	public string OffText { get; set; } = "";
 	public Font OnFont { get; set; }

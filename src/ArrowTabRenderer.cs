@@ -117,8 +117,8 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 	}
 
 	/// <summary>
-	/// Only the most recent clip path is disposed here. Earlier ones replaced by PaintTrack are
-	/// left to the finalizer.
+	/// Disposes the current clip path. Earlier ones are disposed by PaintTrack as it replaces
+	/// them.
 	/// </summary>
 	public void Dispose()
 	{
@@ -406,7 +406,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			g.SetClip(outerPath);
 			Brush fillBrush;
 			// Every colour goes through the same test: greyed only when the owner is disabled and
-			// GrayscaleWhenDisabled is set. A disabled control without the flag keeps full colour.
+			// GrayWhenDisabled is set. A disabled control without the flag keeps full colour.
 			Color color = (!GetOwner().Enabled && GetOwner().GrayWhenDisabled) ? ColorExtensions.ToGrayscale(GetBaseColor()) : GetBaseColor();
 			fillBrush = new SolidBrush(color);
 			try
@@ -441,7 +441,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 		// The inset of two pixels keeps section fills and the thumb inside the border ring. With
 		// bounds 0,0,60,20 the clip rectangle is 2,2,56,16.
 		Rectangle clipRect = new Rectangle(bounds.X + 2, bounds.Y + 2, bounds.Width - 4, bounds.Height - 4);
-		// The previous path is overwritten without being disposed. The other painters fall back to
+		// The previous path is disposed before it is replaced. The other painters fall back to
 		// plain rectangle clipping while this is still null, so they draw over the border if
 		// called first.
 		clipPath?.Dispose();
@@ -524,7 +524,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 			{
 				g.SetClip(contentRect);
 			}
-			// An image takes precedence; LeftText is drawn only when LeftImage is null.
+			// An image takes precedence; OnText is drawn only when OnSideImage is null.
 			if (GetOwner().OnSideImage != null)
 			{
 				Size imageSize = GetOwner().OnSideImage.Size;
@@ -940,7 +940,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 	public override Rectangle GetThumbBounds(int width)
 	{
 		// The thumb always spans the full owner height from y 0, with its x taken from
-		// ThumbPosition.
+		// ButtonValue.
 		Rectangle rectangle = new Rectangle(GetOwner().ButtonValue, 0, width, GetOwner().Height);
 		Rectangle result = rectangle;
 		return result;

@@ -869,7 +869,7 @@ internal sealed class BarSeries : SeriesBase
                 }
 
                 // Goes back and writes the header prefix again so that the number of sweeps
-                // actually saved replaces the value first written here from GetPartNumber. The
+                // actually saved replaces the value first written here from GetCount. The
                 // rewritten prefix must stay the same size in bytes as the first write, or the
                 // count will land in the wrong place.
                 outFileStream.Seek(0, SeekOrigin.Begin);    // Go to the start of buffer, write number of sweeps

@@ -484,8 +484,8 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		}
 		Rectangle clipRect = new Rectangle(bounds.X + 2, bounds.Y + 2, bounds.Width - 4, bounds.Height - 4);
 		// Kept for the section painters, which clip to it so their fills stay inside the two-pixel
-		// inset of the track. A new path replaces the field on every call without disposing the
-		// previous one, and it stays null until the track has been painted once.
+		// inset of the track. A new path replaces the field on every call, the previous one
+		// disposed first, and it stays null until the track has been painted once.
 		innerClipPath?.Dispose();
 		innerClipPath = CreateRoundedPath(clipRect, GetCornerRadius());
 	}
@@ -576,7 +576,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			if (GetOwner().OnSideScaleImageToFit)
 			{
 				Size fittedSize = GrayscaleHelper.FitSize(imageSize, new Size((int)contentRect.Width, (int)contentRect.Height));
-				// In the left section, Left alignment puts the image at the right end of the box,
+				// In the left section, Near alignment puts the image at the right end of the box,
 				// next to the thumb. Any other value that is not Center keeps it at the left end.
 				if (GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 				{
@@ -633,7 +633,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			else if (GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 			{
-				// Left alignment puts the text against the right end, matching the image rule
+				// Near alignment puts the text against the right end, matching the image rule
 				// above.
 				textX = (float)contentRect.X + (float)contentRect.Width - (float)textSize.Width;
 			}
@@ -822,7 +822,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		Color upperBottomColor = GetHighlightBottomColor();
 		Color lowerTop = GetLowerTopColor();
 		Color lowerBottom = GetLowerBottomColor();
-		// Active takes priority over pressed, so when both flags are set the active colours are
+		// Pressed takes priority over hovered, so when both flags are set the active colours are
 		// used. Grayscale is applied after this choice, so a disabled thumb still keeps the
 		// lightness of its state.
 		if (GetOwner().IsButtonPressed)
@@ -919,7 +919,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 				((IDisposable)borderBrush).Dispose();
 			}
 			g.ResetClip();
-			// A set ThumbImage always wins. Only when it is null does the checked state choose
+			// A set ButtonImage always wins. Only when it is null does the checked state choose
 			// between the checked and unchecked images. The alignment and stretch settings below
 			// follow the same rule.
 			Image image = GetOwner().ButtonImage ?? (GetOwner().Checked ? GetOwner().OnButtonImage : GetOwner().OffButtonImage);
@@ -1022,7 +1022,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 	public override Rectangle GetThumbBounds(int thumbWidth)
 	{
 		// The thumb always takes the owner's full height. Its horizontal place comes only from
-		// ThumbOffset, which this class never limits.
+		// ButtonValue, which this class never limits.
 		Rectangle rectangle = new Rectangle(GetOwner().ButtonValue, 0, thumbWidth, GetOwner().Height);
 		return rectangle;
 	}

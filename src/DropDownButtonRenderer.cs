@@ -6,8 +6,8 @@ using System.Drawing.Drawing2D;
 /// <summary>
 /// Paints the split button in three passes: PaintTrack draws the rounded body, the two section
 /// methods fill the left and right halves, and PaintThumb draws the centre knob. Colours are only
-/// greyed out when the owner is disabled and its qkw flag is set; a disabled owner without qkw
-/// keeps full colour.
+/// greyed out when the owner is disabled and its GrayWhenDisabled flag is set; a disabled owner
+/// without GrayWhenDisabled keeps full colour.
 /// </summary>
 internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 {
@@ -458,7 +458,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			((IDisposable)brush2).Dispose();
 		}
 		gdi.ResetClip();
-		// Only an image (qlm) or a non-empty caption (qll) gets the content pass. If both are set,
+		// Only an image (OnSideImage) or a non-empty caption (OnText) gets the content pass. If both are set,
 		// the image wins and the caption is not drawn.
 		bool flag3 = base.GetOwner().OnSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OnText);
 		if (flag3)
@@ -488,7 +488,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 					// Otherwise it is drawn at its native size and may be cut off by the clip.
 					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
 					Size size3 = GrayscaleHelper.FitSize(size, size2);
-					// Center centres horizontally. Left places the content against the box's right
+					// Center centres horizontally. Near places the content against the box's right
 					// edge. Any other value leaves it at the box's left X.
 					bool flag6 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
 					if (flag6)
@@ -589,8 +589,9 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	}
 
 	/// <summary>
-	/// Mirror of PaintLeftSection for the right half. It uses the right image qld, the caption qlc,
-	/// the font qlb, the colour qla, and the alignment qlf, where Right means the far edge.
+	/// Mirror of PaintLeftSection for the right half. It uses the right image OffSideImage, the
+	/// caption OffText, the font OffFont, the colour OffForeColor, and the alignment
+	/// OffSideAlignment, where Far means the far edge.
 	/// </summary>
 	public override void PaintRightSection(Graphics gdi, Rectangle rect, int textRight)
 	{
@@ -1006,7 +1007,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	}
 
 	/// <summary>
-	/// Returns a rectangle at x = qmh on the owner, spanning the owner's full height, with the
+	/// Returns a rectangle at x = ButtonValue on the owner, spanning the owner's full height, with the
 	/// given width.
 	/// </summary>
 	public override Rectangle GetThumbBounds(int bodyWidth)

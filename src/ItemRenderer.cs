@@ -131,7 +131,7 @@ sealed class ItemRenderer : ControlPainter
                 // Narrows the existing fill clip, so content never paints over the border or into
                 // the right section.
                 graphics.IntersectClip(contentBounds);
-                // When an image is set it takes precedence and LeftText is not drawn.
+                // When an image is set it takes precedence and OnText is not drawn.
                 if (GetOwner().OnSideImage != null)
                 {
                     Size imageSize = GetOwner().OnSideImage.Size;

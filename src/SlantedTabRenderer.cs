@@ -169,7 +169,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
     /// <param name="tabBoundaries">The bounding rectangle of the area.</param>
     public override void PaintTrack(Graphics graphics, Rectangle tabBoundaries)
     {
-        // Greyed only when the owner is disabled and qkw is set; every paint method repeats this
+        // Greyed only when the owner is disabled and GrayWhenDisabled is set; every paint method repeats this
         // test.
         Color color = !GetOwner().Enabled && GetOwner().GrayWhenDisabled
             ? ColorExtensions.ToGrayscale(GetBorderColor()) : GetBorderColor();
@@ -316,7 +316,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
         // Drawing is limited to both the inner bounds and the widened bounds.
         graphics.IntersectClip(bounds);
 
-        // qks chooses within each pair. The fill uses an accent colour and the outline a disabled
+        // Checked chooses within each pair. The fill uses an accent colour and the outline a disabled
         // colour, whatever the owner's enabled state.
         Color backColor = GetOwner().Checked ? GetAccentFillColor() : GetAccentBorderColor();
         Color borderColor = GetOwner().Checked ? GetDisabledFillColor() : GetDisabledBorderColor();
@@ -340,7 +340,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
             graphics.FillPolygon(brush, corners);
         }
 
-        // qlo takes precedence over the image chosen by qks; the same precedence picks alignment
+        // ButtonImage takes precedence over the image chosen by Checked; the same precedence picks alignment
         // and scaling below.
         Image? image = GetOwner().ButtonImage ?? (GetOwner().Checked ? GetOwner().OnButtonImage : GetOwner().OffButtonImage);
         string text = GetOwner().Checked ? GetOwner().OnText : GetOwner().OffText;
@@ -525,7 +525,7 @@ internal sealed class SlantedTabRenderer : ControlPainter
     /// <inheritdoc/>
     public override Rectangle GetThumbBounds(int width)
     {
-        // Starts at qmh and spans the given width and the owner's full height.
+        // Starts at ButtonValue and spans the given width and the owner's full height.
         Rectangle result = new Rectangle(GetOwner().ButtonValue, 0, width, GetOwner().Height);
 
         return result;

@@ -528,7 +528,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					}
 					else
 					{
-						// For the left side, HorizontalAlignLeft moves the image to the far
+						// For the left side, Near alignment moves the image to the far
 						// (right) edge of the content rect. Other values leave it at the left
 						// edge.
 						alignFar = GetOwner().OnSideAlignment == Alignments.Alignment.Near;
@@ -1027,7 +1027,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 
 	public override Rectangle GetThumbBounds(int buttonWidth)
 	{
-		// The button always spans the owner's full height, starting at ButtonLeft.
+		// The button always spans the owner's full height, starting at ButtonValue.
 		Rectangle rect = new Rectangle(GetOwner().ButtonValue, 0, buttonWidth, GetOwner().Height);
 		Rectangle result = rect;
 		return result;

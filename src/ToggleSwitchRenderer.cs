@@ -698,12 +698,12 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         Alignments.IconAlign imageAlignment;
 
         // While a side is pressed, the knob moves 1 px toward the other side as press feedback.
-        // This applies only to the local bounds, not to GetThumbRectangle.
-        bool leftPressed = GetOwner().IsButtonOnLeftSide;
+        // This applies only to the local bounds, not to GetThumbBounds.
+        bool leftPressed = GetOwner().IsLeftSidePressed;
         if (leftPressed) {
             bounds.X = bounds.X + 1;
         } else {
-            bool rightPressed = GetOwner().IsButtonOnRightSide;
+            bool rightPressed = GetOwner().IsRightSidePressed;
             if (rightPressed) {
                 bounds.X = bounds.X - 1;
             }
@@ -722,12 +722,12 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
         var outlineClip = new Rectangle(bounds.Location, bounds.Size);
         outlineClip.Inflate(0, -1);
 
-        var clipLeftPressed = GetOwner().IsButtonOnLeftSide;
+        var clipLeftPressed = GetOwner().IsLeftSidePressed;
         if (clipLeftPressed) {
             outlineClip.X = outlineClip.X + outlineClip.Width / 2;
             outlineClip.Width = outlineClip.Width / 2;
         } else {
-            bool clipRightPressed = GetOwner().IsButtonOnRightSide;
+            bool clipRightPressed = GetOwner().IsRightSidePressed;
             if (clipRightPressed) {
                 outlineClip.Width = outlineClip.Width / 2;
             }
@@ -934,7 +934,7 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
     }
     /// <summary>
     /// Returns the owner height minus 2, so a 20 px tall switch gives 18. The same figure serves as
-    /// the thumb's side length (see GetThumbRectangle) and as the extra width the left section's
+    /// the thumb's side length (see GetThumbBounds) and as the extra width the left section's
     /// fill and lines reach past its bounds.
     /// </summary>
     public override int GetScrollPosition() {

@@ -47,7 +47,7 @@ internal sealed class RecordStore
 
 	private void OnChanged(LogEventArgs args)
 	{
-		// Errors reach subscribers as change events carrying a Channel. Without subscribers they
+		// Errors reach subscribers as change events carrying a LogEventArgs. Without subscribers they
 		// are dropped.
 		changed?.Invoke(this, args);
 	}
@@ -107,10 +107,8 @@ internal sealed class RecordStore
 	public bool ExportCsv(string fileName, char separator)
 	{
 		bool result = true;
-		if (lastIndex <= 0)
+		if (lastIndex < 0)
 		{
-			// Returns false when fewer than two records are held, since lastIndex is 0 for a
-			// single record; nothing is written in that case.
 			return false;
 		}
 		try

@@ -56,8 +56,10 @@ public class RecordTests
 		var record = new Record(0.5, 1.0, 4, 433920, 2f);
 		record.Bits[1] = 1;
 		Assert.True(store.AddRecord(record));
-		Assert.True(store.AddRecord(new Record(0.5, 1.0, 2, 433920, 2f)));
 		string file = Path.GetTempFileName();
+		Assert.True(store.ExportCsv(file, ';'));
+		Assert.Equal(4, File.ReadAllLines(file).Length);
+		Assert.True(store.AddRecord(new Record(0.5, 1.0, 2, 433920, 2f)));
 		Assert.True(store.ExportCsv(file, ';'));
 		string[] lines = File.ReadAllLines(file);
 		Assert.Equal(6, lines.Length);

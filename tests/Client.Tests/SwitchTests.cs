@@ -72,7 +72,7 @@ public class SwitchTests
 			sw.CheckedChanged += (s, e) => changes++;
 			sw.Press(5, 5);
 			Assert.True(sw.Checked);
-			Assert.True(sw.IsButtonOnRightSide);
+			Assert.NotEqual(0, sw.ButtonValue);
 			sw.Press(110, 10);
 			Assert.False(sw.Checked);
 			Assert.Equal(2, changes);
