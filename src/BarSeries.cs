@@ -1035,7 +1035,7 @@ internal sealed class BarSeries : SeriesBase
                             // ReadBounded clamps length to the bytes left in the file, so a larger
                             // stored length still writes only what is present.
                             byte[] packedData = ReadBounded(input, length);
-                            inMs.Write(packedData, 0, length);
+                            inMs.Write(packedData, 0, packedData.Length);
 
                             inMs.Position = 0;
                             GZipStream inputStr = new GZipStream(inMs, CompressionMode.Decompress);
