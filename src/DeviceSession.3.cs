@@ -252,9 +252,13 @@ internal sealed partial class DeviceSession : IDisposable
     /// </summary>
     public void ScanRegistryPorts()
     {
-        // OpenSubKey returns null when the key is missing, and GetSubKeyNames would then throw out
-        // of this method, because it is outside the per-entry try.
+        // OpenSubKey returns null when the key is missing, and the scan then returns early,
+        // because GetSubKeyNames is outside the per-entry try.
         var root = Registry.LocalMachine.OpenSubKey(StringTable.Lookup(1231889459), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
+        if (root == null)
+        {
+            return;
+        }
         var subKeyNames = root.GetSubKeyNames();
         WriteLog(StringTable.Lookup(1231889519) + subKeyNames.Length, false);
         foreach (var name in subKeyNames)
