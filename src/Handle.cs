@@ -262,6 +262,15 @@ internal sealed class Handle : Stream
         {
             return;
         }
+        if (!firstWriteDone)
+        {
+            if (!lastInput)
+            {
+                return;
+            }
+            InitializePools();
+            firstWriteDone = true;
+        }
         // The partial buffer is compressed synchronously on the caller's thread so the flushed
         // output includes it.
         if (currentlyFilling >= 0)
@@ -331,8 +340,8 @@ internal sealed class Handle : Stream
 
     public void ReleaseWorkers()
     {
-        pool = null;
         Dispose(true);
+        pool = null;
     }
 
     /// <summary>
