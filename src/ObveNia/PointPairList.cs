@@ -1120,7 +1120,7 @@ namespace ObveNia
 			int num2 = FindLastIndex(new Predicate<ChannelPoint>(filter.IsAtOrBelowMax));
 			if (num > num2)
 			{
-				num2 = num;
+				return null;
 			}
 
 			if (num >= 0 && num2 >= 0 && num <= num2)
