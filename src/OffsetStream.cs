@@ -47,7 +47,7 @@ internal sealed class OffsetStream : Stream, IDisposable
 
     public override long Length
     {
-        get { return innerStream.Length; }
+        get { return innerStream.Length - originalPosition; }
     }
 
     public override long Position
@@ -60,8 +60,10 @@ internal sealed class OffsetStream : Stream, IDisposable
 
     public override long Seek(long offset, SeekOrigin origin)
     {
-        // originalPosition is added for every origin.
-        return innerStream.Seek(originalPosition + offset, origin) - originalPosition;
+        // originalPosition is added only for a Begin origin.
+        if (origin == SeekOrigin.Begin)
+            offset += originalPosition;
+        return innerStream.Seek(offset, origin) - originalPosition;
     }
 
     public override void SetLength(long value)
