@@ -87,6 +87,7 @@ internal sealed class PasswordKey
     public void SetPassword(string value)
     {
         password = value;
+        derived = false;
 
         if (password != null)
         {
