@@ -309,10 +309,17 @@ internal abstract class PollingClient : IDisposable
     {
         ThrowIfDisposed();
         // Starting again while the session is connected is rejected. A session that exists but is
-        // not connected is replaced without being disposed here.
+        // not connected is detached and disposed before it is replaced.
         if (GetConnection() != null && GetConnection().IsConnected())
         {
             throw new InvalidOperationException(StringTable.Lookup(1231881434));
+        }
+        if (GetConnection() != null)
+        {
+            GetConnection().RemoveFinished(OnSessionFinished);
+            GetConnection().RemoveExited(OnSessionExited);
+            GetConnection().Dispose();
+            SetConnection(null);
         }
         OnStarting();
         // The session is created from the current source on every Start, so a restart after Stop
@@ -504,14 +511,15 @@ internal abstract class PollingClient : IDisposable
     {
         // Stop clears the session, so a tick that fires just before the timer is disposed sends
         // nothing.
-        if (GetConnection() == null) return;
+        IChannelSession session = GetConnection();
+        if (session == null) return;
         // TryEnter does not wait. A timer tick that arrives while a refresh or an earlier tick is
         // still sending is skipped, so polls never queue up behind a slow send.
         if (Monitor.TryEnter(syncObject))
         {
             try
             {
-                GetConnection().TrySendPacket(new PollRequest());
+                session.TrySendPacket(new PollRequest());
             }
             finally
             {
