@@ -45,7 +45,7 @@ internal sealed class ProfileData
 	/// </summary>
 	public float GetPrimary(int index)
 	{
-		if (index < 8001 && PrimaryValues != null && PrimaryValues.Length > index && PrimaryValues[index] != -1E+10f)
+		if (index >= 0 && index < 8001 && PrimaryValues != null && PrimaryValues.Length > index && PrimaryValues[index] != -1E+10f)
 		{
 			return PrimaryValues[index];
 		}
@@ -57,7 +57,7 @@ internal sealed class ProfileData
 	/// </summary>
 	public float GetSecondary(int index)
 	{
-		if (index < 8001 && SecondaryValues != null && SecondaryValues.Length > index && SecondaryValues[index] != -1E+10f)
+		if (index >= 0 && index < 8001 && SecondaryValues != null && SecondaryValues.Length > index && SecondaryValues[index] != -1E+10f)
 		{
 			return SecondaryValues[index];
 		}
