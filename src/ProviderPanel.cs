@@ -291,9 +291,9 @@ internal sealed class ProviderPanel : UserControl
 				{
 					foreach (string text2 in this._session.lgx())
 					{
-						if (text2.Replace(" [Default]", string.Empty) == this._itemCombo.SelectedValue.ToString())
+						if (text2.Replace(" [Default]", string.Empty) == this._itemCombo.SelectedValue.ToString().Replace(" [Default]", string.Empty))
 						{
-							platformToOpen = this._itemCombo.SelectedValue.ToString();
+							platformToOpen = text2.Replace(" [Default]", string.Empty);
 							break;
 						}
 					}
