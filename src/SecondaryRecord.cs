@@ -512,12 +512,15 @@ internal sealed class SecondaryRecord : Stream
         }
 
         // A faulted archive skips finishing the entry and writing the trailer.
-        if (disposing && !this.faulted)
+        if (disposing)
         {
-            this.FinishCurrentEntry();
-            // The trailer is built from every registered entry plus the comment, and its Zip64 use
-            // feeds UsesZip64.
-            this.directoryUsedZip64 = ZipWriter.WriteArchive(this.outputStream, this.entries.Values, 1u, this.archiveFormat, this.GetArchiveComment(), new ObjectAccessor(this));
+            if (!this.faulted)
+            {
+                this.FinishCurrentEntry();
+                // The trailer is built from every registered entry plus the comment, and its Zip64 use
+                // feeds UsesZip64.
+                this.directoryUsedZip64 = ZipWriter.WriteArchive(this.outputStream, this.entries.Values, 1u, this.archiveFormat, this.GetArchiveComment(), new ObjectAccessor(this));
+            }
             Stream inner = null;
             // The CountingStream wrapper added in Initialize is always disposed. The caller's
             // stream is closed only when leaveOpen is false.
