@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Linq;
@@ -39,6 +40,7 @@ internal sealed class SecureDataSetLoader
 				using (var dataStream = new MemoryStream(Decompress(decrypted)))
 				{
 					BinaryFormatter _bfio = new BinaryFormatter();
+					_bfio.Binder = new DataSetBinder();
 					m_ds = (DataSet)(_bfio.Deserialize(dataStream));
 				}
 			}
@@ -81,6 +83,27 @@ internal sealed class SecureDataSetLoader
 					return output.ToArray();
 				}
 			}
+		}
+	}
+	private sealed class DataSetBinder : SerializationBinder
+	{
+		private static readonly Type[] s_CoreTypes =
+		{
+			typeof(object), typeof(string), typeof(decimal), typeof(DateTime), typeof(TimeSpan),
+			typeof(DateTimeOffset), typeof(Guid), typeof(DBNull), typeof(Version),
+			typeof(System.Collections.ArrayList), typeof(System.Collections.Hashtable), typeof(System.Collections.BitArray)
+		};
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type t = Type.GetType(typeName + ", " + assemblyName, false);
+			Type e = t;
+			while (e != null && e.HasElementType)
+				e = e.GetElementType();
+			if (e != null && (e.IsPrimitive || Array.IndexOf(s_CoreTypes, e) >= 0
+				|| e.Assembly == typeof(DataSet).Assembly
+				|| (e.FullName == "System.UnitySerializationHolder" && e.Assembly == typeof(object).Assembly)))
+				return t;
+			throw new SerializationException("Type not permitted in data file: " + typeName);
 		}
 	}
 	private DataSet m_ds;
