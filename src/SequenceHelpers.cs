@@ -143,6 +143,6 @@ internal static class SequenceHelpers
 			ThrowHelper.ThrowArgumentOutOfRangeException();
 		}
 
-		return new Span<T>(_array_, start, length | int.MinValue);
+		return new Span<T>(_array_, start, length);
 	}
 }
