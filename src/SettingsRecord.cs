@@ -101,7 +101,7 @@ internal sealed class SettingsRecord : ChannelSettings
             base.WriteFields();
             dek(nameBytes);
             dej(IsEnabled());
-            dej(valueBytes);
-            dej(labelBytes);
+            dek(valueBytes);
+            dek(labelBytes);
     }
 }
