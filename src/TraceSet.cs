@@ -355,11 +355,11 @@ internal sealed class TraceSet : SeriesBase
 			for (ushort place = 0; place < traces[0].nwo(); place++)
 			{
 				double value = traces[(int)i].hom(place);
-				if (PowerMinVsFreq < value)
+				if (PowerMinVsFreq > value)
 				{
 					PowerMinVsFreq = value;
 				}
-				if (PowerMaxVsFreq > value)
+				if (PowerMaxVsFreq < value)
 				{
 					PowerMaxVsFreq = value;
 				}
