@@ -68,9 +68,8 @@ internal sealed class XmlMessageChannel : MessageTransport, IXmlDocumentProvider
         {
             // The 10 extra characters leave room for the length prefix.
             StringBuilder message = new StringBuilder(request.InnerXml.Length + 10);
-            // The prefix counts characters of InnerXml, matching how ProcessReceivedBytes slices
-            // chunks by character count.
-            message.AppendFormat(StringTable.Lookup(1231909167), request.InnerXml.Length);
+            // The prefix counts the UTF-8 bytes of InnerXml, as they are sent.
+            message.AppendFormat(StringTable.Lookup(1231909167), Encoding.UTF8.GetByteCount(request.InnerXml));
             message.Append(request.InnerXml);
             message.Append(StringTable.Lookup(1231909136));
             SendBytes(Encoding.UTF8.GetBytes(message.ToString()));
@@ -83,7 +82,7 @@ internal sealed class XmlMessageChannel : MessageTransport, IXmlDocumentProvider
             Wait(responseReceived, GetCount());
             response.LoadXml(responseText.ToString());
         }
-        if (numbered && request.SelectSingleNode(StringTable.Lookup(1231909065), namespaces).Value != sequenceNumber.ToString(CultureInfo.InvariantCulture))
+        if (numbered && response.SelectSingleNode(StringTable.Lookup(1231909065), namespaces).Value != sequenceNumber.ToString(CultureInfo.InvariantCulture))
         {
             throw new ProcessingException(StringTable.Lookup(1231909128));
         }
@@ -131,6 +130,9 @@ internal sealed class XmlMessageChannel : MessageTransport, IXmlDocumentProvider
         }
         if (lengthPrefixed)
         {
+            pendingText.Append(text);
+            text = pendingText.ToString();
+            pendingText.Clear();
             int position = 0;
             while (true)
             {
@@ -142,6 +144,10 @@ internal sealed class XmlMessageChannel : MessageTransport, IXmlDocumentProvider
                 // Each chunk is a header giving a length, followed by that many characters. E.g. a
                 // 5-character header at position 0 with length 120 moves position to 125.
                 int length = Convert.ToInt32(match.Groups[StringTable.Lookup(1231826639)].Value);
+                if (position + match.Index + match.Length + length > text.Length)
+                {
+                    break;
+                }
                 responseText.Append(text, position + match.Index + match.Length, length);
                 position += match.Index + match.Length + length;
             }
@@ -152,6 +158,7 @@ internal sealed class XmlMessageChannel : MessageTransport, IXmlDocumentProvider
                 responseReceived.Set();
                 return;
             }
+            pendingText.Append(text, position, text.Length - position);
         }
         else
         {
