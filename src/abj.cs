@@ -381,9 +381,9 @@ internal sealed partial class DeviceSession : IDisposable
 				}
 
 				ushort totalLength = (ushort)(headerLength + dataLength + 2);
+				result = true;
 				if (buffer.Count() >= totalLength)
 				{
-					result = true;
 					messageQueue.Enqueue(buffer.ReadString(totalLength, false));
 				}
 			}
@@ -702,7 +702,7 @@ internal sealed partial class DeviceSession : IDisposable
 						string text = StringTable.Lookup(1231883943) + (lineEnd + 2) + StringTable.Lookup(1231883905) + (frameEnd + 2) + StringTable.Lookup(1231829435);
 						if (echoReceive)
 						{
-							string skipped = buffer.ReadString(lineEnd, false);
+							string skipped = buffer.ReadString(lineEnd, true);
 							text += FormatHexDump(skipped);
 						}
 
