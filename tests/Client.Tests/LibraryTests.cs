@@ -75,5 +75,7 @@ public class LibraryTests
 		Assert.Equal(50, offset.Position);
 		offset.Position = 0;
 		Assert.Equal(100, inner.Position);
+		Assert.Equal(100, offset.Length);
+		Assert.Equal(10, offset.Seek(10, System.IO.SeekOrigin.Current));
 	}
 }

@@ -122,6 +122,13 @@ public class SpectrumDataTests
 		Assert.Equal(-91f, back.GetAmplitude(2));
 		Assert.Equal("P1", back.GetPdtCode());
 		Assert.Equal("AB", back.GetInitials());
+		// A stored compressed length past the file's end loads what is there.
+		byte[] bytes = File.ReadAllBytes(file);
+		int gzip = Enumerable.Range(0, bytes.Length - 1).First(i => bytes[i] == 0x1f && bytes[i + 1] == 0x8b);
+		BitConverter.GetBytes(bytes.Length).CopyTo(bytes, gzip - 4);
+		File.WriteAllBytes(file, bytes);
+		Assert.True(loaded.LoadBinary(file, out equipment, out model, out code, out initials));
+		Assert.Equal(2u, loaded.GetCount());
 
 		string csv = TempFile();
 		series.ExportCsv(csv, ';', null);
@@ -187,6 +194,7 @@ public class SpectrumDataTests
 		Assert.Equal(4f, profile.GetPrimary(101));
 		Assert.Equal(8f, profile.GetPrimary(500));
 		Assert.Equal(-3f, profile.GetSecondary(103));
+		Assert.Equal(0f, profile.GetPrimary(-1));
 		Sweep sweep = new Sweep(100.0, 1.0, 4);
 		sweep.SetValue(1, -50f);
 		Assert.Equal(-46f, sweep.GetAmplitude(1, profile, true));
@@ -239,6 +247,7 @@ public class SpectrumDataTests
 		Assert.Equal(-20.0, max);
 		Assert.Equal(-30.0, list.MaxYInRange(2.5, 4.0).y);
 		Assert.Null(list.MaxYInRange(5.0, 6.0));
+		Assert.Null(list.MaxYInRange(2.2, 2.8));
 		Assert.Equal(-50.0, list.InterpolateY(3.5));
 	}
 }
