@@ -88,9 +88,9 @@ internal class ChartMath
 		Replay
 	}
 
-	protected ushort nwd;
+	protected ushort pointCount;
 
-	protected float[] nwf;
+	protected float[] levels;
 
 	private DateTime startTime = DateTime.Now;
 
@@ -98,7 +98,7 @@ internal class ChartMath
 
 	public ushort GetPointCount()
 	{
-		return nwd;
+		return pointCount;
 	}
 
 	public DateTime GetStartTime()
@@ -113,18 +113,18 @@ internal class ChartMath
 
 	public void SetValue(ushort index, float value)
 	{
-		if (index < nwd)
+		if (index < pointCount)
 		{
-			nwf[index] = value;
+			levels[index] = value;
 		}
 	}
 
-	public float nwl()
+	public float GetLevelOffset()
 	{
 		return levelOffset;
 	}
 
-	public void nwm(float offset)
+	public void SetLevelOffset(float offset)
 	{
 		levelOffset = offset;
 	}
@@ -135,9 +135,9 @@ internal class ChartMath
 	public ushort GetPeakIndex()
 	{
 		ushort peak = 0;
-		for (ushort i = 1; i < nwd; i++)
+		for (ushort i = 1; i < pointCount; i++)
 		{
-			if (nwf[i] > nwf[peak])
+			if (levels[i] > levels[peak])
 			{
 				peak = i;
 			}
@@ -148,18 +148,18 @@ internal class ChartMath
 	/// <summary>
 	/// Sets the point count; the values array grows when needed, new points start at -240.
 	/// </summary>
-	public void nxd(ushort count)
+	public void SetPointCount(ushort count)
 	{
-		if (nwf == null || nwf.Length < count)
+		if (levels == null || levels.Length < count)
 		{
 			float[] values = new float[count];
 			for (int i = 0; i < count; i++)
 			{
-				values[i] = (nwf != null && i < nwf.Length) ? nwf[i] : -240f;
+				values[i] = (levels != null && i < levels.Length) ? levels[i] : -240f;
 			}
-			nwf = values;
+			levels = values;
 		}
-		nwd = count;
+		pointCount = count;
 	}
 
 	public static double ConvertAmplitude(MeasureKind from, double value, MeasureKind to)
@@ -171,18 +171,18 @@ internal class ChartMath
 		double dbm = value;
 		if (from == MeasureKind.Watt)
 		{
-			dbm = nxj(value * 1000.0);
+			dbm = MilliwattsToDbm(value * 1000.0);
 		}
 		else if (from == MeasureKind.DATA_MILLIWATTS)
 		{
-			dbm = nxj(value);
+			dbm = MilliwattsToDbm(value);
 		}
 		switch (to)
 		{
 			case MeasureKind.Watt:
-				return nxe(dbm);
+				return DbmToWatts(dbm);
 			case MeasureKind.DATA_MILLIWATTS:
-				return nxh(dbm);
+				return DbmToMilliwatts(dbm);
 			default:
 				return dbm;
 		}
@@ -207,20 +207,20 @@ internal class ChartMath
 	}
 
 	/// <summary>dBm to milliwatts.</summary>
-	public static double nxh(double dbm)
+	public static double DbmToMilliwatts(double dbm)
 	{
 		return Math.Pow(10.0, dbm / 10.0);
 	}
 
 	/// <summary>Milliwatts to dBm.</summary>
-	public static double nxj(double milliwatts)
+	public static double MilliwattsToDbm(double milliwatts)
 	{
 		return 10.0 * Math.Log10(milliwatts);
 	}
 
 	/// <summary>dBm to watts.</summary>
-	public static double nxe(double dbm)
+	public static double DbmToWatts(double dbm)
 	{
-		return nxh(dbm) / 1000.0;
+		return DbmToMilliwatts(dbm) / 1000.0;
 	}
 }

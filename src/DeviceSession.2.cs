@@ -47,12 +47,12 @@ internal sealed partial class DeviceSession : IDisposable
 						{
 							if (this.gate.GetFrequency(i) >= startFreq && this.gate.GetFrequency(i) < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.GetAmplitude(i));
+								sum += ChartMath.DbmToMilliwatts(this.gate.GetAmplitude(i));
 							}
 						}
 						else if (sweep != null && sweep.GetFrequency(i) >= startFreq && sweep.GetFrequency(i) < stopFreq)
 						{
-							sum += ChartMath.nxh(sweep.GetAmplitude(i));
+							sum += ChartMath.DbmToMilliwatts(sweep.GetAmplitude(i));
 						}
 					}
 				}
@@ -64,11 +64,11 @@ internal sealed partial class DeviceSession : IDisposable
 			// With no power in the band, the lower limit is returned so the result stays finite.
 			if (sum > 0.0)
 			{
-				result = ChartMath.nxe(ChartMath.nxj(sum));
+				result = ChartMath.DbmToWatts(ChartMath.MilliwattsToDbm(sum));
 			}
 			else
 			{
-				result = ChartMath.nxe(this.GetLowerLimit());
+				result = ChartMath.DbmToWatts(this.GetLowerLimit());
 			}
 		}
 		else if (kind == ChartMath.MeasureKind.DATA_LOG)
@@ -85,12 +85,12 @@ internal sealed partial class DeviceSession : IDisposable
 						{
 							if (this.gate.GetFrequency(j) >= startFreq && this.gate.GetFrequency(j) < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.GetAmplitude(j));
+								sum += ChartMath.DbmToMilliwatts(this.gate.GetAmplitude(j));
 							}
 						}
 						else if (sweep != null && sweep.GetFrequency(j) >= startFreq && sweep.GetFrequency(j) < stopFreq)
 						{
-							sum += ChartMath.nxh(sweep.GetAmplitude(j));
+							sum += ChartMath.DbmToMilliwatts(sweep.GetAmplitude(j));
 						}
 					}
 				}
@@ -105,7 +105,7 @@ internal sealed partial class DeviceSession : IDisposable
 			}
 			else
 			{
-				result = ChartMath.nxh(this.GetLowerLimit());
+				result = ChartMath.DbmToMilliwatts(this.GetLowerLimit());
 			}
 		}
 		return result;
@@ -138,7 +138,7 @@ internal sealed partial class DeviceSession : IDisposable
 							// bands never count a point twice.
 							if (freq >= startFreq && freq < stopFreq)
 							{
-								sum += ChartMath.nxh(this.gate.GetAmplitude(i));
+								sum += ChartMath.DbmToMilliwatts(this.gate.GetAmplitude(i));
 							}
 						}
 						else if (sweep != null)
@@ -146,7 +146,7 @@ internal sealed partial class DeviceSession : IDisposable
 							freq = sweep.GetFrequency(i);
 							if (freq >= startFreq && freq < stopFreq)
 							{
-								sum += ChartMath.nxh(sweep.GetAmplitude(i));
+								sum += ChartMath.DbmToMilliwatts(sweep.GetAmplitude(i));
 							}
 						}
 					}
@@ -163,14 +163,14 @@ internal sealed partial class DeviceSession : IDisposable
 					double pointFreq = sweep.GetFrequency(k);
 					if (pointFreq >= startFreq && pointFreq < stopFreq)
 					{
-						sum += ChartMath.nxh(sweep.GetAmplitude(k));
+						sum += ChartMath.DbmToMilliwatts(sweep.GetAmplitude(k));
 					}
 				}
 			}
 		}
 		if (sum > 0.0)
 		{
-			result = ChartMath.nxj(sum);
+			result = ChartMath.MilliwattsToDbm(sum);
 		}
 		else
 		{
@@ -191,7 +191,7 @@ internal sealed partial class DeviceSession : IDisposable
 
 		if (sum > 0.0)
 		{
-			result = ChartMath.nxj(sum);
+			result = ChartMath.MilliwattsToDbm(sum);
 		}
 		else
 		{

@@ -155,7 +155,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			Monitor.Enter(this.gate);
 			this.gate.SetProgress(0);
-			this.gate.nxd((ushort)((int)this.speed + 1));
+			this.gate.SetPointCount((ushort)((int)this.speed + 1));
 			if (markPending)
 			{
 				this.isRefreshing = true;

@@ -17,13 +17,13 @@ internal struct Segment<T>
 	}
 
 	/// <summary>The length.</summary>
-	public int kgz()
+	public int GetLength()
 	{
 		return length;
 	}
 
 	/// <summary>True when empty.</summary>
-	public bool kha()
+	public bool IsEmpty()
 	{
 		return length == 0;
 	}

@@ -13,23 +13,23 @@ internal sealed class SignalSample : ChartMath
         interval = nStep;
         SetStartTime(DateTime.Now);
         // Every point starts at -240 until a reading is stored.
-        base.nwd = nSize;
-        nwf = new float[(uint)base.nwd];
-        for (int i = 0; i < base.nwd; i++)
+        base.pointCount = nSize;
+        levels = new float[(uint)base.pointCount];
+        for (int i = 0; i < base.pointCount; i++)
         {
-            nwf[i] = -240f;
+            levels[i] = -240f;
         }
     }
 
     public SignalSample(float IFPowerIncludingIFAmpAtThisTime, double EachRecordMultiplier)
     {
         SetStartTime(DateTime.Now);
-        base.nwd = 1;
+        base.pointCount = 1;
         referenceTemperature = EachRecordMultiplier;
-        nwf = new float[1];
-        for (int i = 0; i < base.nwd; i++)
+        levels = new float[1];
+        for (int i = 0; i < base.pointCount; i++)
         {
-            nwf[i] = IFPowerIncludingIFAmpAtThisTime;
+            levels[i] = IFPowerIncludingIFAmpAtThisTime;
         }
     }
 
@@ -56,7 +56,7 @@ internal sealed class SignalSample : ChartMath
     public uint GetTotalSpan()
     {
         // This is the span from the first to the last point; 101 points at step 100 give 10000.
-        return (uint)((base.nwd - 1) * interval);
+        return (uint)((base.pointCount - 1) * interval);
     }
 
     public uint GetOffset()
@@ -67,7 +67,7 @@ internal sealed class SignalSample : ChartMath
     public bool TryParseValues(string nHexString, float EachRecordMultiplierIfValidAsIFPower, ConnectionMode eMsgType, double SweepTimeStamp)
     {
         bool result = true;
-        nwm(EachRecordMultiplierIfValidAsIFPower);
+        SetLevelOffset(EachRecordMultiplierIfValidAsIFPower);
         try
 		{
 			if (nHexString.Length <= 2 || !nHexString.StartsWith(StringTable.Lookup(1231842379)))
@@ -77,10 +77,10 @@ internal sealed class SignalSample : ChartMath
 			for (ushort place = 0; place < GetPointCount(); place++)
 			{
 				// Convert.ToByte(char) takes the character code, so each character is one reading:
-				// code 80 gives -40, plus nwl(). A string shorter than the point count throws here
+				// code 80 gives -40, plus GetLevelOffset(). A string shorter than the point count throws here
 				// and returns false, keeping the points already stored.
 				float value = (float)Convert.ToByte(nHexString[2 + place]) / -2f;
-				SetValue(place, value + nwl());
+				SetValue(place, value + GetLevelOffset());
 			}
 			return result;
 		}
@@ -122,21 +122,21 @@ internal sealed class SignalSample : ChartMath
 
     public float GetCorrectedValue(ushort nPlace, ProfileData eAXTSystemState, bool OutTest)
     {
-        if (nPlace < base.nwd)
+        if (nPlace < base.pointCount)
         {
             if (eAXTSystemState != null && OutTest)
             {
-                return nwf[nPlace] + eAXTSystemState.GetPrimary((int)referenceTemperature);
+                return levels[nPlace] + eAXTSystemState.GetPrimary((int)referenceTemperature);
             }
-            return nwf[nPlace];
+            return levels[nPlace];
         }
-        // Positions beyond the point count yield -140 offset by nwl().
-        return -140f + nwl();
+        // Positions beyond the point count yield -140 offset by GetLevelOffset().
+        return -140f + GetLevelOffset();
     }
 
     public string Describe()
     {
-        string text = StringTable.Lookup(1231840530) + base.nwd.ToString() + StringTable.Lookup(1231842472);
+        string text = StringTable.Lookup(1231840530) + base.pointCount.ToString() + StringTable.Lookup(1231842472);
         try
         {
             for (ushort place = 0; place < GetPointCount(); place++)
@@ -158,7 +158,7 @@ internal sealed class SignalSample : ChartMath
     {
         if (_exAltWave.GetInterval() == interval)
         {
-            return _exAltWave.GetPointCount() == base.nwd;
+            return _exAltWave.GetPointCount() == base.pointCount;
         }
         return false;
     }

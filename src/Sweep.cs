@@ -8,9 +8,9 @@ using System.Text;
 /// </summary>
 internal class Sweep : ChartMath
 {
-	protected double hud;
+	protected double startFrequency;
 
-	protected double hue;
+	protected double stepFrequency;
 
 	private string pdtCode = string.Empty;
 
@@ -26,33 +26,33 @@ internal class Sweep : ChartMath
 
 	public Sweep(double start, double step, ushort points)
 	{
-		hud = start;
-		hue = step;
-		nwd = points;
-		nwf = new float[points];
+		startFrequency = start;
+		stepFrequency = step;
+		pointCount = points;
+		levels = new float[points];
 		for (int i = 0; i < points; i++)
 		{
-			nwf[i] = -240f;
+			levels[i] = -240f;
 		}
 	}
 
 	public Sweep(double start, double step, ref float[] values, DateTime time)
 	{
-		hud = start;
-		hue = step;
-		nwd = (ushort)values.Length;
-		nwf = (float[])values.Clone();
+		startFrequency = start;
+		stepFrequency = step;
+		pointCount = (ushort)values.Length;
+		levels = (float[])values.Clone();
 		SetStartTime(time);
 	}
 
 	public double GetStartFreq()
 	{
-		return hud;
+		return startFrequency;
 	}
 
 	public double GetStepSize()
 	{
-		return hue;
+		return stepFrequency;
 	}
 
 	/// <summary>
@@ -60,12 +60,12 @@ internal class Sweep : ChartMath
 	/// </summary>
 	public double GetSpan()
 	{
-		return hue * (nwd - 1);
+		return stepFrequency * (pointCount - 1);
 	}
 
 	public double GetFrequency(ushort index)
 	{
-		return hud + hue * index;
+		return startFrequency + stepFrequency * index;
 	}
 
 	/// <summary>
@@ -73,17 +73,17 @@ internal class Sweep : ChartMath
 	/// </summary>
 	public ushort GetIndexFromFreq(double frequency)
 	{
-		if (hue <= 0.0 || frequency <= hud)
+		if (stepFrequency <= 0.0 || frequency <= startFrequency)
 		{
 			return 0;
 		}
-		double index = Math.Round((frequency - hud) / hue);
-		return (ushort)Math.Min(index, nwd > 0 ? nwd - 1 : 0);
+		double index = Math.Round((frequency - startFrequency) / stepFrequency);
+		return (ushort)Math.Min(index, pointCount > 0 ? pointCount - 1 : 0);
 	}
 
 	public ushort GetCenterIndex()
 	{
-		return (ushort)(nwd / 2);
+		return (ushort)(pointCount / 2);
 	}
 
 	/// <summary>
@@ -92,20 +92,20 @@ internal class Sweep : ChartMath
 	/// </summary>
 	public float GetAmplitude(ushort index, ProfileData profile = null, bool apply = false)
 	{
-		if (index >= nwd)
+		if (index >= pointCount)
 		{
 			return -240f;
 		}
 		if (apply && profile != null)
 		{
-			return nwf[index] + profile.GetPrimary((int)Math.Round(GetFrequency(index)));
+			return levels[index] + profile.GetPrimary((int)Math.Round(GetFrequency(index)));
 		}
-		return nwf[index];
+		return levels[index];
 	}
 
 	public bool IsSameProportionAs(Sweep other)
 	{
-		return other != null && other.nwd == nwd && other.hud == hud && other.hue == hue;
+		return other != null && other.pointCount == pointCount && other.startFrequency == startFrequency && other.stepFrequency == stepFrequency;
 	}
 
 	public bool HasGps()
@@ -143,9 +143,9 @@ internal class Sweep : ChartMath
 	/// </summary>
 	public bool HasValidAmplitude()
 	{
-		for (int i = 0; i < nwd; i++)
+		for (int i = 0; i < pointCount; i++)
 		{
-			if (nwf[i] > -140f)
+			if (levels[i] > -140f)
 			{
 				return true;
 			}
@@ -155,15 +155,15 @@ internal class Sweep : ChartMath
 
 	public bool HasValidFrequency()
 	{
-		return hud >= 0.0 && hue > 0.0 && nwd > 0;
+		return startFrequency >= 0.0 && stepFrequency > 0.0 && pointCount > 0;
 	}
 
 	public string EnumerateValues()
 	{
 		StringBuilder text = new StringBuilder(GetStartTime().ToString(CultureInfo.InvariantCulture));
-		for (int i = 0; i < nwd; i++)
+		for (int i = 0; i < pointCount; i++)
 		{
-			text.Append(' ').Append(nwf[i].ToString("0.0", CultureInfo.InvariantCulture));
+			text.Append(' ').Append(levels[i].ToString("0.0", CultureInfo.InvariantCulture));
 		}
 		return text.ToString();
 	}
@@ -171,15 +171,15 @@ internal class Sweep : ChartMath
 	public string ToDebugString()
 	{
 		return GetStartFreq().ToString(CultureInfo.InvariantCulture) + " " + GetStepSize().ToString(CultureInfo.InvariantCulture)
-			+ " " + nwd + (hasTrailer ? " T " : " ") + EnumerateValues();
+			+ " " + pointCount + (hasTrailer ? " T " : " ") + EnumerateValues();
 	}
 
 	public Sweep Copy()
 	{
-		Sweep copy = new Sweep(hud, hue, nwd);
-		Array.Copy(nwf, copy.nwf, nwd);
+		Sweep copy = new Sweep(startFrequency, stepFrequency, pointCount);
+		Array.Copy(levels, copy.levels, pointCount);
 		copy.SetStartTime(GetStartTime());
-		copy.nwm(nwl());
+		copy.SetLevelOffset(GetLevelOffset());
 		copy.pdtCode = pdtCode;
 		copy.initials = initials;
 		copy.gps = gps;
@@ -191,7 +191,7 @@ internal class Sweep : ChartMath
 	/// One raw byte from the device to a level: the byte is minus twice the level in dBm, and the
 	/// offset (the device's amplitude offset and gain step) is added.
 	/// </summary>
-	public float huy(ushort index, byte raw, float offset, bool unused, ConnectionMode mode)
+	public float ToLevel(ushort index, byte raw, float offset, bool unused, ConnectionMode mode)
 	{
 		return raw / -2f + offset;
 	}
@@ -203,20 +203,20 @@ internal class Sweep : ChartMath
 	public bool TryLoad(Segment<byte> first, Segment<byte>? second, float offset, out string error, bool reconnect, bool paused, ConnectionMode mode)
 	{
 		error = string.Empty;
-		nwm(offset);
+		SetLevelOffset(offset);
 		try
 		{
 			Buffer2<byte> head = first.ToBuffer();
-			int count = head.GetLength() + (second.HasValue ? second.Value.kgz() : 0);
-			if (count < nwd)
+			int count = head.GetLength() + (second.HasValue ? second.Value.GetLength() : 0);
+			if (count < pointCount)
 			{
-				error = "short sweep frame: " + count + " of " + nwd + " points";
+				error = "short sweep frame: " + count + " of " + pointCount + " points";
 				return false;
 			}
-			for (ushort i = 0; i < nwd; i++)
+			for (ushort i = 0; i < pointCount; i++)
 			{
 				byte raw = i < head.GetLength() ? head[i] : second.Value.ToBuffer()[i - head.GetLength()];
-				SetValue(i, huy(i, raw, offset, false, mode));
+				SetValue(i, ToLevel(i, raw, offset, false, mode));
 			}
 			return true;
 		}

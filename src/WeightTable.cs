@@ -11,10 +11,10 @@ internal sealed class WeightTable : Sweep
     public WeightTable()
     {
         // All 65535 slots exist from the start, and each begins at -240.
-        nwf = new float[65535];
+        levels = new float[65535];
         for (var i = 0; i < 65535; i++)
         {
-            nwf[i] = -240f;
+            levels[i] = -240f;
         }
     }
 
@@ -47,15 +47,15 @@ internal sealed class WeightTable : Sweep
         var b = true;
 
         error = string.Empty;
-        nwm(job.scale);
+        SetLevelOffset(job.scale);
         try
         {
-            // The total is capped at the configured size nwd, so the overflow branch below cannot
+            // The total is capped at the configured size pointCount, so the overflow branch below cannot
             // be reached through this value.
-            int sampleSize = job.source.kgz() + (job.mask.HasValue ? job.mask.GetValueOrDefault().kgz() : 0);
-            if (sampleSize > nwd)
+            int sampleSize = job.source.GetLength() + (job.mask.HasValue ? job.mask.GetValueOrDefault().GetLength() : 0);
+            if (sampleSize > pointCount)
             {
-                sampleSize = nwd;
+                sampleSize = pointCount;
             }
             // The cast makes a shrinking total wrap to a large ushort, so any change in size
             // passes this test, not only growth.
@@ -71,26 +71,26 @@ internal sealed class WeightTable : Sweep
                 // Progress is recorded before the fill runs, so a failure below still leaves it
                 // advanced.
                 audioWord = (ushort)sampleSize;
-                if (audioWord > nwd)
+                if (audioWord > pointCount)
                 {
                     b = false;
                 }
                 else
                 {
-                    if (startFrom < job.source.kgz())
+                    if (startFrom < job.source.GetLength())
                     {
-                        Parallel.For(startFrom, job.source.kgz(), new Action<int>(job.FillElement));
+                        Parallel.For(startFrom, job.source.GetLength(), new Action<int>(job.FillElement));
                     }
                     if (job.mask.HasValue)
                     {
-                        if (!job.mask.Value.kha())
+                        if (!job.mask.Value.IsEmpty())
                         {
                             var row = new RowJob();
                             row.context = job;
                             // Elements from the second segment are placed directly after those of
                             // the first.
-                            row.offset = row.context.source.kgz();
-                            Parallel.For(0, row.context.mask.Value.kgz(), new Action<int>(row.FillRow));
+                            row.offset = row.context.source.GetLength();
+                            Parallel.For(0, row.context.mask.Value.GetLength(), new Action<int>(row.FillRow));
                         }
                     }
                 }
@@ -108,20 +108,20 @@ internal sealed class WeightTable : Sweep
 
     public void Configure(double start, double step, ushort size, double startOffset)
     {
-        nxd(size);
-        hud = start + startOffset;
-        hue = step;
-        nwd = size;
+        SetPointCount(size);
+        startFrequency = start + startOffset;
+        stepFrequency = step;
+        pointCount = size;
     }
 
     public WeightTable Clone()
     {
         var waveData = new WeightTable();
-        waveData.Configure(hud, hue, nwd, 0d);
+        waveData.Configure(startFrequency, stepFrequency, pointCount, 0d);
         waveData.SetProgress(audioWord);
-        // Only the first nwd values are copied. The remaining slots of the clone keep their
+        // Only the first pointCount values are copied. The remaining slots of the clone keep their
         // default of -240.
-        Array.Copy(this.nwf, waveData.nwf, (int)nwd);
+        Array.Copy(this.levels, waveData.levels, (int)pointCount);
         return waveData;
     }
 
@@ -134,7 +134,7 @@ internal sealed class WeightTable : Sweep
         {
             byte value = context.mask.Value.ToBuffer()[index];
             int position = offset + index;
-            float result = context.owner.huy((ushort)position, value, context.scale, false, context.options);
+            float result = context.owner.ToLevel((ushort)position, value, context.scale, false, context.options);
             context.owner.SetValue((ushort)position, result);
         }
     }
@@ -151,7 +151,7 @@ internal sealed class WeightTable : Sweep
         {
             Buffer2<byte> items = source.ToBuffer();
             byte value = items[index];
-            float result = owner.huy((ushort)index, value, scale, false, options);
+            float result = owner.ToLevel((ushort)index, value, scale, false, options);
             owner.SetValue((ushort)index, result);
         }
     }

@@ -291,7 +291,7 @@ public class DeviceTests
 			Wait(() => session.ReadResponse(true, out _) && session.GetSweepData().GetCount() > 0);
 			// The band holds the -30 dBm peak and ten -90 dBm points: about 1.0e-3 mW.
 			double band = session.MeasureLevel(0, 539.995, 540.006, ChartMath.MeasureMode.TD_WIFI_6GHZ_RESULTS, ChartMath.MeasureKind.DATA_LOG);
-			Assert.Equal(ChartMath.nxh(-30) + 10 * ChartMath.nxh(-90), band, 9);
+			Assert.Equal(ChartMath.DbmToMilliwatts(-30) + 10 * ChartMath.DbmToMilliwatts(-90), band, 9);
 		}
 		finally
 		{
