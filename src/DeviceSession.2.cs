@@ -396,7 +396,7 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		else if (this.IsRunning())
 		{
-			result = StringTable.Lookup(1231894200) + centerFreq.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894191) + lowerLimit.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894003) + centerLevel.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894170) + lgr().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894152) + gainCode.ToString(StringTable.Lookup(1231842370)) + StringTable.Lookup(1231894240) + hasAlarm.ToString() + StringTable.Lookup(1231894214) + pointCount.ToString(StringTable.Lookup(1231894323)) + StringTable.Lookup(1231894328) + stepCount.ToString(StringTable.Lookup(1231894295)) + StringTable.Lookup(1231880086);
+			result = StringTable.Lookup(1231894200) + centerFreq.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894191) + lowerLimit.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894003) + centerLevel.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894170) + GetStopFrequency().ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231894152) + gainCode.ToString(StringTable.Lookup(1231842370)) + StringTable.Lookup(1231894240) + hasAlarm.ToString() + StringTable.Lookup(1231894214) + pointCount.ToString(StringTable.Lookup(1231894323)) + StringTable.Lookup(1231894328) + stepCount.ToString(StringTable.Lookup(1231894295)) + StringTable.Lookup(1231880086);
 			result = result + StringTable.Lookup(1231894132) + accuracy.ToString(StringTable.Lookup(1231841297), invariantCulture) + StringTable.Lookup(1231841971);
 			if (isCalibrationOn)
 			{
@@ -1381,7 +1381,7 @@ internal sealed partial class DeviceSession : IDisposable
 		// Length is sent as 16-byte pages minus one; for size 4000 and offset 32, (3968/16) - 1 =
 		// 247.
 		byte pages = (byte)((size - offset) / 16 - 1);
-		this.les(address, pages, true);
+		this.RequestFlash(address, pages, true);
 		DateTime now = DateTime.Now;
 		do
 		{
@@ -1476,7 +1476,7 @@ internal sealed partial class DeviceSession : IDisposable
 		string text;
 		this.ReadResponse(true, out text);
 		this.WriteLog(StringTable.Lookup(1231893078), false);
-		this.les(4096u, 0, true);
+		this.RequestFlash(4096u, 0, true);
 		DateTime now = DateTime.Now;
 		do
 		{
@@ -1596,7 +1596,7 @@ internal sealed partial class DeviceSession : IDisposable
 						StringTable.Lookup(1231849468)
 					});
 					path = Path.Combine(folder, fileName);
-					flag = this.lfl(path, false);
+					flag = this.SaveRecordSweeps(path, false);
 				}
 				if (flag)
 				{
@@ -1623,7 +1623,7 @@ internal sealed partial class DeviceSession : IDisposable
 		while (index < end && flag);
 		if (flag)
 		{
-			this.leo();
+			this.FinishDownload();
 		}
 		return flag;
 	}

@@ -319,11 +319,11 @@ internal sealed partial class DeviceSession : IDisposable
     /// </summary>
     private bool ContainsMatched(string value)
     {
-        if (firmwareNames == null)
+        if (foundPorts == null)
         {
             return false;
         }
-        foreach (var item in firmwareNames)
+        foreach (var item in foundPorts)
         {
             if (item == value)
             {
@@ -352,7 +352,7 @@ internal sealed partial class DeviceSession : IDisposable
         LoadKnownDevices();
         if (isBusyWait)
         {
-            firmwareNames = knownDevices;
+            foundPorts = knownDevices;
             return;
         }
         ScanDevices(report);
@@ -376,13 +376,13 @@ internal sealed partial class DeviceSession : IDisposable
         return available;
     }
     /// <summary>
-    /// Rebuilds firmwareNames from the registry. The list holds only port names that appear in
+    /// Rebuilds foundPorts from the registry. The list holds only port names that appear in
     /// knownDevices, each once. It is left null, not empty, when nothing matches or the key is
     /// absent.
     /// </summary>
     private void ScanDevices(bool report)
     {
-        firmwareNames = null;
+        foundPorts = null;
         string portName;
         RegistryKey key = Registry.LocalMachine.OpenSubKey(
                 StringTable.Lookup(1231889840),
@@ -432,16 +432,16 @@ internal sealed partial class DeviceSession : IDisposable
                                 {
                                     WriteLog(portName + StringTable.Lookup(1231889990), false);
                                 }
-                                if (firmwareNames == null)
+                                if (foundPorts == null)
                                 {
-                                    firmwareNames = new string[] { portName };
+                                    foundPorts = new string[] { portName };
                                 }
                                 else
                                 {
                                     // The array grows by one element for each match. That is fine
                                     // for the few ports a machine has.
-                                    Array.Resize(ref firmwareNames, firmwareNames.Length + 1);
-                                    firmwareNames[firmwareNames.Length - 1] = portName;
+                                    Array.Resize(ref foundPorts, foundPorts.Length + 1);
+                                    foundPorts[foundPorts.Length - 1] = portName;
                                 }
                             }
                         }
@@ -458,9 +458,9 @@ internal sealed partial class DeviceSession : IDisposable
         {
             // The count logged is 0 when the list is null.
             long num = 0L;
-            if (firmwareNames != null)
+            if (foundPorts != null)
             {
-                num = firmwareNames.Length;
+                num = foundPorts.Length;
             }
 
             if (report)

@@ -673,7 +673,7 @@ internal sealed partial class DeviceSession : IDisposable
 				this.SendMessage(StringTable.Lookup(1231888875) + ((uint)(this.GetUpperLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349)) + StringTable.Lookup(1231844216) + this.GetMinLevel().ToString(StringTable.Lookup(1231890918)));
 				return;
 			}
-			this.SendMessage(StringTable.Lookup(1231888863) + ((uint)(this.GetUpperLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349)) + this.lgp());
+			this.SendMessage(StringTable.Lookup(1231888863) + ((uint)(this.GetUpperLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349)) + this.GetPowerLevelText());
 			this.isInverted = true;
 		}
 	}
@@ -685,7 +685,7 @@ internal sealed partial class DeviceSession : IDisposable
 			string separator = StringTable.Lookup(1231844216);
 			ushort count = this.GetPointCount();
 			string pointText = separator + count.ToString(StringTable.Lookup(1231894323)) + StringTable.Lookup(1231844216);
-			double endValue = this.lgr();
+			double endValue = this.GetStopFrequency();
 			if (endValue < 0.0)
 			{
 				return;
@@ -708,7 +708,7 @@ internal sealed partial class DeviceSession : IDisposable
 			parts[0] = command;
 			parts[1] = StringTable.Lookup(1231840327);
 			parts[2] = ((uint)(this.GetLowerLimitAdjusted() * 1000.0)).ToString(StringTable.Lookup(1231894349));
-			parts[3] = this.lgp();
+			parts[3] = this.GetPowerLevelText();
 			parts[4] = pointText;
 			parts[5] = ((uint)(endValue * 1000.0)).ToString(StringTable.Lookup(1231894349));
 			parts[6] = StringTable.Lookup(1231844216);

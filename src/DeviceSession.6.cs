@@ -87,7 +87,7 @@ internal sealed partial class DeviceSession : IDisposable
 	/// <summary>
 	/// Asks the device for (pages + 1) * 16 bytes of flash at address; the reply is a 'C' 'b' block.
 	/// </summary>
-	private void les(uint address, byte pages, bool log)
+	private void RequestFlash(uint address, byte pages, bool log)
 	{
 		if (log)
 		{
@@ -108,7 +108,7 @@ internal sealed partial class DeviceSession : IDisposable
 	/// <summary>
 	/// Saves the downloaded sweeps of a record to a sweep file.
 	/// </summary>
-	private bool lfl(string path, bool withProfile)
+	private bool SaveRecordSweeps(string path, bool withProfile)
 	{
 		return counter.SaveBinary(path, GetIdentity(), DescribeModel(), withProfile ? calibration : null, string.Empty, string.Empty);
 	}
@@ -116,7 +116,7 @@ internal sealed partial class DeviceSession : IDisposable
 	/// <summary>
 	/// Ends a download: tells the listeners the records are saved.
 	/// </summary>
-	private void leo()
+	private void FinishDownload()
 	{
 		OnScanCompleted(EventArgs.Empty);
 	}
@@ -149,28 +149,28 @@ internal sealed partial class DeviceSession : IDisposable
 	}
 
 	// The generator's power level, as the CW command sends it.
-	public string lgp()
+	public string GetPowerLevelText()
 	{
 		return StringTable.Lookup(1231844216) + GetMinLevel().ToString(StringTable.Lookup(1231890918));
 	}
 
 	// The generator's stop frequency; negative when the range is empty.
-	public double lgr()
+	public double GetStopFrequency()
 	{
 		return GetUpperLimit2() > GetLowerLimit2() ? GetUpperLimit2() : -1.0;
 	}
 
 	// The ports found by the last scan.
-	public string[] lgx()
+	public string[] GetFoundPorts()
 	{
-		return firmwareNames;
+		return foundPorts;
 	}
 
 	// Scans the ports again; true when any was found.
-	public bool lgz(bool report)
+	public bool RescanPorts(bool report)
 	{
 		RefreshDevices(report);
-		return firmwareNames != null;
+		return foundPorts != null;
 	}
 
 	private void LoadKnownDevices()

@@ -110,7 +110,7 @@ internal sealed partial class DeviceSession : IDisposable
     private double gainScale;
     private bool isBusyWait;
     private string[] knownDevices;
-    private string[] firmwareNames;
+    private string[] foundPorts;
     private EventHandler connectionChanged;
     private EventHandler dataReceived;
     private int bufferIndex;

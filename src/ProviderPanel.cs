@@ -273,13 +273,13 @@ internal sealed class ProviderPanel : UserControl
 
             System.Windows.Forms.Cursor.Current = Cursors.WaitCursor;
 			string platformToOpen = string.Empty;
-			if ((this._session.lgx() != null) && (this._session.lgx().Length != 0))
+			if ((this._session.GetFoundPorts() != null) && (this._session.GetFoundPorts().Length != 0))
 			{
-                if (this._session.lgx().Length == 1)
+                if (this._session.GetFoundPorts().Length == 1)
                 {
-                    if (this._session.GetPortLabel() != this._session.lgx()[0])
+                    if (this._session.GetPortLabel() != this._session.GetFoundPorts()[0])
                     {
-                        platformToOpen = this._session.lgx()[0];
+                        platformToOpen = this._session.GetFoundPorts()[0];
                         this._selectedValue = platformToOpen;
                         if ((this._itemCombo != null) && this._itemCombo.Items.Contains(this._selectedValue))
                         {
@@ -289,7 +289,7 @@ internal sealed class ProviderPanel : UserControl
                 }
 				else if ((this._itemCombo != null) && this._itemCombo.Items.Count > 0 && this._itemCombo.SelectedValue != null)
 				{
-					foreach (string text2 in this._session.lgx())
+					foreach (string text2 in this._session.GetFoundPorts())
 					{
 						if (text2.Replace(" [Default]", string.Empty) == this._itemCombo.SelectedValue.ToString().Replace(" [Default]", string.Empty))
 						{
@@ -365,7 +365,7 @@ internal sealed class ProviderPanel : UserControl
 		{
             Cursor.Current = Cursors.WaitCursor;
             // Update the available com port list (this gets done if user pressed "Refresh" button)
-            if ((this._session != null) && this._session.lgz(true))
+            if ((this._session != null) && this._session.RescanPorts(true))
             {
                 this.PopulateItems();
 
@@ -405,7 +405,7 @@ internal sealed class ProviderPanel : UserControl
 		var filter = new ItemFilter();
 		if ((this._session != null) && !this._session.IsRunning())
 		{
-			if (this._session.lgx() != null)
+			if (this._session.GetFoundPorts() != null)
 			{
 				var text = string.Empty;
                 if (this._itemCombo.SelectedItem != null)
@@ -416,11 +416,11 @@ internal sealed class ProviderPanel : UserControl
 				string[] array = null;
 				if (!string.IsNullOrEmpty(filter._filterName))
 				{
-					array = this._session.lgx().Where(filter.IsOtherThan).ToArray();
+					array = this._session.GetFoundPorts().Where(filter.IsOtherThan).ToArray();
 				}
 				else
 				{
-					array = this._session.lgx().ToArray();
+					array = this._session.GetFoundPorts().ToArray();
 				}
 				if (array.Length != 0)
 				{

@@ -104,7 +104,7 @@ public class DeviceTests
 	private static DeviceSession Connected(StandIn device)
 	{
 		var session = new DeviceSession(true, true);
-		Assert.True(session.lgz(false));
+		Assert.True(session.RescanPorts(false));
 		session.Connect("/dev/ttyUSB9", 500000, false, false);
 		Assert.True(session.IsRunning());
 		Wait(() => device.Received.Length > 0);
