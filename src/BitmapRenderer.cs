@@ -29,7 +29,7 @@ internal sealed class BitmapRenderer
 	/// A level (plus offset) as a height on a scale of rows: bottom level gives 0, top level gives
 	/// rows; levels outside the range are clamped.
 	/// </summary>
-	public static double eso(float level, double offset, double top, double bottom, ushort rows)
+	public static double ScaleToRows(float level, double offset, double top, double bottom, ushort rows)
 	{
 		if (top <= bottom)
 		{

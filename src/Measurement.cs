@@ -14,17 +14,17 @@ internal sealed class Measurement
 		this.text = text;
 	}
 
-	public float gmg()
+	public float GetX()
 	{
 		return x;
 	}
 
-	public float gmi()
+	public float GetY()
 	{
 		return y;
 	}
 
-	public string gmk()
+	public string GetText()
 	{
 		return text;
 	}

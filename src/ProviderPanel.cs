@@ -475,12 +475,12 @@ internal sealed class ProviderPanel : UserControl
 
 	public void ShowProgress()
 	{
-        _groupBox._statusHelper.fkc(true);
+        _groupBox._statusHelper.ShowProgress(true);
     }
 
 	public void HideProgress()
 	{
-        _groupBox._statusHelper.fkc(false);
+        _groupBox._statusHelper.ShowProgress(false);
     }
 
 	private void ReloadAll()

@@ -78,7 +78,7 @@ internal sealed class SizedGroupBox : GroupBox
 
             #region Register event handlers
 
-            _statusHelper.fkh(this.UpdateStatus);
+            _statusHelper.AddRefreshHandler(this.UpdateStatus);
             #endregion
         }
     }
@@ -95,18 +95,18 @@ internal sealed class SizedGroupBox : GroupBox
         {
             // Port must be connected properly (but could still fail if there is no
             // device attached, or the device is off-line
-            this._statusHelper.fka(_portLabel + " Open Successfully");
+            this._statusHelper.SetText(_portLabel + " Open Successfully");
         }
         else
         {
             // Port not connected
-            this._statusHelper.fka(_portLabel + " Closed");
+            this._statusHelper.SetText(_portLabel + " Closed");
         }
     }
 
     private void PaintStatus(object sender, PaintEventArgs e)
     {
-        this._statusHelper.fkm(e.Graphics);
+        this._statusHelper.PaintStatus(e.Graphics);
     }
 
     #endregion

@@ -68,7 +68,7 @@ internal sealed class SpectrumHistory
 		for (ushort i = 0; i < sweep.GetPointCount(); i = (ushort)(i + 1))
 		{
 			// Each sample is scaled with the current level range and the history size.
-			double value = BitmapRenderer.eso((float)sweep.GetAmplitude(i, null, flag), factor, maxLevel, minLevel, historyEntries);
+			double value = BitmapRenderer.ScaleToRows((float)sweep.GetAmplitude(i, null, flag), factor, maxLevel, minLevel, historyEntries);
 			row[(int)i] = (float)value;
 		}
 		// Only when the stored list is already over capacity do new rows go to the front of the

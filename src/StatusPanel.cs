@@ -20,14 +20,14 @@ internal sealed class StatusPanel
 	}
 
 	// Hooks the handler that refreshes the status.
-	public void fkh(EventHandler handler)
+	public void AddRefreshHandler(EventHandler handler)
 	{
 		timer.Tick += handler;
 		timer.Start();
 	}
 
 	// Sets the status text.
-	public void fka(string value)
+	public void SetText(string value)
 	{
 		if (value != text)
 		{
@@ -37,7 +37,7 @@ internal sealed class StatusPanel
 	}
 
 	// Paints the status text, with a bar under it while progress is shown.
-	public void fkm(Graphics g)
+	public void PaintStatus(Graphics g)
 	{
 		Size size = TextRenderer.MeasureText(text, host.Font);
 		int top = host.Height - size.Height - 6;
@@ -49,7 +49,7 @@ internal sealed class StatusPanel
 	}
 
 	// Shows or hides the progress bar.
-	public void fkc(bool show)
+	public void ShowProgress(bool show)
 	{
 		progress = show;
 		host.Invalidate();

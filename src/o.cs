@@ -356,9 +356,9 @@ internal sealed class RecordStore
 					System.Data.DataRow dataRow2 = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
 					dataRow2[StringTable.Lookup(1231895885)] = num;
 					dataRow2[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
-					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[num5].gmg();
-					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[num5].gmi();
-					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[num5].gmk();
+					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[num5].GetX();
+					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[num5].GetY();
+					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[num5].GetText();
 					dataRow2[StringTable.Lookup(1231895952)] = string.Empty;
 					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(dataRow2);
 					num++;
@@ -422,7 +422,7 @@ internal sealed class RecordStore
 					uint[] alarmLevel = null;
 					string[] presetFrequency = null;
 					uint[] speed = null;
-					System.DateTime ldt = (System.DateTime)dataRow[StringTable.Lookup(1231895583)];
+					System.DateTime createdAt = (System.DateTime)dataRow[StringTable.Lookup(1231895583)];
 					num = (ushort)dataRow[StringTable.Lookup(1231895565)];
 					num2 = (double)dataRow[StringTable.Lookup(1231895672)];
 					num3 = (double)dataRow[StringTable.Lookup(1231895639)];
@@ -525,7 +525,7 @@ internal sealed class RecordStore
 					// The record is built before the encoding and arrays are applied. An unknown
 					// encoding text leaves whatever encoding the constructor sets.
 					Record record = new Record(num2, num3, num, num4, num5);
-					record.CreatedAt = ldt;
+					record.CreatedAt = createdAt;
 					if (text == Record.RecordEncoding.Pt2264.ToString())
 					{
 						record.SetChip(Record.RecordEncoding.Pt2264);
