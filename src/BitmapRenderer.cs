@@ -74,7 +74,7 @@ internal sealed class BitmapRenderer
 		return Color.FromArgb((int)(a.R + (b.R - a.R) * part), (int)(a.G + (b.G - a.G) * part), (int)(a.B + (b.B - a.B) * part));
 	}
 
-	private void DrawLine(Bitmap image, int y, ObveNia.PointPairList trace, float top, float bottom, ChartMath.MeasureKind unit)
+	private void DrawLine(Bitmap image, int y, ZedGraph.PointPairList trace, float top, float bottom, ChartMath.MeasureKind unit)
 	{
 		for (int x = 0; x < image.Width && x < trace.Count; x++)
 		{
@@ -92,7 +92,7 @@ internal sealed class BitmapRenderer
 	/// Moves the rows down by one and draws the trace as the new top row. The trace's levels
 	/// already hold the offset.
 	/// </summary>
-	public void DrawRow(ObveNia.PointPairList trace, float top, float bottom, double offset, ChartMath.MeasureKind unit)
+	public void DrawRow(ZedGraph.PointPairList trace, float top, float bottom, double offset, ChartMath.MeasureKind unit)
 	{
 		try
 		{
@@ -112,7 +112,7 @@ internal sealed class BitmapRenderer
 	/// <summary>
 	/// Draws every row, row 0 at the top; auto scale takes top and bottom from the rows' levels.
 	/// </summary>
-	public void DrawRows(ObveNia.PointPairList[] rows, Color[] map, bool autoScale, float top, float bottom, double offset, ChartMath.MeasureKind unit)
+	public void DrawRows(ZedGraph.PointPairList[] rows, Color[] map, bool autoScale, float top, float bottom, double offset, ChartMath.MeasureKind unit)
 	{
 		try
 		{
@@ -122,7 +122,7 @@ internal sealed class BitmapRenderer
 				double max = double.MinValue;
 				double min = double.MaxValue;
 				int index;
-				foreach (ObveNia.PointPairList row in rows)
+				foreach (ZedGraph.PointPairList row in rows)
 				{
 					row?.FindExtremes(ref min, ref max, out index, out index);
 				}
@@ -165,7 +165,7 @@ internal sealed class BitmapRenderer
 	/// The image to show: a copy, turned upside down when the newest row goes at the bottom, with
 	/// a line at each marker frequency. The clear level is not used by this renderer.
 	/// </summary>
-	public Bitmap Render(ObveNia.PointPairList trace, double[] markerFrequencies, bool newestAtTop, float clearLevel)
+	public Bitmap Render(ZedGraph.PointPairList trace, double[] markerFrequencies, bool newestAtTop, float clearLevel)
 	{
 		try
 		{

@@ -1,4 +1,4 @@
-using ObveNia;
+using ZedGraph;
 using System.Collections.Generic;
 
 internal static class ChannelTables

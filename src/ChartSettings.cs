@@ -45,13 +45,13 @@ internal sealed class ChartSettings
 
 	private float upperLimit;
 
-	private ObveNia.PointPairList[] traces;
+	private ZedGraph.PointPairList[] traces;
 
 	private ChartSettings2 markers;
 
 	private Bitmap waterfall;
 
-	private ObveNia.PointPairList[] wifiTraces;
+	private ZedGraph.PointPairList[] wifiTraces;
 
 	private List<string>[] wifiLabels;
 
@@ -349,7 +349,7 @@ internal sealed class ChartSettings
 	/// <summary>
 	/// The results of one update of the traces; a null bitmap keeps the last one.
 	/// </summary>
-	public void SetTraces(ObveNia.PointPairList[] newTraces, ChartSettings2 newMarkers, Bitmap bitmap, ObveNia.PointPairList peak, ObveNia.PointPairList reference)
+	public void SetTraces(ZedGraph.PointPairList[] newTraces, ChartSettings2 newMarkers, Bitmap bitmap, ZedGraph.PointPairList peak, ZedGraph.PointPairList reference)
 	{
 		lock (sync)
 		{
@@ -368,7 +368,7 @@ internal sealed class ChartSettings
 		}
 	}
 
-	public void SetWifiTraces(ObveNia.PointPairList[] newTraces, List<string>[] labels, ObveNia.PointPairList main)
+	public void SetWifiTraces(ZedGraph.PointPairList[] newTraces, List<string>[] labels, ZedGraph.PointPairList main)
 	{
 		lock (sync)
 		{
@@ -407,7 +407,7 @@ internal sealed class ChartSettings
 		return updates;
 	}
 
-	public ObveNia.PointPairList[] GetTraces()
+	public ZedGraph.PointPairList[] GetTraces()
 	{
 		lock (sync)
 		{
@@ -434,7 +434,7 @@ internal sealed class ChartSettings
 		}
 	}
 
-	public ObveNia.PointPairList[] GetWifiTraces()
+	public ZedGraph.PointPairList[] GetWifiTraces()
 	{
 		lock (sync)
 		{

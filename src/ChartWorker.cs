@@ -353,7 +353,7 @@ internal sealed class ChartWorker
 			{
 				return false;
 			}
-			ObveNia.PointPairList[] traces = new ObveNia.PointPairList[5];
+			ZedGraph.PointPairList[] traces = new ZedGraph.PointPairList[5];
 			bool waterfall = settings.IsWaterfallEnabled();
 			bool waterfallMaxHold = settings.IsWaterfallMaxHold();
 			// Realtime is forced on for a waterfall without max-hold, and max-hold is forced on
@@ -388,11 +388,11 @@ internal sealed class ChartWorker
 			{
 				if (visible[i])
 				{
-					traces[i] = new ObveNia.PointPairList();
+					traces[i] = new ZedGraph.PointPairList();
 				}
 			}
-			ObveNia.PointPairList[] decimatedTraces = new ObveNia.PointPairList[5];
-			ObveNia.PointPairList[] finalTraces = new ObveNia.PointPairList[5];
+			ZedGraph.PointPairList[] decimatedTraces = new ZedGraph.PointPairList[5];
+			ZedGraph.PointPairList[] finalTraces = new ZedGraph.PointPairList[5];
 			bool decimate = false;
 			int step = 1;
 			int[] phases = new int[5];
@@ -421,7 +421,7 @@ internal sealed class ChartWorker
 					{
 						if (visible[j])
 						{
-							decimatedTraces[j] = new ObveNia.PointPairList();
+							decimatedTraces[j] = new ZedGraph.PointPairList();
 							maxValues[j] = -140.0;
 							minValues[j] = 50.0;
 						}
@@ -588,12 +588,12 @@ internal sealed class ChartWorker
 			{
 				markers = BuildMarkers(traces);
 			}
-			ObveNia.PointPairList peakTrace = null;
+			ZedGraph.PointPairList peakTrace = null;
 			if (settings.IsPeakTrackingEnabled())
 			{
 				peakTrace = SelectPeakTrace(traces);
 			}
-			ObveNia.PointPairList referenceTrace = null;
+			ZedGraph.PointPairList referenceTrace = null;
 			referenceTrace = SelectReferenceTrace(traces);
 			Bitmap bitmap = null;
 			if (settings.IsWaterfallEnabled() && series.GetCount() > 0)
@@ -615,7 +615,7 @@ internal sealed class ChartWorker
 					// lines can move without adding a row.
 					if (enableChart || (markersEnabled && (markers.IsMarkerSet(0) || settings.IsWaterfallRedrawRequested())))
 					{
-						ObveNia.PointPairList waterfallTrace = ((!useMaxHold) ? finalTraces[0] : finalTraces[4]);
+						ZedGraph.PointPairList waterfallTrace = ((!useMaxHold) ? finalTraces[0] : finalTraces[4]);
 						double[] markerFrequencies = null;
 						if (markersEnabled)
 						{
@@ -698,10 +698,10 @@ internal sealed class ChartWorker
 			List<string> labels40 = new List<string>();
 			List<string> labels80 = new List<string>();
 			List<string> labels160 = new List<string>();
-			ObveNia.PointPairList trace20 = new ObveNia.PointPairList();
-			ObveNia.PointPairList trace40 = new ObveNia.PointPairList();
-			ObveNia.PointPairList trace80 = new ObveNia.PointPairList();
-			ObveNia.PointPairList trace160 = new ObveNia.PointPairList();
+			ZedGraph.PointPairList trace20 = new ZedGraph.PointPairList();
+			ZedGraph.PointPairList trace40 = new ZedGraph.PointPairList();
+			ZedGraph.PointPairList trace80 = new ZedGraph.PointPairList();
+			ZedGraph.PointPairList trace160 = new ZedGraph.PointPairList();
 			// In watts a floor of -140 would be meaningless, so a tiny positive floor is used
 			// instead.
 			double lowerNoiseFloor = -140.0;
@@ -869,12 +869,12 @@ internal sealed class ChartWorker
 					}
 				}
 			}
-			ObveNia.PointPairList[] traces = new ObveNia.PointPairList[4];
+			ZedGraph.PointPairList[] traces = new ZedGraph.PointPairList[4];
 			traces[0] = trace20;
 			traces[1] = trace40;
 			traces[2] = trace80;
 			traces[3] = trace160;
-			ObveNia.PointPairList mainTrace = trace20;
+			ZedGraph.PointPairList mainTrace = trace20;
 			settings.SetWifiTraces(traces, new List<string>[4] { labels20, labels40, labels80, labels160 }, mainTrace);
 			if (!settings.IsUpdateOk())
 			{
@@ -1036,7 +1036,7 @@ internal sealed class ChartWorker
 	/// A decimated trace wins only when it actually holds points; otherwise the full-resolution
 	/// trace is used, e.g. when thinning was off or produced nothing.
 	/// </summary>
-	private void SelectTrace(ChartMath.MeasureMode mode, ObveNia.PointPairList[] decimatedTraces, ObveNia.PointPairList[] finalTraces, ObveNia.PointPairList[] fullTraces)
+	private void SelectTrace(ChartMath.MeasureMode mode, ZedGraph.PointPairList[] decimatedTraces, ZedGraph.PointPairList[] finalTraces, ZedGraph.PointPairList[] fullTraces)
 	{
 		int slot = (int)mode;
 		finalTraces[slot] = ((decimatedTraces[slot] != null && decimatedTraces[slot].Count > 0) ? decimatedTraces[slot] : fullTraces[slot]);
@@ -1046,7 +1046,7 @@ internal sealed class ChartWorker
 	/// Routes the call to the per-mode slot of each array; MeasureMode values are used as indexes 0
 	/// to 4 and must stay in that order.
 	/// </summary>
-	private void AddDecimatedPoint(ushort point, int step, double level, double frequency, int[] phases, ChartMath.MeasureMode mode, ObveNia.PointPairList[] lists, double[] maxValues, double[] minValues)
+	private void AddDecimatedPoint(ushort point, int step, double level, double frequency, int[] phases, ChartMath.MeasureMode mode, ZedGraph.PointPairList[] lists, double[] maxValues, double[] minValues)
 	{
 		try
 		{
@@ -1063,7 +1063,7 @@ internal sealed class ChartWorker
 	/// belong to one trace and are carried by reference between calls, so each trace needs its own
 	/// set.
 	/// </summary>
-	private void DecimatePoint(ushort point, int step, double level, double frequency, ref int phase, ref ObveNia.PointPairList list, ref double maxValue, ref double minValue)
+	private void DecimatePoint(ushort point, int step, double level, double frequency, ref int phase, ref ZedGraph.PointPairList list, ref double maxValue, ref double minValue)
 	{
 		try
 		{
@@ -1116,7 +1116,7 @@ internal sealed class ChartWorker
 		}
 	}
 	
-	private ChartSettings2 BuildMarkers(ObveNia.PointPairList[] traces)
+	private ChartSettings2 BuildMarkers(ZedGraph.PointPairList[] traces)
 	{
 		ChartSettings2 markers = null;
 		try
@@ -1129,7 +1129,7 @@ internal sealed class ChartWorker
 				double peakAmplitude = -140.0;
 				for (int i = 0; i < 5; i++)
 				{
-					ObveNia.PointPairList trace = traces[i];
+					ZedGraph.PointPairList trace = traces[i];
 					if (trace != null && trace.Count > 0 && (int)settings.GetMarkerTrace() == i)
 					{
 						// The peak frequency is taken from the trace chosen for markers. If that
@@ -1141,7 +1141,7 @@ internal sealed class ChartWorker
 				}
 				for (int j = 0; j < 5; j++)
 				{
-					ObveNia.PointPairList trace = traces[j];
+					ZedGraph.PointPairList trace = traces[j];
 					if (settings.GetTraceVisibility()[j] && trace != null && trace.Count > 1)
 					{
 						double amplitude = trace.InterpolateY(peakFrequency);
@@ -1174,7 +1174,7 @@ internal sealed class ChartWorker
 				{
 					if (settings.GetTraceVisibility()[k])
 					{
-						ObveNia.PointPairList trace = traces[k];
+						ZedGraph.PointPairList trace = traces[k];
 						// IsInRange reads the first and last points and assumes an ascending,
 						// non-empty trace, so its result is used only together with the count
 						// check.
@@ -1203,9 +1203,9 @@ internal sealed class ChartWorker
 	/// Prefers the marker trace when visible and non-empty; otherwise it falls back to the first
 	/// visible trace, which may itself be empty.
 	/// </summary>
-	private ObveNia.PointPairList SelectPeakTrace(ObveNia.PointPairList[] traces)
+	private ZedGraph.PointPairList SelectPeakTrace(ZedGraph.PointPairList[] traces)
 	{
-		ObveNia.PointPairList trace = null;
+		ZedGraph.PointPairList trace = null;
 		try
 		{
 			for (int i = 0; i < 5; i++)
@@ -1237,9 +1237,9 @@ internal sealed class ChartWorker
 		return trace;
 	}
 	
-	private ObveNia.PointPairList SelectReferenceTrace(ObveNia.PointPairList[] traces)
+	private ZedGraph.PointPairList SelectReferenceTrace(ZedGraph.PointPairList[] traces)
 	{
-		ObveNia.PointPairList trace = null;
+		ZedGraph.PointPairList trace = null;
 		try
 		{
 			for (int i = 0; i < 5; i++)
@@ -1374,7 +1374,7 @@ internal sealed class ChartWorker
 		}
 	}
 	
-	private bool IsInRange(double frequency, ObveNia.PointPairList trace)
+	private bool IsInRange(double frequency, ZedGraph.PointPairList trace)
 	{
 		if (frequency >= trace[0].x)
 		{
@@ -1383,7 +1383,7 @@ internal sealed class ChartWorker
 		return false;
 	}
 	
-	private Bitmap RenderWaterfall(ObveNia.PointPairList trace, double[] markerFrequencies, bool addRow, bool redrawOnly, bool clearOnly)
+	private Bitmap RenderWaterfall(ZedGraph.PointPairList trace, double[] markerFrequencies, bool addRow, bool redrawOnly, bool clearOnly)
 	{
 		BitmapRenderer renderer = null;
 		Bitmap result = null;
@@ -1474,8 +1474,8 @@ internal sealed class ChartWorker
 			uint rowCount = Math.Min((uint)rows, available);
 			// Max-hold rendering builds its own series, so index is taken again from that series'
 			// count.
-			ObveNia.PointPairList[] rowTraces = BuildHistoryTraces(source, rowCount, isLive ? (source.GetCount() - 1) : index);
-			if (rowTraces != null && rowTraces.Any((ObveNia.PointPairList trace) => trace != null && trace.Count > 0))
+			ZedGraph.PointPairList[] rowTraces = BuildHistoryTraces(source, rowCount, isLive ? (source.GetCount() - 1) : index);
+			if (rowTraces != null && rowTraces.Any((ZedGraph.PointPairList trace) => trace != null && trace.Count > 0))
 			{
 				renderer.SetBitmap(GetBitmapCopy(rowTraces[0].Count, settings.GetWaterfallRows(), false));
 				renderer.DrawRows(rowTraces, settings.GetColorMap(), settings.IsAutoScale(), settings.GetAmplitudeTop(), settings.GetAmplitudeBottom(), settings.GetAmplitudeOffset(), settings.GetAmplitudeUnit());
@@ -1498,9 +1498,9 @@ internal sealed class ChartWorker
 		return result;
 	}
 	
-	private ObveNia.PointPairList[] BuildHistoryTraces(BarSeries series, uint rowCount, uint newest)
+	private ZedGraph.PointPairList[] BuildHistoryTraces(BarSeries series, uint rowCount, uint newest)
 	{
-		ObveNia.PointPairList[] rows = new ObveNia.PointPairList[rowCount];
+		ZedGraph.PointPairList[] rows = new ZedGraph.PointPairList[rowCount];
 		ushort first = 0;
 		// Keeps the newest rowCount sweeps, e.g. newest 9 and 4 rows gives bars 6 to 9. Row 0
 		// holds the newest sweep.
@@ -1515,7 +1515,7 @@ internal sealed class ChartWorker
 			Sweep sweep = series.GetBar(newest - row);
 			ushort pointCount = sweep.GetPointCount();
 			bool decimate = pointCount > 1500;
-			ObveNia.PointPairList rowTrace = new ObveNia.PointPairList();
+			ZedGraph.PointPairList rowTrace = new ZedGraph.PointPairList();
 			int step = 1;
 			double maxValue = -140.0;
 			double minValue = 50.0;

@@ -90,11 +90,11 @@ internal sealed class SpectrumView : Control
 		}
 		else
 		{
-			ObveNia.PointPairList[] traces = settings.GetTraces();
+			ZedGraph.PointPairList[] traces = settings.GetTraces();
 			bool[] visible = settings.GetTraceVisibility();
 			if (traces != null)
 			{
-				ObveNia.PointPairList[] shown = new ObveNia.PointPairList[traces.Length];
+				ZedGraph.PointPairList[] shown = new ZedGraph.PointPairList[traces.Length];
 				for (int i = 0; i < traces.Length; i++)
 				{
 					shown[i] = visible[i] ? traces[i] : null;
@@ -121,7 +121,7 @@ internal sealed class SpectrumView : Control
 		}
 	}
 
-	private static void DrawTraces(Graphics graphics, Rectangle plot, ObveNia.PointPairList[] traces, float top, float bottom)
+	private static void DrawTraces(Graphics graphics, Rectangle plot, ZedGraph.PointPairList[] traces, float top, float bottom)
 	{
 		if (traces == null)
 		{
@@ -129,7 +129,7 @@ internal sealed class SpectrumView : Control
 		}
 		for (int i = 0; i < traces.Length; i++)
 		{
-			ObveNia.PointPairList trace = traces[i];
+			ZedGraph.PointPairList trace = traces[i];
 			if (trace == null || trace.Count < 2)
 			{
 				continue;

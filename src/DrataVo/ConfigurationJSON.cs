@@ -6,7 +6,7 @@ using System.Xml.Serialization;
 using System.Management;
 using System.Security.Cryptography;
 
-using ObveNia;
+using ZedGraph;
 using Newtonsoft.Json;
 using System.Data.SqlTypes;
 using System.Net.Http;

@@ -62,7 +62,7 @@ public class ChartWorkerTests
 		ConcurrentQueue<object> input = new ConcurrentQueue<object>();
 		ChartWorker worker = StartWorker(input, new BarSeries(10, false));
 		Feed(worker, input, MakeSweep(100, -50f, -60f, -70f), MakeSweep(100, -40f, -80f, -70f), MakeSweep(100, -60f, -70f, -90f));
-		ObveNia.PointPairList[] traces = worker.GetSettings().GetTraces();
+		ZedGraph.PointPairList[] traces = worker.GetSettings().GetTraces();
 		worker.Stop();
 		Assert.Equal(new[] { -60.0, -70.0, -90.0 }, new[] { traces[0][0].y, traces[0][1].y, traces[0][2].y });
 		Assert.Equal(102.0, traces[0][2].x);
@@ -122,7 +122,7 @@ public class ChartWorkerTests
 		float[] levels = new float[channels];
 		levels[channels - 1] = -20f;
 		Feed(worker, input, MakeCommand(reply), MakeSweep(1, levels));
-		ObveNia.PointPairList[] traces = worker.GetSettings().GetWifiTraces();
+		ZedGraph.PointPairList[] traces = worker.GetSettings().GetWifiTraces();
 		worker.Stop();
 		Assert.Equal(channels, traces[0].Count);
 		Assert.Equal(lastFrequency, traces[0][channels - 1].x);

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.IO.Compression;
 using System.Text;
-using ObveNia;
+using ZedGraph;
 using Xunit;
 
 public class SpectrumDataTests

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ObveNia
+namespace ZedGraph
 {
 	public enum SortMode
 	{

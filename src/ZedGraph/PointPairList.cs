@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace ObveNia
+namespace ZedGraph
 {
 	/// <summary>
 	/// A collection class containing a <see cref="ChannelPoint"/> list, with helpers for sorting,
