@@ -122,8 +122,7 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public void Dispose()
 	{
-		bool hasPath = clipPath != null;
-		if (hasPath)
+		if (clipPath != null)
 		{
 			clipPath.Dispose();
 		}
@@ -903,13 +902,11 @@ internal sealed class ArrowTabRenderer : ControlPainter, IDisposable
 	{
 		GraphicsPath graphicsPath = new GraphicsPath();
 		int diameter = 2 * radius;
-		bool tooHigh = diameter > GetOwner().Height;
-		if (tooHigh)
+		if (diameter > GetOwner().Height)
 		{
 			diameter = GetOwner().Height;
 		}
-		bool tooWide = diameter > GetOwner().Width;
-		if (tooWide)
+		if (diameter > GetOwner().Width)
 		{
 			diameter = GetOwner().Width;
 		}

@@ -56,8 +56,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public void Dispose()
 	{
-		bool flag = this.clipPath != null;
-		if (flag)
+		if (this.clipPath != null)
 		{
 			this.clipPath.Dispose();
 		}
@@ -414,8 +413,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		Rectangle rect2 = new Rectangle(rect.X, rect.Y, num2, rect.Height);
 		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBottomFillColor() : ColorExtensions.ToGrayscale(this.GetBottomFillColor());
 		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientStart() : ColorExtensions.ToGrayscale(this.GetLeftGradientStart());
-		bool flag = this.clipPath != null;
-		if (flag)
+		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
 			gdi.IntersectClip(rect2);
@@ -437,8 +435,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		// The strip starts cornerRadius pixels before the section's right edge and is cornerRadius
 		// + arrowWidth wide. With the defaults that is 13 pixels, 7 of them inside the section.
 		Rectangle rect3 = new Rectangle(rect.X + rect.Width - this.GetCornerRadius(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
-		bool flag2 = this.clipPath != null;
-		if (flag2)
+		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
 			gdi.IntersectClip(rect3);
@@ -460,14 +457,12 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.ResetClip();
 		// Only an image (OnSideImage) or a non-empty caption (OnText) gets the content pass. If both are set,
 		// the image wins and the caption is not drawn.
-		bool flag3 = base.GetOwner().OnSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OnText);
-		if (flag3)
+		if (base.GetOwner().OnSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OnText))
 		{
 			// Ends 1 pixel short of the section's right edge and keeps 1 pixel clear at the top
 			// and bottom. Its X shifts left by however much textLeft exceeds the section width.
 			RectangleF rect4 = new RectangleF((float)(rect.X + 1 - (textLeft - rect.Width)), 1f, (float)(textLeft - 1), (float)(base.GetOwner().Height - 2));
-			bool flag4 = this.clipPath != null;
-			if (flag4)
+			if (this.clipPath != null)
 			{
 				gdi.SetClip(this.clipPath);
 				gdi.IntersectClip(rect4);
@@ -476,37 +471,32 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			{
 				gdi.SetClip(rect4);
 			}
-			bool flag5 = base.GetOwner().OnSideImage != null;
-			if (flag5)
+			if (base.GetOwner().OnSideImage != null)
 			{
 				Size size = base.GetOwner().OnSideImage.Size;
 				int num3 = (int)rect4.X;
-				bool qln = base.GetOwner().OnSideScaleImageToFit;
-				if (qln)
+				if (base.GetOwner().OnSideScaleImageToFit)
 				{
-					// When qln is set, the image is scaled with FitSize to fit the content box.
-					// Otherwise it is drawn at its native size and may be cut off by the clip.
+					// When OnSideScaleImageToFit is set, the image is scaled with FitSize to fit the content
+					// box. Otherwise it is drawn at its native size and may be cut off by the clip.
 					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
 					Size size3 = GrayscaleHelper.FitSize(size, size2);
 					// Center centres horizontally. Near places the content against the box's right
 					// edge. Any other value leaves it at the box's left X.
-					bool flag6 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
-					if (flag6)
+					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
 					}
 					else
 					{
-						bool flag7 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
-						if (flag7)
+						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
 						}
 					}
 					// Always centred vertically within the content box.
 					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
-					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag8)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						// The grey version is drawn through image attributes; the source bitmap is
 						// never changed.
@@ -519,22 +509,19 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 				}
 				else
 				{
-					bool flag9 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
-					if (flag9)
+					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
 					}
 					else
 					{
-						bool flag10 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
-						if (flag10)
+						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
 						}
 					}
 					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
-					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag11)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle2, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -546,30 +533,26 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			else
 			{
-				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().OnText);
-				if (flag12)
+				if (!string.IsNullOrEmpty(base.GetOwner().OnText))
 				{
 					// Measured first so the caption can be aligned and centred vertically like an
 					// image.
 					SizeF sizeF = gdi.MeasureString(base.GetOwner().OnText, base.GetOwner().OnFont);
 					float x = rect4.X;
-					bool flag13 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Center;
-					if (flag13)
+					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
 					}
 					else
 					{
-						bool flag14 = base.GetOwner().OnSideAlignment == Alignments.Alignment.Near;
-						if (flag14)
+						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
 							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
 						}
 					}
 					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
 					Color color3 = base.GetOwner().OnForeColor;
-					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag15)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						color3 = ColorExtensions.ToGrayscale(color3);
 					}
@@ -607,8 +590,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		// matching tones.
 		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientEnd() : ColorExtensions.ToGrayscale(this.GetLeftGradientEnd());
 		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetRightGradientStart() : ColorExtensions.ToGrayscale(this.GetRightGradientStart());
-		bool flag = this.clipPath != null;
-		if (flag)
+		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
 			gdi.IntersectClip(rect2);
@@ -629,8 +611,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.ResetClip();
 		// Starts arrowWidth pixels left of the section and reaches cornerRadius pixels into it.
 		Rectangle rect3 = new Rectangle(rect.X - this.GetArrowWidth(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
-		bool flag2 = this.clipPath != null;
-		if (flag2)
+		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
 			gdi.IntersectClip(rect3);
@@ -650,14 +631,12 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			((IDisposable)brush2).Dispose();
 		}
 		gdi.ResetClip();
-		bool flag3 = base.GetOwner().OffSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OffText);
-		if (flag3)
+		if (base.GetOwner().OffSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OffText))
 		{
 			// Starts at the section's left edge and is textRight - 1 wide, with a 1-pixel margin
 			// at the top and bottom.
 			RectangleF rect4 = new RectangleF((float)rect.X, 1f, (float)(textRight - 1), (float)(base.GetOwner().Height - 2));
-			bool flag4 = this.clipPath != null;
-			if (flag4)
+			if (this.clipPath != null)
 			{
 				gdi.SetClip(this.clipPath);
 				gdi.IntersectClip(rect4);
@@ -666,32 +645,27 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			{
 				gdi.SetClip(rect4);
 			}
-			bool flag5 = base.GetOwner().OffSideImage != null;
-			if (flag5)
+			if (base.GetOwner().OffSideImage != null)
 			{
 				Size size = base.GetOwner().OffSideImage.Size;
 				int num3 = (int)rect4.X;
-				bool qle = base.GetOwner().OffSideScaleImageToFit;
-				if (qle)
+				if (base.GetOwner().OffSideScaleImageToFit)
 				{
 					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
 					Size size3 = GrayscaleHelper.FitSize(size, size2);
-					bool flag6 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
-					if (flag6)
+					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
 					}
 					else
 					{
-						bool flag7 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
-						if (flag7)
+						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
 						}
 					}
 					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
-					bool flag8 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag8)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -702,22 +676,19 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 				}
 				else
 				{
-					bool flag9 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
-					if (flag9)
+					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
 						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
 					}
 					else
 					{
-						bool flag10 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
-						if (flag10)
+						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
 							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
 						}
 					}
 					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
-					bool flag11 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag11)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle2, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
@@ -729,28 +700,24 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			else
 			{
-				bool flag12 = !string.IsNullOrEmpty(base.GetOwner().OffText);
-				if (flag12)
+				if (!string.IsNullOrEmpty(base.GetOwner().OffText))
 				{
 					SizeF sizeF = gdi.MeasureString(base.GetOwner().OffText, base.GetOwner().OffFont);
 					float x = rect4.X;
-					bool flag13 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Center;
-					if (flag13)
+					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
 						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
 					}
 					else
 					{
-						bool flag14 = base.GetOwner().OffSideAlignment == Alignments.Alignment.Far;
-						if (flag14)
+						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
 							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
 						}
 					}
 					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
 					Color color3 = base.GetOwner().OffForeColor;
-					bool flag15 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-					if (flag15)
+					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						color3 = ColorExtensions.ToGrayscale(color3);
 					}
@@ -771,15 +738,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 
 	/// <summary>
 	/// Draws the knob: a rounded gradient body, a gradient outline, and a pair of arrow glyphs on
-	/// top. qmc takes priority over qmb, and neither set means the resting colours.
+	/// top. Pressed takes priority over hovered, and neither means the resting colours.
 	/// </summary>
 	public override void PaintThumb(Graphics gdi, Rectangle rect)
 	{
 		gdi.SmoothingMode = SmoothingMode.HighQuality;
 		gdi.PixelOffsetMode = PixelOffsetMode.HighQuality;
 		gdi.InterpolationMode = InterpolationMode.HighQualityBilinear;
-		bool flag = this.clipPath != null;
-		if (flag)
+		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
 			gdi.IntersectClip(rect);
@@ -793,23 +759,20 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		{
 			Color color = this.GetArrowForeColor();
 			Color color2 = this.GetArrowBorderColor();
-			bool qmc = base.GetOwner().IsButtonPressed;
-			if (qmc)
+			if (base.GetOwner().IsButtonPressed)
 			{
 				color = this.GetGlyphPressedColor();
 				color2 = this.GetGlyphDisabledColor();
 			}
 			else
 			{
-				bool qmb = base.GetOwner().IsButtonHovered;
-				if (qmb)
+				if (base.GetOwner().IsButtonHovered)
 				{
 					color = this.GetDisabledTopColor();
 					color2 = this.GetDisabledBottomColor();
 				}
 			}
-			bool flag2 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-			if (flag2)
+			if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 			{
 				color = ColorExtensions.ToGrayscale(color);
 				color2 = ColorExtensions.ToGrayscale(color2);
@@ -825,23 +788,20 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			}
 			Color color3 = this.GetRightGradientEnd();
 			Color color4 = this.GetArrowBackColor();
-			bool qmc2 = base.GetOwner().IsButtonPressed;
-			if (qmc2)
+			if (base.GetOwner().IsButtonPressed)
 			{
 				color3 = this.GetGlyphColor();
 				color4 = this.GetGlyphHoverColor();
 			}
 			else
 			{
-				bool qmb2 = base.GetOwner().IsButtonHovered;
-				if (qmb2)
+				if (base.GetOwner().IsButtonHovered)
 				{
 					color3 = this.GetPressedTopColor();
 					color4 = this.GetPressedBottomColor();
 				}
 			}
-			bool flag3 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-			if (flag3)
+			if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 			{
 				color3 = ColorExtensions.ToGrayscale(color3);
 				color4 = ColorExtensions.ToGrayscale(color4);
@@ -867,21 +827,18 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		// The clip is reset here so the arrow glyphs are drawn without the rounded clip.
 		gdi.ResetClip();
 		Color color5 = this.GetArrowHoverColor();
-		bool qmc3 = base.GetOwner().IsButtonPressed;
-		if (qmc3)
+		if (base.GetOwner().IsButtonPressed)
 		{
 			color5 = this.GetFocusColor();
 		}
 		else
 		{
-			bool qmb3 = base.GetOwner().IsButtonHovered;
-			if (qmb3)
+			if (base.GetOwner().IsButtonHovered)
 			{
 				color5 = this.GetShadowColor();
 			}
 		}
-		bool flag4 = !base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled;
-		if (flag4)
+		if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 		{
 			color5 = ColorExtensions.ToGrayscale(color5);
 		}
@@ -937,13 +894,11 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	{
 		GraphicsPath graphicsPath = new GraphicsPath();
 		int num = 2 * radius;
-		bool flag = num > base.GetOwner().Height;
-		if (flag)
+		if (num > base.GetOwner().Height)
 		{
 			num = base.GetOwner().Height;
 		}
-		bool flag2 = num > base.GetOwner().Width;
-		if (flag2)
+		if (num > base.GetOwner().Width)
 		{
 			num = base.GetOwner().Width;
 		}

@@ -113,8 +113,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 	{
 		// Only the cached clip path is owned here. Paths made during painting are disposed where
 		// they are created.
-		bool hasPath = clipPath != null;
-		if (hasPath)
+		if (clipPath != null)
 		{
 			clipPath.Dispose();
 		}
@@ -445,8 +444,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		fillRect = new Rectangle(bounds.X, bounds.Y, fillWidth, bounds.Height);
 		Color startColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedBorderColor()) : GetPressedBorderColor();
 		Color endColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetPressedGlowColor()) : GetPressedGlowColor();
-		bool hasFillClip = clipPath != null;
-		if (hasFillClip)
+		if (clipPath != null)
 		{
 			graphics.SetClip(clipPath);
 			graphics.IntersectClip(fillRect);
@@ -472,8 +470,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		shadowRect.Y = bounds.Y;
 		shadowRect.Width = GetSegmentWidth() + GetCornerRadius();
 		shadowRect.Height = bounds.Height;
-		bool hasShadowClip = clipPath != null;
-		if (hasShadowClip)
+		if (clipPath != null)
 		{
 			graphics.SetClip(clipPath);
 			graphics.IntersectClip(shadowRect);
@@ -492,15 +489,13 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			shadowBrush.Dispose();
 		}
 		graphics.ResetClip();
-		bool hasContent = GetOwner().OnSideImage != null || !string.IsNullOrEmpty(GetOwner().OnText);
-		if (hasContent)
+		if (GetOwner().OnSideImage != null || !string.IsNullOrEmpty(GetOwner().OnText))
 		{
 			// The content rect is shifted left by the hidden part of the section (totalWidth -
 			// bounds.Width). The label slides with the thumb instead of being squeezed. Example:
 			// totalWidth 60 and visible width 40 place it 20 pixels left of the section.
 			RectangleF contentRect = new RectangleF((float)(bounds.X + 1 - (totalWidth - bounds.Width)), 1f, (float)(totalWidth - 1), (float)(GetOwner().Height - 2));
-			bool hasContentClip = clipPath != null;
-			if (hasContentClip)
+			if (clipPath != null)
 			{
 				graphics.SetClip(clipPath);
 				graphics.IntersectClip(contentRect);
@@ -636,8 +631,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		fillRect = new Rectangle(bounds.X - buttonWidth / 2, bounds.Y, fillWidth, bounds.Height);
 		Color startColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledBorderColor()) : GetDisabledBorderColor();
 		Color endColor = !GetOwner().Enabled && GetOwner().GrayWhenDisabled ? ColorExtensions.ToGrayscale(GetDisabledFillColor()) : GetDisabledFillColor();
-		bool hasFillClip = clipPath != null;
-		if (hasFillClip)
+		if (clipPath != null)
 		{
 			graphics.SetClip(clipPath);
 			graphics.IntersectClip(fillRect);
@@ -663,8 +657,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		shadowRect.Y = bounds.Y;
 		shadowRect.Width = GetSegmentWidth() + GetCornerRadius();
 		shadowRect.Height = bounds.Height;
-		bool hasShadowClip = clipPath != null;
-		if (hasShadowClip)
+		if (clipPath != null)
 		{
 			graphics.SetClip(clipPath);
 			graphics.IntersectClip(shadowRect);
@@ -683,14 +676,12 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			shadowBrush.Dispose();
 		}
 		graphics.ResetClip();
-		bool hasContent = GetOwner().OffSideImage != null || !string.IsNullOrEmpty(GetOwner().OffText);
-		if (hasContent)
+		if (GetOwner().OffSideImage != null || !string.IsNullOrEmpty(GetOwner().OffText))
 		{
 			// The right-side content starts at the section's own X and is not shifted, unlike the
 			// left side.
 			RectangleF contentRect = new RectangleF((float)bounds.X, 1f, (float)(totalWidth - 1), (float)(GetOwner().Height - 2));
-			bool hasContentClip = clipPath != null;
-			if (hasContentClip)
+			if (clipPath != null)
 			{
 				graphics.SetClip(clipPath);
 				graphics.IntersectClip(contentRect);
@@ -841,8 +832,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					fillEnd = GetLowerShadowEnd();
 				}
 			}
-			bool grayFill = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
-			if (grayFill)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				fillStart = ColorExtensions.ToGrayscale(fillStart);
 				fillEnd = ColorExtensions.ToGrayscale(fillEnd);
@@ -874,8 +864,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 					borderEnd = GetSeparatorColor();
 				}
 			}
-			bool grayBorder = !GetOwner().Enabled && GetOwner().GrayWhenDisabled;
-			if (grayBorder)
+			if (!GetOwner().Enabled && GetOwner().GrayWhenDisabled)
 			{
 				borderStart = ColorExtensions.ToGrayscale(borderStart);
 				borderEnd = ColorExtensions.ToGrayscale(borderEnd);
@@ -901,8 +890,7 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 			// ButtonImage overrides the per-state On and Off images. The same override order
 			// chooses the alignment and the scaling flag.
 			image = GetOwner().ButtonImage ?? (GetOwner().Checked ? GetOwner().OnButtonImage : GetOwner().OffButtonImage);
-			bool hasImage = image != null;
-			if (hasImage)
+			if (image != null)
 			{
 				graphics.SetClip(path);
 				imageAlign = GetOwner().ButtonImage != null ? GetOwner().ButtonAlignment : GetOwner().Checked ? GetOwner().OnButtonAlignment : GetOwner().OffButtonAlignment;
@@ -988,13 +976,11 @@ internal sealed class TabRenderer : ControlPainter, IDisposable
 		// The diameter is capped by the owner's size, not by rect. An inset rect can end up with
 		// arcs that overlap or reach past its far edges.
 		int diameter = 2 * radius;
-		bool tooHigh = diameter > GetOwner().Height;
-		if (tooHigh)
+		if (diameter > GetOwner().Height)
 		{
 			diameter = GetOwner().Height;
 		}
-		bool tooWide = diameter > GetOwner().Width;
-		if (tooWide)
+		if (diameter > GetOwner().Width)
 		{
 			diameter = GetOwner().Width;
 		}

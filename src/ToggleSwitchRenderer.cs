@@ -699,12 +699,10 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
 
         // While a side is pressed, the knob moves 1 px toward the other side as press feedback.
         // This applies only to the local bounds, not to GetThumbBounds.
-        bool leftPressed = GetOwner().IsLeftSidePressed;
-        if (leftPressed) {
+        if (GetOwner().IsLeftSidePressed) {
             bounds.X = bounds.X + 1;
         } else {
-            bool rightPressed = GetOwner().IsRightSidePressed;
-            if (rightPressed) {
+            if (GetOwner().IsRightSidePressed) {
                 bounds.X = bounds.X - 1;
             }
         }
@@ -727,8 +725,7 @@ internal sealed class ToggleSwitchRenderer : ControlPainter {
             outlineClip.X = outlineClip.X + outlineClip.Width / 2;
             outlineClip.Width = outlineClip.Width / 2;
         } else {
-            bool clipRightPressed = GetOwner().IsRightSidePressed;
-            if (clipRightPressed) {
+            if (GetOwner().IsRightSidePressed) {
                 outlineClip.Width = outlineClip.Width / 2;
             }
         }
