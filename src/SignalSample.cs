@@ -64,10 +64,10 @@ internal sealed class SignalSample : ChartMath
         return 0u;
     }
 
-    public bool TryParseValues(string nHexString, float EachRecordMultiplierIfValidAsIFPower, ConnectionMode eMsgType, double SweepTimeStamp)
+    public bool TryParseValues(string nHexString, float levelOffset, ConnectionMode eMsgType, double SweepTimeStamp)
     {
         bool result = true;
-        SetLevelOffset(EachRecordMultiplierIfValidAsIFPower);
+        SetLevelOffset(levelOffset);
         try
 		{
 			if (nHexString.Length <= 2 || !nHexString.StartsWith(StringTable.Lookup(1231842379)))
@@ -90,7 +90,7 @@ internal sealed class SignalSample : ChartMath
 		}
     }
 
-    public void RemoveSpikes(bool IFPowerReadingsIncludeIFAmp, ProfileData eAXTSystemState, bool OutTest)
+    public void RemoveSpikes(bool IFPowerReadingsIncludeIFAmp, ProfileData profile, bool OutTest)
     {
         if (!IFPowerReadingsIncludeIFAmp)
         {
@@ -98,12 +98,12 @@ internal sealed class SignalSample : ChartMath
         }
         // Any point more than 3.5 below the highest value seen so far is overwritten with the
         // corrected value at GetPeakIndex(). The peak only looks left.
-        float replacement = GetCorrectedValue(GetPeakIndex(), eAXTSystemState, OutTest);
+        float replacement = GetCorrectedValue(GetPeakIndex(), profile, OutTest);
         float value = -140f;
         float peak = -140f;
         for (ushort place = 0; place < GetPointCount(); place++)
         {
-            value = GetCorrectedValue(place, eAXTSystemState, OutTest);
+            value = GetCorrectedValue(place, profile, OutTest);
             if (value > peak)
             {
                 peak = value;
@@ -120,13 +120,13 @@ internal sealed class SignalSample : ChartMath
         return GetCorrectedValue(nPlace, null, false);
     }
 
-    public float GetCorrectedValue(ushort nPlace, ProfileData eAXTSystemState, bool OutTest)
+    public float GetCorrectedValue(ushort nPlace, ProfileData profile, bool OutTest)
     {
         if (nPlace < base.pointCount)
         {
-            if (eAXTSystemState != null && OutTest)
+            if (profile != null && OutTest)
             {
-                return levels[nPlace] + eAXTSystemState.GetPrimary((int)referenceTemperature);
+                return levels[nPlace] + profile.GetPrimary((int)referenceTemperature);
             }
             return levels[nPlace];
         }
@@ -154,11 +154,11 @@ internal sealed class SignalSample : ChartMath
         return text;
     }
 
-    public bool HasSameShape(SignalSample _exAltWave)
+    public bool HasSameShape(SignalSample other)
     {
-        if (_exAltWave.GetInterval() == interval)
+        if (other.GetInterval() == interval)
         {
-            return _exAltWave.GetPointCount() == base.pointCount;
+            return other.GetPointCount() == base.pointCount;
         }
         return false;
     }

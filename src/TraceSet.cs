@@ -101,7 +101,7 @@ internal sealed class TraceSet : SeriesBase
 		}
 	}
 
-	public bool SaveToFile(string nPath, string mSerial, string mTestName, ProfileData eAXTSystemState, string ClientName, string mTestOperator)
+	public bool SaveToFile(string nPath, string mSerial, string mTestName, ProfileData profile, string ClientName, string mTestOperator)
 	{
 		if (qef() < 0)
 		{
@@ -340,7 +340,7 @@ internal sealed class TraceSet : SeriesBase
 		}
 	}
 
-	public void GetValueRange(out double PowerMinVsFreq, out double PowerMaxVsFreq, ProfileData eAXTSystemState, bool AutoScaleCurrentTracesOnly)
+	public void GetValueRange(out double PowerMinVsFreq, out double PowerMaxVsFreq, ProfileData profile, bool AutoScaleCurrentTracesOnly)
 	{
 		PowerMinVsFreq = -60.0;
 		PowerMaxVsFreq = 10.0;
