@@ -171,12 +171,12 @@ internal sealed class RecordStore
 		}
 		try
 		{
-			// pointIndex and num both count every point across all records and advance in step.
+			// pointIndex and pointId both count every point across all records and advance in step.
 			// The index list stored on a record therefore names the id of each of its rows in the
 			// point table. For example, if record 0 has 2 points and record 1 has 3, they store
 			// 0,1 and 2,3,4.
 			int pointIndex = 0;
-			int num = 0;
+			int pointId = 0;
 			for (int i = 0; i < records.Length && records[i] != null; i++)
 			{
 				text = string.Empty;
@@ -281,15 +281,15 @@ internal sealed class RecordStore
 				text = string.Empty;
 				if (records[i].Positions != null)
 				{
-					for (int num2 = 0; num2 < records[i].Positions.Length; num2++)
+					for (int j = 0; j < records[i].Positions.Length; j++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].Positions[num2];
+							text = text + StringTable.Lookup(1231896017) + records[i].Positions[j];
 						}
 						else
 						{
-							text += records[i].Positions[num2];
+							text += records[i].Positions[j];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895853)] = text;
@@ -297,15 +297,15 @@ internal sealed class RecordStore
 				text = string.Empty;
 				if (records[i].Labels != null)
 				{
-					for (int num3 = 0; num3 < records[i].Labels.Length; num3++)
+					for (int j = 0; j < records[i].Labels.Length; j++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].Labels[num3];
+							text = text + StringTable.Lookup(1231896017) + records[i].Labels[j];
 						}
 						else
 						{
-							text += records[i].Labels[num3];
+							text += records[i].Labels[j];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895814)] = text;
@@ -313,15 +313,15 @@ internal sealed class RecordStore
 				text = string.Empty;
 				if (records[i].LabelPositions != null)
 				{
-					for (int num4 = 0; num4 < records[i].LabelPositions.Length; num4++)
+					for (int j = 0; j < records[i].LabelPositions.Length; j++)
 					{
 						if (!string.IsNullOrEmpty(text))
 						{
-							text = text + StringTable.Lookup(1231896017) + records[i].LabelPositions[num4];
+							text = text + StringTable.Lookup(1231896017) + records[i].LabelPositions[j];
 						}
 						else
 						{
-							text += records[i].LabelPositions[num4];
+							text += records[i].LabelPositions[j];
 						}
 					}
 					dataRow[StringTable.Lookup(1231895925)] = text;
@@ -351,17 +351,17 @@ internal sealed class RecordStore
 				{
 					continue;
 				}
-				for (int num5 = 0; num5 < records[i].GetPulseCount(); num5++)
+				for (int j = 0; j < records[i].GetPulseCount(); j++)
 				{
 					System.Data.DataRow dataRow2 = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
-					dataRow2[StringTable.Lookup(1231895885)] = num;
+					dataRow2[StringTable.Lookup(1231895885)] = pointId;
 					dataRow2[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
-					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[num5].GetX();
-					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[num5].GetY();
-					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[num5].GetText();
+					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[j].GetX();
+					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[j].GetY();
+					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[j].GetText();
 					dataRow2[StringTable.Lookup(1231895952)] = string.Empty;
 					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(dataRow2);
-					num++;
+					pointId++;
 				}
 			}
 			// The schema is written with the data, so LoadXml can rebuild column types from the
@@ -384,15 +384,15 @@ internal sealed class RecordStore
 	public bool LoadXml(string fileName)
 	{
 		bool result = true;
-		ushort num = 0;
-		double num2 = 0.0;
-		double num3 = 0.0;
-		uint num4 = 0u;
-		float num5 = 0f;
-		byte[] areaID = null;
-		string text2 = null;
+		ushort bitCount = 0;
+		double period = 0.0;
+		double scale = 0.0;
+		uint frequency = 0u;
+		float gain = 0f;
+		byte[] bits = null;
+		string cell = null;
 		string text = null;
-		string lastEditor = null;
+		string description = null;
 		try
 		{
 			Clear();
@@ -410,48 +410,48 @@ internal sealed class RecordStore
 			{
 				dataSet.ReadXml(fileName);
 			}
-			System.Data.DataRow[] array = dataSet.Tables[StringTable.Lookup(1231864776)].Select();
-			if (array.Length != 0)
+			System.Data.DataRow[] recordRows = dataSet.Tables[StringTable.Lookup(1231864776)].Select();
+			if (recordRows.Length != 0)
 			{
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < recordRows.Length; i++)
 				{
-					System.Data.DataRow dataRow = array[i];
-					ushort[] array2 = null;
-					byte[] array7 = null;
-					byte[] array6 = null;
-					uint[] alarmLevel = null;
-					string[] presetFrequency = null;
-					uint[] speed = null;
+					System.Data.DataRow dataRow = recordRows[i];
+					ushort[] runStarts = null;
+					byte[] runValues = null;
+					byte[] symbols = null;
+					uint[] positions = null;
+					string[] labels = null;
+					uint[] labelPositions = null;
 					System.DateTime createdAt = (System.DateTime)dataRow[StringTable.Lookup(1231895583)];
-					num = (ushort)dataRow[StringTable.Lookup(1231895565)];
-					num2 = (double)dataRow[StringTable.Lookup(1231895672)];
-					num3 = (double)dataRow[StringTable.Lookup(1231895639)];
-					num4 = (uint)dataRow[StringTable.Lookup(1231895640)];
-					num5 = (float)dataRow[StringTable.Lookup(1231895717)];
-					text2 = null;
+					bitCount = (ushort)dataRow[StringTable.Lookup(1231895565)];
+					period = (double)dataRow[StringTable.Lookup(1231895672)];
+					scale = (double)dataRow[StringTable.Lookup(1231895639)];
+					frequency = (uint)dataRow[StringTable.Lookup(1231895640)];
+					gain = (float)dataRow[StringTable.Lookup(1231895717)];
+					cell = null;
 					if (dataRow[StringTable.Lookup(1231895767)] != System.DBNull.Value)
 					{
-						text2 = (string)dataRow[StringTable.Lookup(1231895767)];
-						array2 = System.Array.ConvertAll(text2.Split(';'), (string value) => ushort.Parse(value));
+						cell = (string)dataRow[StringTable.Lookup(1231895767)];
+						runStarts = System.Array.ConvertAll(cell.Split(';'), (string value) => ushort.Parse(value));
 					}
-					text2 = (string)dataRow[StringTable.Lookup(1231895782)];
-					areaID = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+					cell = (string)dataRow[StringTable.Lookup(1231895782)];
+					bits = System.Array.ConvertAll(cell.Split(';'), (string value) => byte.Parse(value));
 					if (dataRow[StringTable.Lookup(1231895749)] != System.DBNull.Value)
 					{
-						text2 = (string)dataRow[StringTable.Lookup(1231895749)];
-						array7 = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+						cell = (string)dataRow[StringTable.Lookup(1231895749)];
+						runValues = System.Array.ConvertAll(cell.Split(';'), (string value) => byte.Parse(value));
 					}
 					if (dataRow[StringTable.Lookup(1231895871)] != System.DBNull.Value)
 					{
-						text2 = (string)dataRow[StringTable.Lookup(1231895871)];
-						array6 = System.Array.ConvertAll(text2.Split(';'), (string value) => byte.Parse(value));
+						cell = (string)dataRow[StringTable.Lookup(1231895871)];
+						symbols = System.Array.ConvertAll(cell.Split(';'), (string value) => byte.Parse(value));
 					}
 					if (dataRow[StringTable.Lookup(1231895692)] != System.DBNull.Value)
 					{
-						text2 = (string)dataRow[StringTable.Lookup(1231895692)];
+						cell = (string)dataRow[StringTable.Lookup(1231895692)];
 						// One entry is added to this list for every row, null included, so list[j]
 						// stays aligned with the j-th added record.
-						list.Add(System.Array.ConvertAll(text2.Split(';'), (string value) => ushort.Parse(value)));
+						list.Add(System.Array.ConvertAll(cell.Split(';'), (string value) => ushort.Parse(value)));
 					}
 					else
 					{
@@ -462,69 +462,69 @@ internal sealed class RecordStore
 					{
 						text = (string)dataRow[StringTable.Lookup(1231895919)];
 					}
-					// flag marks a row as valid. An invalid row is reported, but a record is still
+					// An invalid row is reported, but a record is still
 					// built and added from it.
-					bool flag = true;
+					bool valid = true;
 					if (dataRow[StringTable.Lookup(1231895609)] != System.DBNull.Value)
 					{
-						text2 = (string)dataRow[StringTable.Lookup(1231895609)];
+						cell = (string)dataRow[StringTable.Lookup(1231895609)];
 					}
-					if (text2 == GetRowKind())
+					if (cell == GetRowKind())
 					{
 						if (dataRow[StringTable.Lookup(1231895595)] != System.DBNull.Value)
 						{
-							lastEditor = (string)dataRow[StringTable.Lookup(1231895595)];
+							description = (string)dataRow[StringTable.Lookup(1231895595)];
 						}
 						// A row whose encoding is not the default must carry the alarm column to
 						// count as valid.
 						if (text != StringTable.Lookup(1231840785) && dataRow[StringTable.Lookup(1231895853)] == System.DBNull.Value)
 						{
-							flag = false;
+							valid = false;
 						}
-						if (flag && dataRow[StringTable.Lookup(1231895853)] != System.DBNull.Value)
+						if (valid && dataRow[StringTable.Lookup(1231895853)] != System.DBNull.Value)
 						{
-							// A row with the alarm column but the default encoding is treated as
-							// invalid, and its alarm, preset and speed values are not read.
+							// A row with the positions column but the default encoding is treated as
+							// invalid, and its positions, labels and label positions are not read.
 							if (text == StringTable.Lookup(1231840785))
 							{
-								flag = false;
+								valid = false;
 							}
-							if (flag)
+							if (valid)
 							{
-								text2 = (string)dataRow[StringTable.Lookup(1231895853)];
-								alarmLevel = System.Array.ConvertAll(text2.Split(';'), (string value) => uint.Parse(value));
+								cell = (string)dataRow[StringTable.Lookup(1231895853)];
+								positions = System.Array.ConvertAll(cell.Split(';'), (string value) => uint.Parse(value));
 							}
-							if (flag && dataRow[StringTable.Lookup(1231895814)] != System.DBNull.Value)
+							if (valid && dataRow[StringTable.Lookup(1231895814)] != System.DBNull.Value)
 							{
-								text2 = (string)dataRow[StringTable.Lookup(1231895814)];
-								presetFrequency = text2.Split(';');
-							}
-							else
-							{
-								flag = false;
-							}
-							if (flag && dataRow[StringTable.Lookup(1231895925)] != System.DBNull.Value)
-							{
-								text2 = (string)dataRow[StringTable.Lookup(1231895925)];
-								speed = System.Array.ConvertAll(text2.Split(';'), (string value) => uint.Parse(value));
+								cell = (string)dataRow[StringTable.Lookup(1231895814)];
+								labels = cell.Split(';');
 							}
 							else
 							{
-								flag = false;
+								valid = false;
+							}
+							if (valid && dataRow[StringTable.Lookup(1231895925)] != System.DBNull.Value)
+							{
+								cell = (string)dataRow[StringTable.Lookup(1231895925)];
+								labelPositions = System.Array.ConvertAll(cell.Split(';'), (string value) => uint.Parse(value));
+							}
+							else
+							{
+								valid = false;
 							}
 						}
 					}
 					else
 					{
-						flag = false;
+						valid = false;
 					}
-					if (!flag)
+					if (!valid)
 					{
-						ReportError(StringTable.Lookup(1231896108) + System.Environment.NewLine + text2);
+						ReportError(StringTable.Lookup(1231896108) + System.Environment.NewLine + cell);
 					}
 					// The record is built before the encoding and arrays are applied. An unknown
 					// encoding text leaves whatever encoding the constructor sets.
-					Record record = new Record(num2, num3, num, num4, num5);
+					Record record = new Record(period, scale, bitCount, frequency, gain);
 					record.CreatedAt = createdAt;
 					if (text == Record.RecordEncoding.Pt2264.ToString())
 					{
@@ -542,24 +542,24 @@ internal sealed class RecordStore
 					{
 						record.SetChip(Record.RecordEncoding.NONE);
 					}
-					if (array2 != null)
+					if (runStarts != null)
 					{
-						record.RunStarts = array2;
+						record.RunStarts = runStarts;
 					}
-					record.Bits = areaID;
-					record.RunValues = array7;
-					record.Symbols = array6;
-					record.Positions = alarmLevel;
-					record.Labels = presetFrequency;
-					record.LabelPositions = speed;
-					record.SetDescription(lastEditor);
+					record.Bits = bits;
+					record.RunValues = runValues;
+					record.Symbols = symbols;
+					record.Positions = positions;
+					record.Labels = labels;
+					record.LabelPositions = labelPositions;
+					record.SetDescription(description);
 					AddRecord(record);
 				}
 			}
 			// Points are attached only after every record has been added, because records[j] must
 			// already exist for index j.
-			System.Data.DataRow[] array3 = dataSet.Tables[StringTable.Lookup(1231895902)].Select();
-			if (array3.Length != 0)
+			System.Data.DataRow[] pointRows = dataSet.Tables[StringTable.Lookup(1231895902)].Select();
+			if (pointRows.Length != 0)
 			{
 				for (int j = 0; j < list.Count; j++)
 				{
@@ -571,7 +571,7 @@ internal sealed class RecordStore
 					{
 						// Each stored index is used as a position in the point table's row order.
 						// This relies on SaveXml writing the point rows in id order.
-						System.Data.DataRow dataRow2 = array3[list[j][k]];
+						System.Data.DataRow dataRow2 = pointRows[list[j][k]];
 						records[j].AddPulse((float)dataRow2[StringTable.Lookup(1231844084)], (float)dataRow2[StringTable.Lookup(1231844092)], (string)dataRow2[StringTable.Lookup(1231895981)]);
 					}
 				}
