@@ -343,56 +343,56 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.InterpolationMode = InterpolationMode.HighQualityBilinear;
 		// Rounds the body with GetArrowWidth as the radius. With the default of 6 that gives a
 		// 12-pixel corner diameter.
-		using (GraphicsPath graphicsPath = this.CreateRoundedPath(rect, this.GetArrowWidth()))
+		using (GraphicsPath outerPath = this.CreateRoundedPath(rect, this.GetArrowWidth()))
 		{
-			gdi.SetClip(graphicsPath);
-			Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBorderColor() : ColorExtensions.ToGrayscale(this.GetBorderColor());
-			Brush brush = new SolidBrush(color);
+			gdi.SetClip(outerPath);
+			Color borderColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBorderColor() : ColorExtensions.ToGrayscale(this.GetBorderColor());
+			Brush borderBrush = new SolidBrush(borderColor);
 			try
 			{
-				gdi.FillPath(brush, graphicsPath);
+				gdi.FillPath(borderBrush, outerPath);
 			}
 			finally
 			{
-				((IDisposable)brush).Dispose();
+				borderBrush.Dispose();
 			}
 			gdi.ResetClip();
 		}
 		{
 			// Insets the body by 1 pixel so a 1-pixel ring of the border colour is left showing
 			// around the gradient.
-			Rectangle rect2 = new Rectangle(rect.X + 1, rect.Y + 1, rect.Width - 2, rect.Height - 2);
-			GraphicsPath graphicsPath2 = this.CreateRoundedPath(rect2, this.GetArrowWidth());
+			Rectangle innerRect = new Rectangle(rect.X + 1, rect.Y + 1, rect.Width - 2, rect.Height - 2);
+			GraphicsPath innerPath = this.CreateRoundedPath(innerRect, this.GetArrowWidth());
 			try
 			{
-				gdi.SetClip(graphicsPath2);
-				Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetInnerBorderColor() : ColorExtensions.ToGrayscale(this.GetInnerBorderColor());
-				Color color3 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetTopFillColor() : ColorExtensions.ToGrayscale(this.GetTopFillColor());
+				gdi.SetClip(innerPath);
+				Color innerColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetInnerBorderColor() : ColorExtensions.ToGrayscale(this.GetInnerBorderColor());
+				Color topColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetTopFillColor() : ColorExtensions.ToGrayscale(this.GetTopFillColor());
 				// The gradient spans the full rectangle rather than the inset one, so its colours
 				// line up with the outer edge.
-				Brush brush2 = new LinearGradientBrush(rect, color2, color3, 90f);
+				Brush fillBrush = new LinearGradientBrush(rect, innerColor, topColor, 90f);
 				try
 				{
-					gdi.FillPath(brush2, graphicsPath2);
+					gdi.FillPath(fillBrush, innerPath);
 				}
 				finally
 				{
-					((IDisposable)brush2).Dispose();
+					fillBrush.Dispose();
 				}
 				gdi.ResetClip();
 			}
 			finally
 			{
-				if (graphicsPath2 != null)
+				if (innerPath != null)
 				{
-					((IDisposable)graphicsPath2).Dispose();
+					innerPath.Dispose();
 				}
 			}
 			// Insets by 2 pixels so the later fills stay inside both the border and the inner
 			// ring. The path is kept in a field so the other passes can clip to it.
-			Rectangle rect3 = new Rectangle(rect.X + 2, rect.Y + 2, rect.Width - 4, rect.Height - 4);
+			Rectangle clipRect = new Rectangle(rect.X + 2, rect.Y + 2, rect.Width - 4, rect.Height - 4);
 			this.clipPath?.Dispose();
-			this.clipPath = this.CreateRoundedPath(rect3, this.GetArrowWidth());
+			this.clipPath = this.CreateRoundedPath(clipRect, this.GetArrowWidth());
 		}
 	}
 
@@ -406,53 +406,53 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.SmoothingMode = SmoothingMode.HighQuality;
 		gdi.PixelOffsetMode = PixelOffsetMode.HighQuality;
 		gdi.InterpolationMode = InterpolationMode.HighQualityBilinear;
-		int num = this.GetScrollPosition();
+		int buttonWidth = this.GetScrollPosition();
 		// Widens the fill by half the thumb width so it runs under the knob and leaves no gap. For
 		// a 24-pixel-high owner the thumb is 33 pixels wide, so 16 pixels are added.
-		int num2 = rect.Width + num / 2;
-		Rectangle rect2 = new Rectangle(rect.X, rect.Y, num2, rect.Height);
-		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBottomFillColor() : ColorExtensions.ToGrayscale(this.GetBottomFillColor());
-		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientStart() : ColorExtensions.ToGrayscale(this.GetLeftGradientStart());
+		int fillWidth = rect.Width + buttonWidth / 2;
+		Rectangle fillRect = new Rectangle(rect.X, rect.Y, fillWidth, rect.Height);
+		Color startColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetBottomFillColor() : ColorExtensions.ToGrayscale(this.GetBottomFillColor());
+		Color endColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientStart() : ColorExtensions.ToGrayscale(this.GetLeftGradientStart());
 		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
-			gdi.IntersectClip(rect2);
+			gdi.IntersectClip(fillRect);
 		}
 		else
 		{
-			gdi.SetClip(rect2);
+			gdi.SetClip(fillRect);
 		}
-		Brush brush = new LinearGradientBrush(rect2, color, color2, 90f);
+		Brush fillBrush = new LinearGradientBrush(fillRect, startColor, endColor, 90f);
 		try
 		{
-			gdi.FillRectangle(brush, rect2);
+			gdi.FillRectangle(fillBrush, fillRect);
 		}
 		finally
 		{
-			((IDisposable)brush).Dispose();
+			fillBrush.Dispose();
 		}
 		gdi.ResetClip();
 		// The strip starts cornerRadius pixels before the section's right edge and is cornerRadius
 		// + arrowWidth wide. With the defaults that is 13 pixels, 7 of them inside the section.
-		Rectangle rect3 = new Rectangle(rect.X + rect.Width - this.GetCornerRadius(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
+		Rectangle stripRect = new Rectangle(rect.X + rect.Width - this.GetCornerRadius(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
 		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
-			gdi.IntersectClip(rect3);
+			gdi.IntersectClip(stripRect);
 		}
 		else
 		{
-			gdi.SetClip(rect3);
+			gdi.SetClip(stripRect);
 		}
 		// Angle 0 gives a horizontal gradient that darkens towards the knob.
-		Brush brush2 = new LinearGradientBrush(rect3, this.GetTextShadowColor(), this.GetSeparatorColor(), 0f);
+		Brush stripBrush = new LinearGradientBrush(stripRect, this.GetTextShadowColor(), this.GetSeparatorColor(), 0f);
 		try
 		{
-			gdi.FillRectangle(brush2, rect3);
+			gdi.FillRectangle(stripBrush, stripRect);
 		}
 		finally
 		{
-			((IDisposable)brush2).Dispose();
+			stripBrush.Dispose();
 		}
 		gdi.ResetClip();
 		// Only an image (OnSideImage) or a non-empty caption (OnText) gets the content pass. If both are set,
@@ -461,73 +461,73 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		{
 			// Ends 1 pixel short of the section's right edge and keeps 1 pixel clear at the top
 			// and bottom. Its X shifts left by however much textLeft exceeds the section width.
-			RectangleF rect4 = new RectangleF((float)(rect.X + 1 - (textLeft - rect.Width)), 1f, (float)(textLeft - 1), (float)(base.GetOwner().Height - 2));
+			RectangleF contentRect = new RectangleF(rect.X + 1 - (textLeft - rect.Width), 1f, textLeft - 1, base.GetOwner().Height - 2);
 			if (this.clipPath != null)
 			{
 				gdi.SetClip(this.clipPath);
-				gdi.IntersectClip(rect4);
+				gdi.IntersectClip(contentRect);
 			}
 			else
 			{
-				gdi.SetClip(rect4);
+				gdi.SetClip(contentRect);
 			}
 			if (base.GetOwner().OnSideImage != null)
 			{
-				Size size = base.GetOwner().OnSideImage.Size;
-				int num3 = (int)rect4.X;
+				Size imageSize = base.GetOwner().OnSideImage.Size;
+				int imageX = (int)contentRect.X;
 				if (base.GetOwner().OnSideScaleImageToFit)
 				{
 					// When OnSideScaleImageToFit is set, the image is scaled with FitSize to fit the content
 					// box. Otherwise it is drawn at its native size and may be cut off by the clip.
-					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
-					Size size3 = GrayscaleHelper.FitSize(size, size2);
+					Size boxSize = new Size((int)contentRect.Width, (int)contentRect.Height);
+					Size fittedSize = GrayscaleHelper.FitSize(imageSize, boxSize);
 					// Center centres horizontally. Near places the content against the box's right
 					// edge. Any other value leaves it at the box's left X.
 					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
-						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
+						imageX = (int)(contentRect.X + (contentRect.Width - fittedSize.Width) / 2f);
 					}
 					else
 					{
 						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
-							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
+							imageX = (int)(contentRect.X + contentRect.Width - fittedSize.Width);
 						}
 					}
 					// Always centred vertically within the content box.
-					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
+					Rectangle fittedRect = new Rectangle(imageX, (int)(contentRect.Y + (contentRect.Height - fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
 						// The grey version is drawn through image attributes; the source bitmap is
 						// never changed.
-						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OnSideImage, fittedRect, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle);
+						gdi.DrawImage(base.GetOwner().OnSideImage, fittedRect);
 					}
 				}
 				else
 				{
 					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
-						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
+						imageX = (int)(contentRect.X + (contentRect.Width - imageSize.Width) / 2f);
 					}
 					else
 					{
 						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
-							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
+							imageX = (int)(contentRect.X + contentRect.Width - imageSize.Width);
 						}
 					}
-					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
+					Rectangle imageRect = new Rectangle(imageX, (int)(contentRect.Y + (contentRect.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
-						gdi.DrawImage(base.GetOwner().OnSideImage, rectangle2, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OnSideImage, imageRect, 0, 0, base.GetOwner().OnSideImage.Width, base.GetOwner().OnSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImageUnscaled(base.GetOwner().OnSideImage, rectangle2);
+						gdi.DrawImageUnscaled(base.GetOwner().OnSideImage, imageRect);
 					}
 				}
 			}
@@ -537,33 +537,33 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 				{
 					// Measured first so the caption can be aligned and centred vertically like an
 					// image.
-					SizeF sizeF = gdi.MeasureString(base.GetOwner().OnText, base.GetOwner().OnFont);
-					float x = rect4.X;
+					SizeF textSize = gdi.MeasureString(base.GetOwner().OnText, base.GetOwner().OnFont);
+					float textX = contentRect.X;
 					if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Center)
 					{
-						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
+						textX = contentRect.X + (contentRect.Width - textSize.Width) / 2f;
 					}
 					else
 					{
 						if (base.GetOwner().OnSideAlignment == Alignments.Alignment.Near)
 						{
-							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
+							textX = contentRect.X + contentRect.Width - textSize.Width;
 						}
 					}
-					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
-					Color color3 = base.GetOwner().OnForeColor;
+					RectangleF layoutRectangle = new RectangleF(textX, contentRect.Y + (contentRect.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
+					Color textColor = base.GetOwner().OnForeColor;
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
-						color3 = ColorExtensions.ToGrayscale(color3);
+						textColor = ColorExtensions.ToGrayscale(textColor);
 					}
-					Brush brush3 = new SolidBrush(color3);
+					Brush textBrush = new SolidBrush(textColor);
 					try
 					{
-						gdi.DrawString(base.GetOwner().OnText, base.GetOwner().OnFont, brush3, layoutRectangle);
+						gdi.DrawString(base.GetOwner().OnText, base.GetOwner().OnFont, textBrush, layoutRectangle);
 					}
 					finally
 					{
-						((IDisposable)brush3).Dispose();
+						textBrush.Dispose();
 					}
 				}
 			}
@@ -581,120 +581,120 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 		gdi.SmoothingMode = SmoothingMode.HighQuality;
 		gdi.PixelOffsetMode = PixelOffsetMode.HighQuality;
 		gdi.InterpolationMode = InterpolationMode.HighQualityBilinear;
-		int num = this.GetScrollPosition();
-		int num2 = rect.Width + num / 2;
+		int buttonWidth = this.GetScrollPosition();
+		int fillWidth = rect.Width + buttonWidth / 2;
 		// Shifted left by half the thumb width and widened by the same amount, so the fill reaches
 		// under the knob from this side.
-		Rectangle rect2 = new Rectangle(rect.X - num / 2, rect.Y, num2, rect.Height);
+		Rectangle fillRect = new Rectangle(rect.X - buttonWidth / 2, rect.Y, fillWidth, rect.Height);
 		// The top of this gradient uses the left-gradient end colour, so both halves meet in
 		// matching tones.
-		Color color = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientEnd() : ColorExtensions.ToGrayscale(this.GetLeftGradientEnd());
-		Color color2 = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetRightGradientStart() : ColorExtensions.ToGrayscale(this.GetRightGradientStart());
+		Color startColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetLeftGradientEnd() : ColorExtensions.ToGrayscale(this.GetLeftGradientEnd());
+		Color endColor = (base.GetOwner().Enabled || !base.GetOwner().GrayWhenDisabled) ? this.GetRightGradientStart() : ColorExtensions.ToGrayscale(this.GetRightGradientStart());
 		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
-			gdi.IntersectClip(rect2);
+			gdi.IntersectClip(fillRect);
 		}
 		else
 		{
-			gdi.SetClip(rect2);
+			gdi.SetClip(fillRect);
 		}
-		Brush brush = new LinearGradientBrush(rect2, color, color2, 90f);
+		Brush fillBrush = new LinearGradientBrush(fillRect, startColor, endColor, 90f);
 		try
 		{
-			gdi.FillRectangle(brush, rect2);
+			gdi.FillRectangle(fillBrush, fillRect);
 		}
 		finally
 		{
-			((IDisposable)brush).Dispose();
+			fillBrush.Dispose();
 		}
 		gdi.ResetClip();
 		// Starts arrowWidth pixels left of the section and reaches cornerRadius pixels into it.
-		Rectangle rect3 = new Rectangle(rect.X - this.GetArrowWidth(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
+		Rectangle stripRect = new Rectangle(rect.X - this.GetArrowWidth(), rect.Y, this.GetCornerRadius() + this.GetArrowWidth(), rect.Height);
 		if (this.clipPath != null)
 		{
 			gdi.SetClip(this.clipPath);
-			gdi.IntersectClip(rect3);
+			gdi.IntersectClip(stripRect);
 		}
 		else
 		{
-			gdi.SetClip(rect3);
+			gdi.SetClip(stripRect);
 		}
 		// The colours are reversed from the left strip, so the dark side again faces the knob.
-		Brush brush2 = new LinearGradientBrush(rect3, this.GetSeparatorColor(), this.GetTextShadowColor(), 0f);
+		Brush stripBrush = new LinearGradientBrush(stripRect, this.GetSeparatorColor(), this.GetTextShadowColor(), 0f);
 		try
 		{
-			gdi.FillRectangle(brush2, rect3);
+			gdi.FillRectangle(stripBrush, stripRect);
 		}
 		finally
 		{
-			((IDisposable)brush2).Dispose();
+			stripBrush.Dispose();
 		}
 		gdi.ResetClip();
 		if (base.GetOwner().OffSideImage != null || !string.IsNullOrEmpty(base.GetOwner().OffText))
 		{
 			// Starts at the section's left edge and is textRight - 1 wide, with a 1-pixel margin
 			// at the top and bottom.
-			RectangleF rect4 = new RectangleF((float)rect.X, 1f, (float)(textRight - 1), (float)(base.GetOwner().Height - 2));
+			RectangleF contentRect = new RectangleF(rect.X, 1f, textRight - 1, base.GetOwner().Height - 2);
 			if (this.clipPath != null)
 			{
 				gdi.SetClip(this.clipPath);
-				gdi.IntersectClip(rect4);
+				gdi.IntersectClip(contentRect);
 			}
 			else
 			{
-				gdi.SetClip(rect4);
+				gdi.SetClip(contentRect);
 			}
 			if (base.GetOwner().OffSideImage != null)
 			{
-				Size size = base.GetOwner().OffSideImage.Size;
-				int num3 = (int)rect4.X;
+				Size imageSize = base.GetOwner().OffSideImage.Size;
+				int imageX = (int)contentRect.X;
 				if (base.GetOwner().OffSideScaleImageToFit)
 				{
-					Size size2 = new Size((int)rect4.Width, (int)rect4.Height);
-					Size size3 = GrayscaleHelper.FitSize(size, size2);
+					Size boxSize = new Size((int)contentRect.Width, (int)contentRect.Height);
+					Size fittedSize = GrayscaleHelper.FitSize(imageSize, boxSize);
 					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
-						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size3.Width) / 2f);
+						imageX = (int)(contentRect.X + (contentRect.Width - fittedSize.Width) / 2f);
 					}
 					else
 					{
 						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
-							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size3.Width);
+							imageX = (int)(contentRect.X + contentRect.Width - fittedSize.Width);
 						}
 					}
-					Rectangle rectangle = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size3.Height) / 2f), size3.Width, size3.Height);
+					Rectangle fittedRect = new Rectangle(imageX, (int)(contentRect.Y + (contentRect.Height - fittedSize.Height) / 2f), fittedSize.Width, fittedSize.Height);
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
-						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OffSideImage, fittedRect, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle);
+						gdi.DrawImage(base.GetOwner().OffSideImage, fittedRect);
 					}
 				}
 				else
 				{
 					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
-						num3 = (int)((float)rect4.X + ((float)rect4.Width - (float)size.Width) / 2f);
+						imageX = (int)(contentRect.X + (contentRect.Width - imageSize.Width) / 2f);
 					}
 					else
 					{
 						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
-							num3 = (int)((float)rect4.X + (float)rect4.Width - (float)size.Width);
+							imageX = (int)(contentRect.X + contentRect.Width - imageSize.Width);
 						}
 					}
-					Rectangle rectangle2 = new Rectangle(num3, (int)((float)rect4.Y + ((float)rect4.Height - (float)size.Height) / 2f), size.Width, size.Height);
+					Rectangle imageRect = new Rectangle(imageX, (int)(contentRect.Y + (contentRect.Height - imageSize.Height) / 2f), imageSize.Width, imageSize.Height);
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
-						gdi.DrawImage(base.GetOwner().OffSideImage, rectangle2, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
+						gdi.DrawImage(base.GetOwner().OffSideImage, imageRect, 0, 0, base.GetOwner().OffSideImage.Width, base.GetOwner().OffSideImage.Height, GraphicsUnit.Pixel, GrayscaleHelper.CreateGrayscaleAttributes());
 					}
 					else
 					{
-						gdi.DrawImageUnscaled(base.GetOwner().OffSideImage, rectangle2);
+						gdi.DrawImageUnscaled(base.GetOwner().OffSideImage, imageRect);
 					}
 				}
 			}
@@ -702,33 +702,33 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			{
 				if (!string.IsNullOrEmpty(base.GetOwner().OffText))
 				{
-					SizeF sizeF = gdi.MeasureString(base.GetOwner().OffText, base.GetOwner().OffFont);
-					float x = rect4.X;
+					SizeF textSize = gdi.MeasureString(base.GetOwner().OffText, base.GetOwner().OffFont);
+					float textX = contentRect.X;
 					if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Center)
 					{
-						x = (float)rect4.X + ((float)rect4.Width - (float)sizeF.Width) / 2f;
+						textX = contentRect.X + (contentRect.Width - textSize.Width) / 2f;
 					}
 					else
 					{
 						if (base.GetOwner().OffSideAlignment == Alignments.Alignment.Far)
 						{
-							x = (float)rect4.X + (float)rect4.Width - (float)sizeF.Width;
+							textX = contentRect.X + contentRect.Width - textSize.Width;
 						}
 					}
-					RectangleF layoutRectangle = new RectangleF(x, (float)rect4.Y + ((float)rect4.Height - (float)sizeF.Height) / 2f, sizeF.Width, sizeF.Height);
-					Color color3 = base.GetOwner().OffForeColor;
+					RectangleF layoutRectangle = new RectangleF(textX, contentRect.Y + (contentRect.Height - textSize.Height) / 2f, textSize.Width, textSize.Height);
+					Color textColor = base.GetOwner().OffForeColor;
 					if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 					{
-						color3 = ColorExtensions.ToGrayscale(color3);
+						textColor = ColorExtensions.ToGrayscale(textColor);
 					}
-					Brush brush3 = new SolidBrush(color3);
+					Brush textBrush = new SolidBrush(textColor);
 					try
 					{
-						gdi.DrawString(base.GetOwner().OffText, base.GetOwner().OffFont, brush3, layoutRectangle);
+						gdi.DrawString(base.GetOwner().OffText, base.GetOwner().OffFont, textBrush, layoutRectangle);
 					}
 					finally
 					{
-						((IDisposable)brush3).Dispose();
+						textBrush.Dispose();
 					}
 				}
 			}
@@ -755,133 +755,133 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 			gdi.SetClip(rect);
 		}
 		// The knob's corners use arrowPadding as the radius, independent of the body rounding.
-		using (GraphicsPath graphicsPath = this.CreateRoundedPath(rect, this.GetArrowPadding()))
+		using (GraphicsPath knobPath = this.CreateRoundedPath(rect, this.GetArrowPadding()))
 		{
-			Color color = this.GetArrowForeColor();
-			Color color2 = this.GetArrowBorderColor();
+			Color fillTop = this.GetArrowForeColor();
+			Color fillBottom = this.GetArrowBorderColor();
 			if (base.GetOwner().IsButtonPressed)
 			{
-				color = this.GetGlyphPressedColor();
-				color2 = this.GetGlyphDisabledColor();
+				fillTop = this.GetGlyphPressedColor();
+				fillBottom = this.GetGlyphDisabledColor();
 			}
 			else
 			{
 				if (base.GetOwner().IsButtonHovered)
 				{
-					color = this.GetDisabledTopColor();
-					color2 = this.GetDisabledBottomColor();
+					fillTop = this.GetDisabledTopColor();
+					fillBottom = this.GetDisabledBottomColor();
 				}
 			}
 			if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 			{
-				color = ColorExtensions.ToGrayscale(color);
-				color2 = ColorExtensions.ToGrayscale(color2);
+				fillTop = ColorExtensions.ToGrayscale(fillTop);
+				fillBottom = ColorExtensions.ToGrayscale(fillBottom);
 			}
-			Brush brush = new LinearGradientBrush(rect, color, color2, 90f);
+			Brush fillBrush = new LinearGradientBrush(rect, fillTop, fillBottom, 90f);
 			try
 			{
-				gdi.FillPath(brush, graphicsPath);
+				gdi.FillPath(fillBrush, knobPath);
 			}
 			finally
 			{
-				((IDisposable)brush).Dispose();
+				fillBrush.Dispose();
 			}
-			Color color3 = this.GetRightGradientEnd();
-			Color color4 = this.GetArrowBackColor();
+			Color outlineTop = this.GetRightGradientEnd();
+			Color outlineBottom = this.GetArrowBackColor();
 			if (base.GetOwner().IsButtonPressed)
 			{
-				color3 = this.GetGlyphColor();
-				color4 = this.GetGlyphHoverColor();
+				outlineTop = this.GetGlyphColor();
+				outlineBottom = this.GetGlyphHoverColor();
 			}
 			else
 			{
 				if (base.GetOwner().IsButtonHovered)
 				{
-					color3 = this.GetPressedTopColor();
-					color4 = this.GetPressedBottomColor();
+					outlineTop = this.GetPressedTopColor();
+					outlineBottom = this.GetPressedBottomColor();
 				}
 			}
 			if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 			{
-				color3 = ColorExtensions.ToGrayscale(color3);
-				color4 = ColorExtensions.ToGrayscale(color4);
+				outlineTop = ColorExtensions.ToGrayscale(outlineTop);
+				outlineBottom = ColorExtensions.ToGrayscale(outlineBottom);
 			}
-			Brush brush2 = new LinearGradientBrush(rect, color3, color4, 90f);
+			Brush outlineBrush = new LinearGradientBrush(rect, outlineTop, outlineBottom, 90f);
 			try
 			{
-				Pen pen = new Pen(brush2);
+				Pen outlinePen = new Pen(outlineBrush);
 				try
 				{
-					gdi.DrawPath(pen, graphicsPath);
+					gdi.DrawPath(outlinePen, knobPath);
 				}
 				finally
 				{
-					((IDisposable)pen).Dispose();
+					outlinePen.Dispose();
 				}
 			}
 			finally
 			{
-				((IDisposable)brush2).Dispose();
+				outlineBrush.Dispose();
 			}
 		}
 		// The clip is reset here so the arrow glyphs are drawn without the rounded clip.
 		gdi.ResetClip();
-		Color color5 = this.GetArrowHoverColor();
+		Color glyphColor = this.GetArrowHoverColor();
 		if (base.GetOwner().IsButtonPressed)
 		{
-			color5 = this.GetFocusColor();
+			glyphColor = this.GetFocusColor();
 		}
 		else
 		{
 			if (base.GetOwner().IsButtonHovered)
 			{
-				color5 = this.GetShadowColor();
+				glyphColor = this.GetShadowColor();
 			}
 		}
 		if (!base.GetOwner().Enabled && base.GetOwner().GrayWhenDisabled)
 		{
-			color5 = ColorExtensions.ToGrayscale(color5);
+			glyphColor = ColorExtensions.ToGrayscale(glyphColor);
 		}
 		// A fixed 22 by 9 box centred in the knob, truncated to whole pixels. For a 33-pixel-wide
 		// knob, X is offset by 5.
-		Rectangle rect2 = default(Rectangle);
-		rect2.Height = 9;
-		rect2.Width = 22;
-		rect2.X = rect.X + (int)(((double)rect.Width - (double)rect2.Width) / 2.0);
-		rect2.Y = rect.Y + (int)(((double)rect.Height - (double)rect2.Height) / 2.0);
-		Brush brush3 = new SolidBrush(color5);
+		Rectangle glyphBox = default(Rectangle);
+		glyphBox.Height = 9;
+		glyphBox.Width = 22;
+		glyphBox.X = rect.X + (int)((rect.Width - glyphBox.Width) / 2.0);
+		glyphBox.Y = rect.Y + (int)((rect.Height - glyphBox.Height) / 2.0);
+		Brush glyphBrush = new SolidBrush(glyphColor);
 		try
 		{
 			// Both triangles share one brush. The left one covers x 0 to 8 of the box and the
 			// right one covers 14 to 22, leaving a 6-pixel gap.
-			GraphicsPath graphicsPath2 = this.CreateLeftArrowPath(rect2);
+			GraphicsPath leftArrow = this.CreateLeftArrowPath(glyphBox);
 			try
 			{
-				gdi.FillPath(brush3, graphicsPath2);
+				gdi.FillPath(glyphBrush, leftArrow);
 			}
 			finally
 			{
-				if (graphicsPath2 != null)
+				if (leftArrow != null)
 				{
-					((IDisposable)graphicsPath2).Dispose();
+					leftArrow.Dispose();
 				}
 			}
-			GraphicsPath graphicsPath3 = this.CreateRightArrowPath(rect2);
+			GraphicsPath rightArrow = this.CreateRightArrowPath(glyphBox);
 			try
 			{
-				gdi.FillPath(brush3, graphicsPath3);
+				gdi.FillPath(glyphBrush, rightArrow);
 			}
 			finally
 			{
-				if (graphicsPath3 != null)
+				if (rightArrow != null)
 				{
-					((IDisposable)graphicsPath3).Dispose();
+					rightArrow.Dispose();
 				}
 			}
 		}
 		finally
 		{
-			((IDisposable)brush3).Dispose();
+			glyphBrush.Dispose();
 		}
 	}
 
@@ -892,22 +892,22 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public GraphicsPath CreateRoundedPath(Rectangle r, int radius)
 	{
-		GraphicsPath graphicsPath = new GraphicsPath();
-		int num = 2 * radius;
-		if (num > base.GetOwner().Height)
+		GraphicsPath path = new GraphicsPath();
+		int diameter = 2 * radius;
+		if (diameter > base.GetOwner().Height)
 		{
-			num = base.GetOwner().Height;
+			diameter = base.GetOwner().Height;
 		}
-		if (num > base.GetOwner().Width)
+		if (diameter > base.GetOwner().Width)
 		{
-			num = base.GetOwner().Width;
+			diameter = base.GetOwner().Width;
 		}
-		graphicsPath.AddArc(r.X, r.Y, num, num, 180f, 90f);
-		graphicsPath.AddArc(r.X + r.Width - num, r.Y, num, num, 270f, 90f);
-		graphicsPath.AddArc(r.X + r.Width - num, r.Y + r.Height - num, num, num, 0f, 90f);
-		graphicsPath.AddArc(r.X, r.Y + r.Height - num, num, num, 90f, 90f);
-		graphicsPath.CloseFigure();
-		return graphicsPath;
+		path.AddArc(r.X, r.Y, diameter, diameter, 180f, 90f);
+		path.AddArc(r.X + r.Width - diameter, r.Y, diameter, diameter, 270f, 90f);
+		path.AddArc(r.X + r.Width - diameter, r.Y + r.Height - diameter, diameter, diameter, 0f, 90f);
+		path.AddArc(r.X, r.Y + r.Height - diameter, diameter, diameter, 90f, 90f);
+		path.CloseFigure();
+		return path;
 	}
 
 	/// <summary>
@@ -916,14 +916,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public GraphicsPath CreateLeftArrowPath(Rectangle r)
 	{
-		GraphicsPath graphicsPath = new GraphicsPath();
-		Point point = new Point(r.X + 8, r.Y);
-		Point point2 = new Point(r.X + 8, r.Y + r.Height);
-		Point point3 = new Point(r.X, r.Y + r.Height / 2);
-		graphicsPath.AddLine(point, point2);
-		graphicsPath.AddLine(point2, point3);
-		graphicsPath.AddLine(point3, point);
-		return graphicsPath;
+		GraphicsPath path = new GraphicsPath();
+		Point baseTop = new Point(r.X + 8, r.Y);
+		Point baseBottom = new Point(r.X + 8, r.Y + r.Height);
+		Point tip = new Point(r.X, r.Y + r.Height / 2);
+		path.AddLine(baseTop, baseBottom);
+		path.AddLine(baseBottom, tip);
+		path.AddLine(tip, baseTop);
+		return path;
 	}
 
 	/// <summary>
@@ -932,14 +932,14 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public GraphicsPath CreateRightArrowPath(Rectangle r)
 	{
-		GraphicsPath graphicsPath = new GraphicsPath();
-		Point point = new Point(r.X + 14, r.Y);
-		Point point2 = new Point(r.X + 14, r.Y + r.Height);
-		Point point3 = new Point(r.X + r.Width, r.Y + r.Height / 2);
-		graphicsPath.AddLine(point, point2);
-		graphicsPath.AddLine(point2, point3);
-		graphicsPath.AddLine(point3, point);
-		return graphicsPath;
+		GraphicsPath path = new GraphicsPath();
+		Point baseTop = new Point(r.X + 14, r.Y);
+		Point baseBottom = new Point(r.X + 14, r.Y + r.Height);
+		Point tip = new Point(r.X + r.Width, r.Y + r.Height / 2);
+		path.AddLine(baseTop, baseBottom);
+		path.AddLine(baseBottom, tip);
+		path.AddLine(tip, baseTop);
+		return path;
 	}
 
 	/// <summary>
@@ -948,8 +948,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public override int GetScrollPosition()
 	{
-		float num = 1.41f * (float)base.GetOwner().Height;
-		return (int)num;
+		return (int)(1.41f * base.GetOwner().Height);
 	}
 
 	/// <summary>
@@ -957,8 +956,7 @@ internal sealed class DropDownButtonRenderer : ControlPainter, IDisposable
 	/// </summary>
 	public override Rectangle GetThumbBounds()
 	{
-		int num = this.GetScrollPosition();
-		return this.GetThumbBounds(num);
+		return this.GetThumbBounds(this.GetScrollPosition());
 	}
 
 	/// <summary>
