@@ -461,7 +461,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)brush).Dispose();
+				brush.Dispose();
 			}
 			g.ResetClip();
 		}
@@ -478,7 +478,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)brush).Dispose();
+				brush.Dispose();
 			}
 			g.ResetClip();
 		}
@@ -519,7 +519,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		}
 		finally
 		{
-			((IDisposable)brush).Dispose();
+			brush.Dispose();
 		}
 		g.ResetClip();
 		Rectangle edgeRect = default(Rectangle);
@@ -548,7 +548,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		}
 		finally
 		{
-			((IDisposable)edgeBrush).Dispose();
+			edgeBrush.Dispose();
 		}
 		g.ResetClip();
 		if (GetOwner().OnSideImage == null && string.IsNullOrEmpty(GetOwner().OnText))
@@ -650,7 +650,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)textBrush).Dispose();
+				textBrush.Dispose();
 			}
 		}
 		// Reached only after content was drawn. The early returns above leave no clip set, since
@@ -686,7 +686,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		}
 		finally
 		{
-			((IDisposable)brush).Dispose();
+			brush.Dispose();
 		}
 		g.ResetClip();
 		Rectangle edgeRect = default(Rectangle);
@@ -712,7 +712,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 		}
 		finally
 		{
-			((IDisposable)edgeBrush).Dispose();
+			edgeBrush.Dispose();
 		}
 		g.ResetClip();
 		if (GetOwner().OffSideImage == null && string.IsNullOrEmpty(GetOwner().OffText))
@@ -807,7 +807,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)textBrush).Dispose();
+				textBrush.Dispose();
 			}
 		}
 		g.ResetClip();
@@ -867,7 +867,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)upperBrush).Dispose();
+				upperBrush.Dispose();
 			}
 			g.ResetClip();
 			g.SetClip(graphicsPath);
@@ -879,7 +879,7 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 			}
 			finally
 			{
-				((IDisposable)lowerBrush).Dispose();
+				lowerBrush.Dispose();
 			}
 			g.ResetClip();
 			// The border is clipped to the path, so only the inner half of the pen's stroke shows.
@@ -911,12 +911,12 @@ sealed class ButtonRenderer : ControlPainter, IDisposable
 				}
 				finally
 				{
-					((IDisposable)pen).Dispose();
+					pen.Dispose();
 				}
 			}
 			finally
 			{
-				((IDisposable)borderBrush).Dispose();
+				borderBrush.Dispose();
 			}
 			g.ResetClip();
 			// A set ButtonImage always wins. Only when it is null does the checked state choose

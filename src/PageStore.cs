@@ -181,7 +181,7 @@ internal sealed class PageStore
             }
             finally
             {
-                ((IDisposable)binaryReader).Dispose();
+                binaryReader.Dispose();
             }
         }
         finally
@@ -241,7 +241,7 @@ internal sealed class PageStore
             }
             finally
             {
-                ((IDisposable)binaryWriter).Dispose();
+                binaryWriter.Dispose();
             }
         }
         finally
