@@ -794,7 +794,7 @@ internal sealed class ChartWorker
 						labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz40Mhz(index40).y + StringTable.Lookup(1231841866) + frequency40.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
 						// Each wide-channel index advances only when a point is emitted, so hiding
 						// a width also stops its table index from advancing.
-						index40 = (ushort)(index40 + 1);
+						index40++;
 					}
 					if (show80 && ChannelTables.IsOffsetAligned4(channel))
 					{
@@ -802,7 +802,7 @@ internal sealed class ChartWorker
 						double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Medium);
 						trace80.Add(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
 						labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz80Mhz(index80).y + StringTable.Lookup(1231841866) + frequency80.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
-						index80 = (ushort)(index80 + 1);
+						index80++;
 					}
 					if (!show160 || !ChannelTables.IsOffsetAligned8(channel))
 					{
@@ -812,7 +812,7 @@ internal sealed class ChartWorker
 					double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Long);
 					trace160.Add(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
 					labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel6Ghz160Mhz(index160).y + StringTable.Lookup(1231841866) + frequency160.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
-					index160 = (ushort)(index160 + 1);
+					index160++;
 				}
 				else
 				{
@@ -843,7 +843,7 @@ internal sealed class ChartWorker
 							double peak40 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Short);
 							trace40.Add(frequency40, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak40 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
 							labels40.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel40Mhz(index40).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel40Mhz(index40).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
-							index40 = (ushort)(index40 + 1);
+							index40++;
 						}
 						if (show80 && ChannelTables.IsAligned4Channel(channel))
 						{
@@ -851,7 +851,7 @@ internal sealed class ChartWorker
 							double peak80 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Medium);
 							trace80.Add(frequency80, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak80 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
 							labels80.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel80Mhz(index80).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel80Mhz(index80).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
-							index80 = (ushort)(index80 + 1);
+							index80++;
 						}
 						if (!show160 || !ChannelTables.IsAligned8Channel(channel))
 						{
@@ -861,7 +861,7 @@ internal sealed class ChartWorker
 						double peak160 = ChannelTables.GetRecentPeak(ChannelTables.SampleWindow.Long);
 						trace160.Add(frequency160, ChartMath.ConvertAmplitude(ChartMath.MeasureKind.Dbm, peak160 + offset, settings.GetAmplitudeUnit()), lowerNoiseFloor);
 						labels160.Add(StringTable.Lookup(1231841861) + ChannelTables.GetChannel160Mhz(index160).y + StringTable.Lookup(1231841866) + ChannelTables.GetChannel160Mhz(index160).x.ToString(StringTable.Lookup(1231830117)) + StringTable.Lookup(1231841971));
-						index160 = (ushort)(index160 + 1);
+						index160++;
 					}
 					else
 					{
@@ -1161,7 +1161,7 @@ internal sealed class ChartWorker
 			}
 			// Tracking delta markers are moved first, so their levels are read where they are shown.
 			ApplyDeltaOffsets(markers);
-			for (ushort marker = 1; marker < 10; marker = (ushort)(marker + 1))
+			for (ushort marker = 1; marker < ChartSettings2.MarkerCount; marker++)
 			{
 				if (!settings.IsMarkerEnabled(marker))
 				{
@@ -1296,7 +1296,7 @@ internal sealed class ChartWorker
 	/// </summary>
 	private void ApplyDeltaOffsets(ChartSettings2 markers)
 	{
-		for (ushort number = 1; number <= 10; number = (ushort)(number + 1))
+		for (ushort number = 1; number <= ChartSettings2.MarkerCount; number++)
 		{
 			ushort marker = (ushort)(number - 1);
 			if (!settings.IsDeltaEnabled(marker) || !settings.IsMarkerEnabled(marker) || !settings.IsDeltaTracking(marker))
@@ -1321,7 +1321,7 @@ internal sealed class ChartWorker
 	{
 		string format = ChartMath.GetAmplitudeFormat(settings.GetAmplitudeUnit());
 		string unit = ChartMath.GetUnitLabel(settings.GetAmplitudeUnit());
-		for (ushort marker = 0; marker < 10; marker = (ushort)(marker + 1))
+		for (ushort marker = 0; marker < ChartSettings2.MarkerCount; marker++)
 		{
 			if (markers.IsMarkerSet(marker))
 			{
@@ -1526,7 +1526,7 @@ internal sealed class ChartWorker
 			{
 				step = pointCount / 1200;
 			}
-			for (ushort point = 0; point < pointCount; point = (ushort)(point + 1))
+			for (ushort point = 0; point < pointCount; point++)
 			{
 				double frequency = sweep.GetStartFreq() + sweep.GetStepSize() * (int)point;
 				double amplitude = sweep.GetAmplitude(point, null, false);

@@ -65,7 +65,7 @@ internal sealed class SpectrumHistory
 			return;
 		}
 		float[] row = new float[(int)sweep.GetPointCount()];
-		for (ushort i = 0; i < sweep.GetPointCount(); i = (ushort)(i + 1))
+		for (ushort i = 0; i < sweep.GetPointCount(); i++)
 		{
 			// Each sample is scaled with the current level range and the history size.
 			double value = BitmapRenderer.ScaleToRows((float)sweep.GetAmplitude(i, null, flag), factor, maxLevel, minLevel, historyEntries);

@@ -295,7 +295,7 @@ namespace ZedGraph
 				}
 				else
 				{
-					pointPair.x = double.MaxValue;
+					pointPair.x = ChannelPoint.Missing;
 				}
 
 				if (yvals == null)
@@ -308,7 +308,7 @@ namespace ZedGraph
 				}
 				else
 				{
-					pointPair.y = double.MaxValue;
+					pointPair.y = ChannelPoint.Missing;
 				}
 
 				base.Add(pointPair);
@@ -361,7 +361,7 @@ namespace ZedGraph
 				}
 				else
 				{
-					pointPair.x = double.MaxValue;
+					pointPair.x = ChannelPoint.Missing;
 				}
 
 				if (yvals == null)
@@ -374,7 +374,7 @@ namespace ZedGraph
 				}
 				else
 				{
-					pointPair.y = double.MaxValue;
+					pointPair.y = ChannelPoint.Missing;
 				}
 
 				if (zvals == null)
@@ -387,7 +387,7 @@ namespace ZedGraph
 				}
 				else
 				{
-					pointPair.z = double.MaxValue;
+					pointPair.z = ChannelPoint.Missing;
 				}
 
 				base.Add(pointPair);
@@ -881,10 +881,10 @@ namespace ZedGraph
 			}
 
 			// Unlike InterpolateY, this does not extrapolate: an x at or beyond either end returns
-			// double.MaxValue.
+			// ChannelPoint.Missing.
 			if (x <= base[0].x || x >= base[Count - 1].x)
 			{
-				return double.MaxValue;
+				return ChannelPoint.Missing;
 			}
 
 			int lo = 0;
