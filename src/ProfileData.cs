@@ -89,42 +89,42 @@ internal sealed class ProfileData
 	private void Interpolate(ref float[] values)
 	{
 		float previous = -1E+10f;
-		int n3;
+		int i;
 		float next = -1E+10f;
 		int nextIndex;
 		int previousIndex = -1;
 		nextIndex = -1;
-		for (n3 = 0; n3 < values.Length; n3++)
+		for (i = 0; i < values.Length; i++)
 		{
-			float num2 = values[n3];
+			float level = values[i];
 			if (previous == -1E+10f)
 			{
-				if (num2 != -1E+10f)
+				if (level != -1E+10f)
 				{
-					previous = num2;
-					previousIndex = n3;
+					previous = level;
+					previousIndex = i;
 				}
 				else
 				{
-					values[n3] = 0f;
+					values[i] = 0f;
 				}
 			}
 			else if (next == -1E+10f)
 			{
-				if (num2 != -1E+10f)
+				if (level != -1E+10f)
 				{
-					next = num2;
-					nextIndex = n3;
+					next = level;
+					nextIndex = i;
 					if (nextIndex - previousIndex > 1)
 					{
 						float step = (next - previous) / (nextIndex - previousIndex);
-						int num3 = 1;
-						int n5 = previousIndex + 1;
-						while (n5 < nextIndex)
+						int stepCount = 1;
+						int j = previousIndex + 1;
+						while (j < nextIndex)
 						{
-							values[n5] = previous + num3 * step;
-							n5++;
-							num3++;
+							values[j] = previous + stepCount * step;
+							j++;
+							stepCount++;
 						}
 					}
 					previous = next;
@@ -136,7 +136,7 @@ internal sealed class ProfileData
 				{
 					// Filled with the previous value for now; a later set value overwrites it by
 					// interpolation, and it stays if none follows.
-					values[n3] = previous;
+					values[i] = previous;
 				}
 			}
 		}
@@ -181,7 +181,7 @@ internal sealed class ProfileData
 							return false;
 					}
 					Reset();
-					string[] array;
+					string[] pathParts;
 					do
 					{
 							// Trims, turns tabs into spaces and collapses repeated separators, so
@@ -200,16 +200,16 @@ internal sealed class ProfileData
 								        Reset();
 								        return false;
 							        }
-									string[] array2 = text.Split(' ');
-									if (array2.Length >= 2)
+									string[] fields = text.Split(' ');
+									if (fields.Length >= 2)
 									{
 											// Index values outside 0 to 8000 throw here and make
 											// the whole load fail.
-											int index = Convert.ToInt16(array2[0]);
-											PrimaryValues[index] = (float) double.Parse(array2[1], CultureInfo.InvariantCulture);
-											if (array2.Length >= 3)
+											int index = Convert.ToInt16(fields[0]);
+											PrimaryValues[index] = (float) double.Parse(fields[1], CultureInfo.InvariantCulture);
+											if (fields.Length >= 3)
 											{
-												SecondaryValues[index] = (float) double.Parse(array2[2], CultureInfo.InvariantCulture);
+												SecondaryValues[index] = (float) double.Parse(fields[2], CultureInfo.InvariantCulture);
 												hasSecondary = true;
 											}
 									}
@@ -222,12 +222,12 @@ internal sealed class ProfileData
 					while (flag && !streamReader.EndOfStream);
 					if (flag)
 					{
-							array = path.Split('\\');
-							if (array.Length != 0)
+							pathParts = path.Split('\\');
+							if (pathParts.Length != 0)
 							{
                                     // The file name is taken after the last backslash, uppercased,
                                     // with the StringTable text removed.
-                                    sourceName = array[array.Length - 1].ToUpper().Replace(StringTable.Lookup(1231844192), 
+                                    sourceName = pathParts[pathParts.Length - 1].ToUpper().Replace(StringTable.Lookup(1231844192), 
 									string.Empty);
 							}
 							loaded = true;
