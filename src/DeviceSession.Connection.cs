@@ -405,21 +405,21 @@ internal sealed partial class DeviceSession : IDisposable
         {
             try
             {
-                RegistryKey key2 = key.OpenSubKey(item, RegistryKeyPermissionCheck.ReadSubTree,
+                RegistryKey deviceKey = key.OpenSubKey(item, RegistryKeyPermissionCheck.ReadSubTree,
                     RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
-                if (key2 != null)
+                if (deviceKey != null)
                 {
-                    object obj = key2.GetValue(StringTable.Lookup(1231889980));
+                    object obj = deviceKey.GetValue(StringTable.Lookup(1231889980));
                     if (obj != null)
                     {
                         if (isRetryEnabled & report)
                         {
                             WriteLog(StringTable.Lookup(1231889963) + obj, false);
                         }
-                        RegistryKey key3 = key2.OpenSubKey(StringTable.Lookup(1231889923), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues);
-                        if (key3 != null)
+                        RegistryKey portKey = deviceKey.OpenSubKey(StringTable.Lookup(1231889923), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues);
+                        if (portKey != null)
                         {
-                            portName = key3.GetValue(StringTable.Lookup(1231890043)).ToString();
+                            portName = portKey.GetValue(StringTable.Lookup(1231890043)).ToString();
                             if (isRetryEnabled & report)
                             {
                                 WriteLog(StringTable.Lookup(1231890026) + portName, false);
