@@ -10,16 +10,15 @@ internal static class ColorExtensions
 	/// </summary>
 	public static Color ToGrayscale(this Color color)
 	{
-		bool num = color.Equals(Color.Transparent);
 		Color result;
-		if (num)
+		if (color.Equals(Color.Transparent))
 		{
 			result = color;
 		}
 		else
 		{
-			int num2 = (int)((double)color.R * 0.299 + (double)color.G * 0.587 + (double)color.B * 0.114);
-			result = Color.FromArgb(num2, num2, num2);
+			int gray = (int)(color.R * 0.299 + color.G * 0.587 + color.B * 0.114);
+			result = Color.FromArgb(gray, gray, gray);
 		}
 		return result;
 	}

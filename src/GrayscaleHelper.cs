@@ -38,12 +38,12 @@ internal static class GrayscaleHelper
     /// </summary>
     public static Size FitSize(Size source, Size target)
     {
-        double num = (double)target.Width / (double)source.Width;
-        double num2 = (double)target.Height / (double)source.Height;
-        double num3 = Math.Min(num, num2);
-        int num4 = Convert.ToInt32(source.Height * num3);
-        int num5 = Convert.ToInt32(source.Width * num3);
-        var size = new Size(num5, num4);
+        double widthRatio = (double)target.Width / source.Width;
+        double heightRatio = (double)target.Height / source.Height;
+        double scale = Math.Min(widthRatio, heightRatio);
+        int height = Convert.ToInt32(source.Height * scale);
+        int width = Convert.ToInt32(source.Width * scale);
+        var size = new Size(width, height);
 
         // Rounding can still push one side past the target, for example a ratio of about 0.3333
         // applied to 200 gives 66.67, which rounds up to 67.

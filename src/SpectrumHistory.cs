@@ -100,20 +100,20 @@ internal sealed class SpectrumHistory
 		// the trims at the end still cap both lists.
 		if ((ushort)(pendingValues.Count + values.Count) > historyEntries)
 		{
-			System.Collections.Generic.List<float[]> list = new System.Collections.Generic.List<float[]>();
-			list.InsertRange(0, values);
+			System.Collections.Generic.List<float[]> merged = new System.Collections.Generic.List<float[]>();
+			merged.InsertRange(0, values);
 			// Staged rows are inserted after the stored ones, both at index 0, so the newest end
 			// up first.
-			list.InsertRange(0, pendingValues);
+			merged.InsertRange(0, pendingValues);
 			// Example: capacity 10 with 8 stored and 5 staged gives 13 rows, and the 3 oldest are
 			// cut.
-			list.RemoveRange(historyEntries, list.Count - historyEntries);
-			System.Collections.Generic.List<System.DateTime> list2 = new System.Collections.Generic.List<System.DateTime>();
-			list2.InsertRange(0, times);
-			list2.InsertRange(0, pendingTimes);
-			list2.RemoveRange(historyEntries, list2.Count - historyEntries);
-			values = list;
-			times = list2;
+			merged.RemoveRange(historyEntries, merged.Count - historyEntries);
+			System.Collections.Generic.List<System.DateTime> mergedTimes = new System.Collections.Generic.List<System.DateTime>();
+			mergedTimes.InsertRange(0, times);
+			mergedTimes.InsertRange(0, pendingTimes);
+			mergedTimes.RemoveRange(historyEntries, mergedTimes.Count - historyEntries);
+			values = merged;
+			times = mergedTimes;
 		}
 		else
 		{
@@ -136,14 +136,13 @@ internal sealed class SpectrumHistory
 	private void EnsurePendingLists()
 	{
 		// Staging lists are created lazily, so they may be null until Add or Flush runs.
-		ushort num = historyEntries;
 		if (pendingValues == null)
 		{
-			pendingValues = new System.Collections.Generic.List<float[]>((int)num);
+			pendingValues = new System.Collections.Generic.List<float[]>(historyEntries);
 		}
 		if (pendingTimes == null)
 		{
-			pendingTimes = new System.Collections.Generic.List<System.DateTime>((int)num);
+			pendingTimes = new System.Collections.Generic.List<System.DateTime>(historyEntries);
 		}
 	}
 
