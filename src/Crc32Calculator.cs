@@ -72,16 +72,16 @@ internal sealed class Crc32Calculator
         byte[] buffer = new byte[8192];
         int count = 8192;
         this.totalBytesRead = 0L;
-        int input1 = input.Read(buffer, 0, count);
+        int bytesRead = input.Read(buffer, 0, count);
         if (output != null)
-            output.Write(buffer, 0, input1);
+            output.Write(buffer, 0, bytesRead);
         // UpdateBlock counts the bytes it takes.
-        while (input1 > 0)
+        while (bytesRead > 0)
         {
-            this.UpdateBlock(buffer, 0, input1);
-            input1 = input.Read(buffer, 0, count);
+            this.UpdateBlock(buffer, 0, bytesRead);
+            bytesRead = input.Read(buffer, 0, count);
             if (output != null)
-                output.Write(buffer, 0, input1);
+                output.Write(buffer, 0, bytesRead);
         }
         return ~(int)this.register;
     }
@@ -118,20 +118,20 @@ internal sealed class Crc32Calculator
             throw new Exception(StringTable.Lookup(1231826663));
         for (int index = 0; index < count; ++index)
         {
-            int index1 = offset + index;
-            byte num = buffer[index1];
+            int position = offset + index;
+            byte value = buffer[position];
             if (this.reverseBits)
             {
-                uint index2 = this.register >> 24 ^ (uint)num;
-                this.register = this.register << 8 ^ (uint)this.crcTable[(int)index2];
+                uint tableIndex = this.register >> 24 ^ value;
+                this.register = this.register << 8 ^ this.crcTable[(int)tableIndex];
             }
             else
             {
-                uint index3 = this.register & (uint)byte.MaxValue ^ (uint)num;
-                this.register = this.register >> 8 ^ (uint)this.crcTable[(int)index3];
+                uint tableIndex = this.register & byte.MaxValue ^ value;
+                this.register = this.register >> 8 ^ this.crcTable[(int)tableIndex];
             }
         }
-        this.totalBytesRead += (long)count;
+        this.totalBytesRead += count;
     }
 
     /// <summary>
@@ -143,13 +143,13 @@ internal sealed class Crc32Calculator
     {
         if (this.reverseBits)
         {
-            uint index = this.register >> 24 ^ (uint)b;
-            this.register = this.register << 8 ^ (uint)this.crcTable[(int)index];
+            uint index = this.register >> 24 ^ b;
+            this.register = this.register << 8 ^ this.crcTable[(int)index];
         }
         else
         {
-            uint index = this.register & (uint)byte.MaxValue ^ (uint)b;
-            this.register = this.register >> 8 ^ (uint)this.crcTable[(int)index];
+            uint index = this.register & byte.MaxValue ^ b;
+            this.register = this.register >> 8 ^ this.crcTable[(int)index];
         }
     }
 
@@ -174,24 +174,23 @@ internal sealed class Crc32Calculator
         {
             if (this.reverseBits)
             {
-                uint num = this.register >> 24 ^ (uint)b;
-                this.register = this.register << 8 ^ this.crcTable[(int)num];
+                uint tableIndex = this.register >> 24 ^ b;
+                this.register = this.register << 8 ^ this.crcTable[(int)tableIndex];
             }
             else
             {
-                uint num = this.register & (uint)byte.MaxValue ^ (uint)b;
-                this.register = this.register >> 8 ^ this.crcTable[(int)num];
+                uint tableIndex = this.register & byte.MaxValue ^ b;
+                this.register = this.register >> 8 ^ this.crcTable[(int)tableIndex];
             }
         }
     }
 
     private static uint ReverseBits(uint x)
     {
-        uint num = x;
-        num = (num & 0x55555555U) << 1 | num >> 1 & 0x55555555U;
-        num = (num & 0x33333333U) << 2 | num >> 2 & 0x33333333U;
-        num = (num & 0x0F0F0F0FU) << 4 | num >> 4 & 0x0F0F0F0FU;
-        return num << 24 | (num & 65280u) << 8 | num >> 8 & 65280u | num >> 24;
+        x = (x & 0x55555555U) << 1 | x >> 1 & 0x55555555U;
+        x = (x & 0x33333333U) << 2 | x >> 2 & 0x33333333U;
+        x = (x & 0x0F0F0F0FU) << 4 | x >> 4 & 0x0F0F0F0FU;
+        return x << 24 | (x & 65280u) << 8 | x >> 8 & 65280u | x >> 24;
     }
 
     private static byte ReverseBits(byte b)
@@ -206,38 +205,38 @@ internal sealed class Crc32Calculator
     private void GenerateLookupTable()
     {
         this.crcTable = new uint[256];
-        byte num1 = 0;
+        byte value = 0;
         do
         {
-            uint num2 = (uint)num1;
+            uint crc = value;
             for (byte index = 8; index > (byte)0; --index)
             {
-                if (((int)num2 & 1) == 1)
-                    num2 = num2 >> 1 ^ this.polynomial;
+                if ((crc & 1) == 1)
+                    crc = crc >> 1 ^ this.polynomial;
                 else
-                    num2 >>= 1;
+                    crc >>= 1;
             }
             if (this.reverseBits)
-                this.crcTable[(int)ReverseBits(num1)] = ReverseBits(num2);
+                this.crcTable[(int)ReverseBits(value)] = ReverseBits(crc);
             else
-                this.crcTable[num1] = num2;
-            ++num1;
+                this.crcTable[value] = crc;
+            ++value;
         }
-        while (num1 != 0);
+        while (value != 0);
     }
 
     private uint MatrixTimes(uint[] matrix, uint vec)
     {
-        uint num1 = 0;
-        int num2 = 0;
+        uint sum = 0;
+        int row = 0;
         while (vec != 0U)
         {
-            if (((int)vec & 1) == 1)
-                num1 ^= matrix[num2];
+            if ((vec & 1) == 1)
+                sum ^= matrix[row];
             vec >>= 1;
-            ++num2;
+            ++row;
         }
-        return num1;
+        return sum;
     }
 
     private void MatrixSquare(uint[] square, uint[] mat)
@@ -259,39 +258,37 @@ internal sealed class Crc32Calculator
     {
         uint[] src = new uint[32];
         uint[] matrix = new uint[32];
-        if ((long)len2 == 0L)
+        if (len2 == 0)
             return;
-        uint num1 = ~this.register;
+        uint crc1 = ~this.register;
         matrix[0] = this.polynomial;
-        uint num2 = 1;
+        uint row = 1;
         for (int index = 1; index < 32; ++index)
         {
-            matrix[index] = num2;
-            num2 <<= 1;
+            matrix[index] = row;
+            row <<= 1;
         }
         this.MatrixSquare(src, matrix);
         this.MatrixSquare(matrix, src);
-        uint num3 = (uint)len2;
-        uint num4;
+        uint remaining = (uint)len2;
         do
         {
             this.MatrixSquare(src, matrix);
-            if (((int)num3 & 1) == 1)
-                num1 = this.MatrixTimes(src, num1);
-            uint num5 = num3 >> 1;
-            if (num5 != 0U)
+            if ((remaining & 1) == 1)
+                crc1 = this.MatrixTimes(src, crc1);
+            uint half = remaining >> 1;
+            if (half != 0U)
             {
                 this.MatrixSquare(matrix, src);
-                if (((int)num5 & 1) == 1)
-                    num1 = this.MatrixTimes(matrix, num1);
-                num3 = num5 >> 1;
+                if ((half & 1) == 1)
+                    crc1 = this.MatrixTimes(matrix, crc1);
+                remaining = half >> 1;
             }
             else
                 break;
         }
-        while (num3 != 0U);
-        num4 = num1 ^ (uint)crc2;
-        this.register = ~num4;
+        while (remaining != 0U);
+        this.register = ~(crc1 ^ (uint)crc2);
     }
 
     public void Reset()
