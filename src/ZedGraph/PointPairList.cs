@@ -178,20 +178,20 @@ namespace ZedGraph
 				m_bVSWRValues = true;
 				for (int i = 0; i < Count; i++)
 				{
-					double num = base[i].y;
+					double level = base[i].y;
 					// Values above -0.01 dB are pulled down to -0.01. At 0 dB the denominator
 					// would be zero; at -0.01 the VSWR is about 1737.
-					if (num > -0.01)
+					if (level > -0.01)
 					{
-						num = -0.01;
+						level = -0.01;
 					}
-					double num2 = (Math.Pow(10.0, -num / 20.0) + 1.0) / (Math.Pow(10.0, -num / 20.0) - 1.0);
+					double vswr = (Math.Pow(10.0, -level / 20.0) + 1.0) / (Math.Pow(10.0, -level / 20.0) - 1.0);
 					// A min of 1 or less turns the cap off.
-					if (min > 1.0 && num2 > min)
+					if (min > 1.0 && vswr > min)
 					{
-						num2 = min;
+						vswr = min;
 					}
-					base[i].y = num2;
+					base[i].y = vswr;
 				}
 			}
 			catch
@@ -270,18 +270,18 @@ namespace ZedGraph
 			// The longest array sets the point count. A null array gives 1-based index values, and
 			// a shorter array is padded with double.MaxValue. For example, x of length 3 with null
 			// y gives y = 1, 2, 3. Two null arrays add nothing.
-			int num = 0;
+			int pointCount = 0;
 			if (xvals != null)
 			{
-				num = xvals.Length;
+				pointCount = xvals.Length;
 			}
 
-			if (yvals != null && yvals.Length > num)
+			if (yvals != null && yvals.Length > pointCount)
 			{
-				num = yvals.Length;
+				pointCount = yvals.Length;
 			}
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < pointCount; i++)
 			{
 				// Z is left at 0. These points go in through base.Add, so they are not cloned.
 				ChannelPoint pointPair = new ChannelPoint(0.0, 0.0, 0.0);
@@ -332,23 +332,23 @@ namespace ZedGraph
 		public void Add(double[] xvals, double[] yvals, double[] zvals)
 		{
 			// Same rules as the X/Y overload, applied to Z as well.
-			int num = 0;
+			int count = 0;
 			if (xvals != null)
 			{
-				num = xvals.Length;
+				count = xvals.Length;
 			}
 
-			if (yvals != null && yvals.Length > num)
+			if (yvals != null && yvals.Length > count)
 			{
-				num = yvals.Length;
+				count = yvals.Length;
 			}
 
-			if (zvals != null && zvals.Length > num)
+			if (zvals != null && zvals.Length > count)
 			{
-				num = zvals.Length;
+				count = zvals.Length;
 			}
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				ChannelPoint pointPair = new ChannelPoint();
 				if (xvals == null)
@@ -494,14 +494,14 @@ namespace ZedGraph
 		{
 			// Returns the first match, comparing case-insensitively. Points whose Tag is not a
 			// string are skipped.
-			int num = 0;
+			int index = 0;
 			foreach (ChannelPoint item in this)
 			{
 				if (item.Tag is string && string.Compare((string)item.Tag, tag, ignoreCase: true) == 0)
 				{
-					return num;
+					return index;
 				}
-				num++;
+				index++;
 			}
 
 			return -1;
@@ -731,42 +731,42 @@ namespace ZedGraph
 				throw new Exception(StringTable.Lookup(1231844068));
 			}
 
-			int num;
-			int num2;
+			int lo;
+			int hi;
 			// An x outside the data extrapolates from the first two points or the last two. With
 			// (8,4) and (10,5) as the last two, x = 12 gives 6.
 			if (x <= base[0].x)
 			{
-				num = 0;
-				num2 = 1;
+				lo = 0;
+				hi = 1;
 			}
 			else if (x >= base[Count - 1].x)
 			{
-				num = Count - 2;
-				num2 = Count - 1;
+				lo = Count - 2;
+				hi = Count - 1;
 			}
 			else
 			{
-				num = 0;
-				num2 = Count - 1;
-				int num3 = 0;
-				// Bisection keeps x[num] < x <= x[num2], which holds only while X is ascending.
-				while (num3 < 1000 && num2 > num + 1)
+				lo = 0;
+				hi = Count - 1;
+				int iterations = 0;
+				// Bisection keeps x[lo] < x <= x[hi], which holds only while X is ascending.
+				while (iterations < 1000 && hi > lo + 1)
 				{
-					int num4 = (num2 + num) / 2;
-					if (x > base[num4].x)
+					int mid = (hi + lo) / 2;
+					if (x > base[mid].x)
 					{
-						num = num4;
+						lo = mid;
 					}
 					else
 					{
-						num2 = num4;
+						hi = mid;
 					}
 
-					num3++;
+					iterations++;
 				}
 
-				if (num3 >= 1000)
+				if (iterations >= 1000)
 				{
 					throw new Exception(StringTable.Lookup(1231844159));
 				}
@@ -775,7 +775,7 @@ namespace ZedGraph
 			// Linear interpolation: with (0,0) and (10,5), x = 4 gives 4/10*5 = 2. If the two
 			// bracketing points share an X, the double division yields infinity or NaN instead of
 			// throwing.
-			return (x - base[num].x) / (base[num2].x - base[num].x) * (base[num2].y - base[num].y) + base[num].y;
+			return (x - base[lo].x) / (base[hi].x - base[lo].x) * (base[hi].y - base[lo].y) + base[lo].y;
 		}
 
 		/// <summary>
@@ -991,47 +991,47 @@ namespace ZedGraph
 				throw new Exception(StringTable.Lookup(1231844068));
 			}
 
-			int num;
-			int num2;
+			int lo;
+			int hi;
 			// The search runs on Y, so Y must be ascending. Out-of-range y values extrapolate from
 			// the end pairs.
 			if (y <= base[0].y)
 			{
-				num = 0;
-				num2 = 1;
+				lo = 0;
+				hi = 1;
 			}
 			else if (y >= base[Count - 1].y)
 			{
-				num = Count - 2;
-				num2 = Count - 1;
+				lo = Count - 2;
+				hi = Count - 1;
 			}
 			else
 			{
-				num = 0;
-				num2 = Count - 1;
-				int num3 = 0;
-				while (num3 < 1000 && num2 > num + 1)
+				lo = 0;
+				hi = Count - 1;
+				int iterations = 0;
+				while (iterations < 1000 && hi > lo + 1)
 				{
-					int num4 = (num2 + num) / 2;
-					if (y > base[num4].y)
+					int mid = (hi + lo) / 2;
+					if (y > base[mid].y)
 					{
-						num = num4;
+						lo = mid;
 					}
 					else
 					{
-						num2 = num4;
+						hi = mid;
 					}
 
-					num3++;
+					iterations++;
 				}
 
-				if (num3 >= 1000)
+				if (iterations >= 1000)
 				{
 					throw new Exception(StringTable.Lookup(1231844159));
 				}
 			}
 
-			return (y - base[num].y) / (base[num2].y - base[num].y) * (base[num2].x - base[num].x) + base[num].x;
+			return (y - base[lo].y) / (base[hi].y - base[lo].y) * (base[hi].x - base[lo].x) + base[lo].x;
 		}
 
 		/// <summary>
@@ -1040,44 +1040,44 @@ namespace ZedGraph
 		/// </summary>
 		public PointPairList FitLine(IItemList data, int nPts)
 		{
-			double num = double.MaxValue;
-			double num2 = double.MinValue;
+			double xMin = double.MaxValue;
+			double xMax = double.MinValue;
 			for (int i = 0; i < data.Count; i++)
 			{
 				ChannelPoint pointPair = data[i];
 				if (!pointPair.IsInvalid())
 				{
-					num = pointPair.x < num ? pointPair.x : num;
-					num2 = pointPair.x > num2 ? pointPair.x : num2;
+					xMin = pointPair.x < xMin ? pointPair.x : xMin;
+					xMax = pointPair.x > xMax ? pointPair.x : xMax;
 				}
 			}
 
-			return FitLineInRange(data, nPts, num, num2);
+			return FitLineInRange(data, nPts, xMin, xMax);
 		}
 
 		public PointPairList FitLineInRange(IItemList data, int nPts, double xMin, double xMax)
 		{
-			double num = 0.0;
-			double num2 = 0.0;
-			double num3 = 0.0;
-			double num4 = 0.0;
-			double num6 = 0.0;
-			double num7 = 0.0;
+			double sumX = 0.0;
+			double sumY = 0.0;
+			double sumXX = 0.0;
+			double sumXY = 0.0;
+			double lineX = 0.0;
+			double count = 0.0;
 			for (int i = 0; i < data.Count; i++)
 			{
 				// Every valid point goes into the fit, including points outside xMin..xMax.
 				if (!data[i].IsInvalid())
 				{
-					num += data[i].x;
-					num2 += data[i].y;
-					num3 += data[i].x * data[i].x;
-					num4 += data[i].x * data[i].y;
-					num7 += 1.0;
+					sumX += data[i].x;
+					sumY += data[i].y;
+					sumXX += data[i].x * data[i].x;
+					sumXY += data[i].x * data[i].y;
+					count += 1.0;
 				}
 			}
 
 			// Null for fewer than two valid points or a range below 1e-20.
-			if (num7 < 2.0 || xMax - xMin < 1E-20)
+			if (count < 2.0 || xMax - xMin < 1E-20)
 			{
 				return null;
 			}
@@ -1085,17 +1085,17 @@ namespace ZedGraph
 			// Least-squares slope and intercept. For (0,1), (1,3), (2,5): n = 3, Σx = 3, Σy = 9,
 			// Σx² = 5, Σxy = 13, so slope = (39-27)/(15-9) = 2 and intercept = (9-6)/3 = 1. If
 			// every valid X is equal, the denominator is zero.
-			double num8 = (num7 * num4 - num * num2) / (num7 * num3 - num * num);
-			double num9 = (num2 - num8 * num) / num7;
+			double slope = (count * sumXY - sumX * sumY) / (count * sumXX - sumX * sumX);
+			double intercept = (sumY - slope * sumX) / count;
 			PointPairList pointPairList = new PointPairList();
 			// xMin = 0, xMax = 10, nPts = 5 gives x = 0, 2, 4, 6, 8; xMax itself is never emitted.
 			// An nPts of zero or less gives an empty list.
-			double num10 = (xMax - xMin) / nPts;
-			num6 = xMin;
+			double step = (xMax - xMin) / nPts;
+			lineX = xMin;
 			for (int j = 0; j < nPts; j++)
 			{
-				pointPairList.Add(new ChannelPoint(num6, num6 * num8 + num9));
-				num6 += num10;
+				pointPairList.Add(new ChannelPoint(lineX, lineX * slope + intercept));
+				lineX += step;
 			}
 
 			return pointPairList;
@@ -1116,16 +1116,16 @@ namespace ZedGraph
 			ChannelPoint result = null;
 			// Both searches assume X ascending. FindIndex and FindLastIndex return -1 when nothing
 			// matches, which ends in null.
-			int num = FindIndex(new Predicate<ChannelPoint>(filter.IsAtOrAboveMin));
-			int num2 = FindLastIndex(new Predicate<ChannelPoint>(filter.IsAtOrBelowMax));
-			if (num > num2)
+			int firstIndex = FindIndex(new Predicate<ChannelPoint>(filter.IsAtOrAboveMin));
+			int lastIndex = FindLastIndex(new Predicate<ChannelPoint>(filter.IsAtOrBelowMax));
+			if (firstIndex > lastIndex)
 			{
 				return null;
 			}
 
-			if (num >= 0 && num2 >= 0 && num <= num2)
+			if (firstIndex >= 0 && lastIndex >= 0 && firstIndex <= lastIndex)
 			{
-				for (int i = num; i <= num2; i++)
+				for (int i = firstIndex; i <= lastIndex; i++)
 				{
 					// On ties the first maximum is kept. The stored point itself is returned, not
 					// a clone.
@@ -1149,47 +1149,47 @@ namespace ZedGraph
 			// Assumes X ascending. An empty list throws ArgumentOutOfRangeException from the List
 			// indexer.
 			PointPairList list = this;
-			int num = 0;
-			int num2 = list.Count - 1;
-			if (x <= list[num].x)
+			int lo = 0;
+			int hi = list.Count - 1;
+			if (x <= list[lo].x)
 			{
-				return list[num];
+				return list[lo];
 			}
 
-			if (x >= list[num2].x)
+			if (x >= list[hi].x)
 			{
-				return list[num2];
+				return list[hi];
 			}
 
-			while (num <= num2)
+			while (lo <= hi)
 			{
-				int num4 = (num + num2) / 2;
-				double num5 = list[num4].x;
-				if (num5 == x)
+				int mid = (lo + hi) / 2;
+				double midX = list[mid].x;
+				if (midX == x)
 				{
-					return list[num4];
+					return list[mid];
 				}
 
-				if (num5 < x)
+				if (midX < x)
 				{
-					num = num4 + 1;
+					lo = mid + 1;
 				}
 				else
 				{
-					num2 = num4 - 1;
+					hi = mid - 1;
 				}
 			}
 
-			// After the loop, num2 = num - 1 and the two points bracket x. On an equal distance
+			// After the loop, hi = lo - 1 and the two points bracket x. On an equal distance
 			// the higher index wins: with x = 0, 10 and target 5, the point at 10 is returned.
-			double num6 = list[num2].x;
-			double num7 = list[num].x;
-			if (Math.Abs(x - num6) < Math.Abs(x - num7))
+			double loX = list[hi].x;
+			double hiX = list[lo].x;
+			if (Math.Abs(x - loX) < Math.Abs(x - hiX))
 			{
-				return list[num2];
+				return list[hi];
 			}
 
-			return list[num];
+			return list[lo];
 		}
 		#endregion
 
