@@ -1124,53 +1124,53 @@ internal sealed partial class DeviceSession : IDisposable
     /// </summary>
     public bool TryHandshake(byte[] a, byte[] b)
     {
-        bool flag = a.Length == 10 && b.Length == 8;
-        int num = -1;
+        bool ok = a.Length == 10 && b.Length == 8;
+        int slot = -1;
         try
         {
-            if (flag)
+            if (ok)
             {
                 // The XOR mask is taken from the second challenge byte against 85. Every byte,
                 // including that one, is then XORed with it before the checks below.
-                byte b2 = (byte)(a[1] ^ 85);
+                byte mask = (byte)(a[1] ^ 85);
                 for (int i = 0; i < a.Length; i++)
                 {
-                    a[i] ^= b2;
+                    a[i] ^= mask;
                 }
-                flag = (a[1] == 85);
-                if (flag)
+                ok = (a[1] == 85);
+                if (ok)
                 {
                     // The low three bits of the first decoded byte pick the slot, giving 0 to 7.
                     // That slot is echoed back in both the request and the reply.
-                    num = (a[0] & 7);
-                    flag = (num >= 0 && num <= 7);
+                    slot = (a[0] & 7);
+                    ok = (slot >= 0 && slot <= 7);
                 }
-                if (flag)
+                if (ok)
                 {
                     var crc = new Crc16Calculator(ChecksumSeed.Default);
                     // Only the low byte of the CRC-16 over all ten decoded bytes is compared, and
                     // it must equal the XOR mask.
-                    flag = ((crc.ComputeChecksum(a) & 255) == b2);
+                    ok = ((crc.ComputeChecksum(a) & 255) == mask);
                 }
                 // Decoded bytes 2 to 9 become the 8-byte block that the reply is built from.
-                byte[] array = new byte[8];
-                if (flag)
+                byte[] block = new byte[8];
+                if (ok)
                 {
                     for (int j = 2; j < a.Length; j++)
                     {
-                        array[j - 2] = a[j];
+                        block[j - 2] = a[j];
                     }
                 }
-                if (flag)
+                if (ok)
                 {
                     // The slot is sent as a character one higher than its value, so slot 0 goes
                     // out as character 1. The device's key arrives through ReadResponse, which is
                     // expected to fill handshakeKey.
-                    SendMessage(StringTable.Lookup(1231895525) + Convert.ToChar(num + 1));
+                    SendMessage(StringTable.Lookup(1231895525) + Convert.ToChar(slot + 1));
                     // Cleared first so that a key left over from an earlier exchange cannot
                     // satisfy the wait loop.
                     handshakeKey = null;
-                    int num3 = 0;
+                    int reads = 0;
                     // The loop polls every 100 ms and gives up after the 51st read, roughly 5
                     // seconds. A timeout makes the whole handshake fail without sending a reply.
                     while (handshakeKey == null)
@@ -1178,26 +1178,26 @@ internal sealed partial class DeviceSession : IDisposable
                         string text = string.Empty;
                         Thread.Sleep(100);
                         ReadResponse(true, out text);
-                        num3++;
-                        if (num3 > 50)
+                        reads++;
+                        if (reads > 50)
                         {
-                            flag = false;
+                            ok = false;
                             break;
                         }
                     }
                 }
-                if (flag)
+                if (ok)
                 {
-                    flag = SendHandshakeReply(num, array);
+                    ok = SendHandshakeReply(slot, block);
                 }
             }
         }
         catch (Exception ex)
         {
             WriteLog(ex.ToString(), true);
-            flag = false;
+            ok = false;
         }
-        return flag;
+        return ok;
     }
     /// <summary>
     /// Builds and sends the reply to a validated challenge. The block must be exactly 8 bytes.
@@ -1206,11 +1206,11 @@ internal sealed partial class DeviceSession : IDisposable
     /// </summary>
     private bool SendHandshakeReply(int a, byte[] b)
     {
-        bool flag = true;
+        bool ok = true;
         try
         {
-            flag = b != null && b.Length == 8;
-            if (flag)
+            ok = b != null && b.Length == 8;
+            if (ok)
             {
                 // A fresh random nonce byte comes from the platform RNG on every reply, so two
                 // replies to the same challenge differ on the wire.
@@ -1254,9 +1254,9 @@ internal sealed partial class DeviceSession : IDisposable
         catch (Exception ex)
         {
             WriteLog(ex.ToString(), true);
-            flag = false;
+            ok = false;
         }
-        return flag;
+        return ok;
     }
     /// <summary>
     /// Both feature queries invoke a named entry through ResourceLoader with this session as the
