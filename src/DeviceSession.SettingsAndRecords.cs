@@ -1349,8 +1349,8 @@ internal sealed partial class DeviceSession : IDisposable
 				position += rowSize - (valueCount + 2);
 			}
 		}
-		bool flag = this.measurements.Count > 0;
-		if (flag)
+		bool any = this.measurements.Count > 0;
+		if (any)
 		{
 			// The sweep series is rebuilt from all sweeps collected so far, not only this block's.
 			this.counter = new BarSeries(this.measurements.ToArray(), true);
@@ -1359,7 +1359,7 @@ internal sealed partial class DeviceSession : IDisposable
 		{
 			this.WriteLog(StringTable.Lookup(1231892951) + entry.Level().ToString() + StringTable.Lookup(1231893041) + entry.Width().ToString() + StringTable.Lookup(1231893032) + this.errorCount2.ToString(), true);
 		}
-		return flag;
+		return any;
 	}
 	/// <summary>
 	/// Reads one flash block into Bands[block] and waits up to 5 s, polling every 100 ms, for the
@@ -1370,7 +1370,7 @@ internal sealed partial class DeviceSession : IDisposable
 		byte offset = 0;
 		// Taking the flag here clears any stale response so the wait below only sees the reply to
 		// this request.
-		bool flag = this.TakeResponseFlag();
+		bool answered = this.TakeResponseFlag();
 		HeaderMode found = HeaderMode.Empty;
 		if (mode == HeaderMode.Record)
 		{
@@ -1388,13 +1388,13 @@ internal sealed partial class DeviceSession : IDisposable
 			Thread.Sleep(100);
 			string text;
 			this.ReadResponse(false, out text);
-			flag = this.TakeResponseFlag();
+			answered = this.TakeResponseFlag();
 		}
-		while (!flag && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
-		if (flag)
+		while (!answered && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
+		if (answered)
 		{
 			found = (HeaderMode)this.Bands[(int)block].GetData()[(int)offset];
-			flag = (found == HeaderMode.Record || found == HeaderMode.Data || found == HeaderMode.Group);
+			answered = (found == HeaderMode.Record || found == HeaderMode.Data || found == HeaderMode.Group);
 		}
 		else
 		{
@@ -1402,11 +1402,11 @@ internal sealed partial class DeviceSession : IDisposable
 		}
 		// A data block met during a header scan (mode Empty) is not parsed, since the record it
 		// belongs to may not be known yet.
-		if (flag && (found != HeaderMode.Data || mode != HeaderMode.Empty))
+		if (answered && (found != HeaderMode.Data || mode != HeaderMode.Empty))
 		{
 			this.ParseRecord(block, offset, size, recordIndex);
 		}
-		return flag;
+		return answered;
 	}
 	/// <summary>
 	/// Flash records start at block 256; a record's first block is 256 plus the block counts of all
@@ -1470,7 +1470,7 @@ internal sealed partial class DeviceSession : IDisposable
 	}
 	public short ReadStatus()
 	{
-		bool flag = true;
+		bool answered = true;
 		short status = -1;
 		FlashImage image = this.Bands[1];
 		string text;
@@ -1483,10 +1483,10 @@ internal sealed partial class DeviceSession : IDisposable
 			Thread.Sleep(100);
 			string reply;
 			this.ReadResponse(false, out reply);
-			flag = this.TakeResponseFlag();
+			answered = this.TakeResponseFlag();
 		}
-		while (!flag && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
-		if (flag)
+		while (!answered && !(DateTime.Now - now > new TimeSpan(0, 0, 5)));
+		if (answered)
 		{
 			status = image.GetData()[0];
 			this.WriteLog(StringTable.Lookup(1231893156) + status.ToString(), false);
@@ -1507,10 +1507,10 @@ internal sealed partial class DeviceSession : IDisposable
 		string text;
 		this.ReadResponse(true, out text);
 		int auxIndex = 0;
-		bool flag = true;
-		for (ushort i = 256; i < this.Bands.Length && flag; i += 1)
+		bool ok = true;
+		for (ushort i = 256; i < this.Bands.Length && ok; i += 1)
 		{
-			flag = this.RequestBlock(i, 32, HeaderMode.Empty, 0);
+			ok = this.RequestBlock(i, 32, HeaderMode.Empty, 0);
 			if (auxIndex < this.auxRecords.Count)
 			{
 				// Always the last group header read is used to skip over that group's blocks, so
@@ -1534,7 +1534,7 @@ internal sealed partial class DeviceSession : IDisposable
 	/// </summary>
 	public bool SaveRecords(ushort index, string folder)
 	{
-		bool flag = true;
+		bool ok = true;
 		ushort block;
 		ushort part;
 		HeaderMode mode;
@@ -1567,7 +1567,7 @@ internal sealed partial class DeviceSession : IDisposable
 				// are full 4096-byte data blocks.
 				size = 4000;
 				part = 0;
-				while (block < this.Bands.Length && part < blockCount && flag)
+				while (block < this.Bands.Length && part < blockCount && ok)
 				{
 					if (part != 0)
 					{
@@ -1578,12 +1578,12 @@ internal sealed partial class DeviceSession : IDisposable
 					{
 						size = this.ComputeLastBlockSize(index, blockCount);
 					}
-					flag = this.RequestBlock(block, size, mode, index);
+					ok = this.RequestBlock(block, size, mode, index);
 					part++;
 					block++;
 				}
 				path = string.Empty;
-				if (flag)
+				if (ok)
 				{
 					fileName = string.Concat(new string[]
 					{
@@ -1596,9 +1596,9 @@ internal sealed partial class DeviceSession : IDisposable
 						StringTable.Lookup(1231849468)
 					});
 					path = Path.Combine(folder, fileName);
-					flag = this.SaveRecordSweeps(path, false);
+					ok = this.SaveRecordSweeps(path, false);
 				}
-				if (flag)
+				if (ok)
 				{
 					this.WriteLog(StringTable.Lookup(1231893353) + path, false);
 					this.messages.Add(path);
@@ -1620,12 +1620,12 @@ internal sealed partial class DeviceSession : IDisposable
 				this.counter.Reset();
 			}
 		}
-		while (index < end && flag);
-		if (flag)
+		while (index < end && ok);
+		if (ok)
 		{
 			this.FinishDownload();
 		}
-		return flag;
+		return ok;
 	}
 }
 #pragma warning restore 1591

@@ -170,7 +170,7 @@ internal sealed class ProfileData
 	/// </summary>
 	public bool Load(string path)
 	{
-		bool flag = true;
+		bool ok = true;
 		try
 		{
 			StreamReader streamReader = new StreamReader(path);
@@ -215,12 +215,12 @@ internal sealed class ProfileData
 									}
 									else
 									{
-											flag = false;
+											ok = false;
 									}
 							}
 					}
-					while (flag && !streamReader.EndOfStream);
-					if (flag)
+					while (ok && !streamReader.EndOfStream);
+					if (ok)
 					{
 							pathParts = path.Split('\\');
 							if (pathParts.Length != 0)
@@ -249,8 +249,8 @@ internal sealed class ProfileData
 		}
 		catch
 		{
-				flag = false;
+				ok = false;
 		}
-		return flag;
+		return ok;
 	}
 }

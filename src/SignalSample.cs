@@ -170,10 +170,10 @@ internal sealed class SignalSample : ChartMath
     /// </summary>
     public float FindEdgeOffset(bool Peak)
     {
-        float result2 = 0f;
+        float result = 0f;
         try
         {
-            bool flag = false;
+            bool isEdge = false;
             float value = -140f;
             float peak = -140f;
             float floor = 50f;
@@ -190,7 +190,7 @@ internal sealed class SignalSample : ChartMath
                     {
                         peak = value;
                     }
-                    flag = peak - value > 3.25f;
+                    isEdge = peak - value > 3.25f;
                 }
                 else
                 {
@@ -198,15 +198,15 @@ internal sealed class SignalSample : ChartMath
                     {
                         floor = value;
                     }
-                    flag = value - floor > 3.25f;
+                    isEdge = value - floor > 3.25f;
                 }
-                if (flag)
+                if (isEdge)
                 {
-                    result2 = interval * (place - 1);
+                    result = interval * (place - 1);
                     break;
                 }
             }
-            return result2;
+            return result;
         }
         catch
         {

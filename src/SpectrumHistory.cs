@@ -52,7 +52,7 @@ internal sealed class SpectrumHistory
 		maxLevel = max;
 	}
 
-	internal void Add(Sweep sweep, bool flag, double factor)
+	internal void Add(Sweep sweep, bool applyProfile, double factor)
 	{
 		EnsurePendingLists();
 		// A sweep time already staged or stored is ignored, so duplicates never enter the history.
@@ -68,7 +68,7 @@ internal sealed class SpectrumHistory
 		for (ushort i = 0; i < sweep.GetPointCount(); i++)
 		{
 			// Each sample is scaled with the current level range and the history size.
-			double value = BitmapRenderer.ScaleToRows((float)sweep.GetAmplitude(i, null, flag), factor, maxLevel, minLevel, historyEntries);
+			double value = BitmapRenderer.ScaleToRows((float)sweep.GetAmplitude(i, null, applyProfile), factor, maxLevel, minLevel, historyEntries);
 			row[(int)i] = (float)value;
 		}
 		// Only when the stored list is already over capacity do new rows go to the front of the
