@@ -409,12 +409,12 @@ internal sealed partial class DeviceSession : IDisposable
                     RegistryRights.QueryValues | RegistryRights.EnumerateSubKeys);
                 if (deviceKey != null)
                 {
-                    object obj = deviceKey.GetValue(StringTable.Lookup(1231889980));
-                    if (obj != null)
+                    object deviceName = deviceKey.GetValue(StringTable.Lookup(1231889980));
+                    if (deviceName != null)
                     {
                         if (isRetryEnabled & report)
                         {
-                            WriteLog(StringTable.Lookup(1231889963) + obj, false);
+                            WriteLog(StringTable.Lookup(1231889963) + deviceName, false);
                         }
                         RegistryKey portKey = deviceKey.OpenSubKey(StringTable.Lookup(1231889923), RegistryKeyPermissionCheck.ReadSubTree, RegistryRights.QueryValues);
                         if (portKey != null)
@@ -457,15 +457,15 @@ internal sealed partial class DeviceSession : IDisposable
         }
         {
             // The count logged is 0 when the list is null.
-            long num = 0L;
+            long count = 0L;
             if (foundPorts != null)
             {
-                num = foundPorts.Length;
+                count = foundPorts.Length;
             }
 
             if (report)
             {
-                WriteLog(StringTable.Lookup(1231890084) + num, false);
+                WriteLog(StringTable.Lookup(1231890084) + count, false);
             }
         }
     }

@@ -820,8 +820,8 @@ internal sealed partial class DeviceSession : IDisposable
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            handler = Interlocked.CompareExchange(ref messageHandler, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Combine(comparand, value);
+            handler = Interlocked.CompareExchange(ref messageHandler, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }
@@ -833,8 +833,8 @@ internal sealed partial class DeviceSession : IDisposable
         {
             comparand = handler;
             // Delegate.Remove leaves the list unchanged if value was never added.
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            handler = Interlocked.CompareExchange(ref messageHandler, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Remove(comparand, value);
+            handler = Interlocked.CompareExchange(ref messageHandler, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }
@@ -858,8 +858,8 @@ internal sealed partial class DeviceSession : IDisposable
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            handler = Interlocked.CompareExchange(ref errorHandler, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Combine(comparand, value);
+            handler = Interlocked.CompareExchange(ref errorHandler, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }
@@ -870,8 +870,8 @@ internal sealed partial class DeviceSession : IDisposable
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            handler = Interlocked.CompareExchange(ref errorHandler, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Remove(comparand, value);
+            handler = Interlocked.CompareExchange(ref errorHandler, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }
@@ -893,8 +893,8 @@ internal sealed partial class DeviceSession : IDisposable
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)Delegate.Combine(comparand, value);
-            handler = Interlocked.CompareExchange(ref onFault, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Combine(comparand, value);
+            handler = Interlocked.CompareExchange(ref onFault, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }
@@ -905,8 +905,8 @@ internal sealed partial class DeviceSession : IDisposable
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)Delegate.Remove(comparand, value);
-            handler = Interlocked.CompareExchange(ref onFault, value2, comparand);
+            EventHandler newDelegate = (EventHandler)Delegate.Remove(comparand, value);
+            handler = Interlocked.CompareExchange(ref onFault, newDelegate, comparand);
         }
         while ((object)handler != comparand);
     }

@@ -6,8 +6,8 @@ internal static class HashUtil
 
     public static int RotateLeftXor(int value, int seed)
     {
-        uint num = (uint)(value << 5 | (int)((uint)value >> 27));
+        uint rotated = (uint)(value << 5 | (int)((uint)value >> 27));
 
-        return (int)num + value ^ seed;
+        return (int)rotated + value ^ seed;
     }
 }

@@ -173,8 +173,7 @@ internal sealed class PageStore
                     {
                         for (int k = 0; k < 128; k++)
                         {
-                            byte num = binaryReader.ReadByte();
-                            waveData.data[k + 128 * j] = num;
+                            waveData.data[k + 128 * j] = binaryReader.ReadByte();
                         }
                     }
                 }
@@ -233,8 +232,7 @@ internal sealed class PageStore
                     {
                         for (int j = 0; j < 128; j++)
                         {
-                            byte num = GetPage(word).GetByte(j + 128 * i);
-                            binaryWriter.Write(num);
+                            binaryWriter.Write(GetPage(word).GetByte(j + 128 * i));
                         }
                     }
                 }

@@ -289,11 +289,11 @@ internal sealed class ProviderPanel : UserControl
                 }
 				else if ((this._itemCombo != null) && this._itemCombo.Items.Count > 0 && this._itemCombo.SelectedValue != null)
 				{
-					foreach (string text2 in this._session.GetFoundPorts())
+					foreach (string port in this._session.GetFoundPorts())
 					{
-						if (text2.Replace(" [Default]", string.Empty) == this._itemCombo.SelectedValue.ToString().Replace(" [Default]", string.Empty))
+						if (port.Replace(" [Default]", string.Empty) == this._itemCombo.SelectedValue.ToString().Replace(" [Default]", string.Empty))
 						{
-							platformToOpen = text2.Replace(" [Default]", string.Empty);
+							platformToOpen = port.Replace(" [Default]", string.Empty);
 							break;
 						}
 					}
@@ -413,19 +413,19 @@ internal sealed class ProviderPanel : UserControl
 					text = this._itemCombo.SelectedItem.ToString();
 				}
 				filter._filterName = this._session.GetPortLabel();
-				string[] array = null;
+				string[] ports = null;
 				if (!string.IsNullOrEmpty(filter._filterName))
 				{
-					array = this._session.GetFoundPorts().Where(filter.IsOtherThan).ToArray();
+					ports = this._session.GetFoundPorts().Where(filter.IsOtherThan).ToArray();
 				}
 				else
 				{
-					array = this._session.GetFoundPorts().ToArray();
+					ports = this._session.GetFoundPorts().ToArray();
 				}
-				if (array.Length != 0)
+				if (ports.Length != 0)
 				{
-                    this._itemCombo.DataSource = array;
-					if (array.Contains(text))
+                    this._itemCombo.DataSource = ports;
+					if (ports.Contains(text))
 					{
                         this._itemCombo.SelectedItem = text;
 					}
@@ -509,8 +509,8 @@ internal sealed class ProviderPanel : UserControl
 	private void ProviderPanel_Load(object sender, EventArgs e)
 	{
         // The width is set from button positions so the two buttons fit inside the panel.
-        var num = this._resetButton.Right + this._downloadButton.Left;
-        this.Size = new Size(num, this.Height);
+        var width = this._resetButton.Right + this._downloadButton.Left;
+        this.Size = new Size(width, this.Height);
 
         this.ReloadAll();
     }

@@ -312,8 +312,8 @@ internal sealed class SoftwareUpdateForm : Form
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)System.Delegate.Combine(comparand, value);
-            handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnEvent, value2, comparand);
+            EventHandler newDelegate = (EventHandler)System.Delegate.Combine(comparand, value);
+            handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnEvent, newDelegate, comparand);
         }
         while (handler != comparand);
     }
@@ -329,8 +329,8 @@ internal sealed class SoftwareUpdateForm : Form
         do
         {
             comparand = handler;
-            EventHandler value2 = (EventHandler)System.Delegate.Remove(comparand, value);
-            handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnEvent, value2, comparand);
+            EventHandler newDelegate = (EventHandler)System.Delegate.Remove(comparand, value);
+            handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.OnEvent, newDelegate, comparand);
         }
         while (handler != comparand);
     }
