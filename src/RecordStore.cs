@@ -17,13 +17,13 @@ internal sealed class RecordStore
 	{
 		// This is a lock-free add. If another thread swapped the delegate between the read and the
 		// exchange, the loop retries with the newer value.
-		System.EventHandler eventHandler = changed;
+		System.EventHandler current = changed;
 		while (true)
 		{
-			System.EventHandler eventHandler2 = eventHandler;
-			System.EventHandler value = (System.EventHandler)System.Delegate.Combine(eventHandler2, handler);
-			eventHandler = System.Threading.Interlocked.CompareExchange(ref changed, value, eventHandler2);
-			if ((object)eventHandler == eventHandler2)
+			System.EventHandler previous = current;
+			System.EventHandler value = (System.EventHandler)System.Delegate.Combine(previous, handler);
+			current = System.Threading.Interlocked.CompareExchange(ref changed, value, previous);
+			if ((object)current == previous)
 			{
 				break;
 			}
@@ -32,13 +32,13 @@ internal sealed class RecordStore
 
 	public void RemoveChanged(System.EventHandler handler)
 	{
-		System.EventHandler eventHandler = changed;
+		System.EventHandler current = changed;
 		while (true)
 		{
-			System.EventHandler eventHandler2 = eventHandler;
-			System.EventHandler value = (System.EventHandler)System.Delegate.Remove(eventHandler2, handler);
-			eventHandler = System.Threading.Interlocked.CompareExchange(ref changed, value, eventHandler2);
-			if ((object)eventHandler == eventHandler2)
+			System.EventHandler previous = current;
+			System.EventHandler value = (System.EventHandler)System.Delegate.Remove(previous, handler);
+			current = System.Threading.Interlocked.CompareExchange(ref changed, value, previous);
+			if ((object)current == previous)
 			{
 				break;
 			}
@@ -118,10 +118,9 @@ internal sealed class RecordStore
 			{
 				streamWriter.WriteLine(StringTable.Lookup(1231841377) + GetFileHeader());
 				streamWriter.WriteLine(StringTable.Lookup(1231841591) + separator.ToString() + StringTable.Lookup(1231841594) + separator.ToString() + StringTable.Lookup(1231895941) + separator.ToString() + StringTable.Lookup(1231895640) + separator.ToString() + StringTable.Lookup(1231896053) + separator.ToString() + StringTable.Lookup(1231896036));
-				Record[] array = records;
 				// Records fill the array from slot 0 without gaps, so the first null slot ends the
 				// list.
-				foreach (Record record in array)
+				foreach (Record record in records)
 				{
 					if (record == null)
 					{
@@ -134,13 +133,13 @@ internal sealed class RecordStore
 					string text = string.Empty;
 					// A record with no points still writes an empty line, so the file keeps two
 					// lines per record.
-					for (ushort num = 0; num < record.GetBitCount(); num++)
+					for (ushort bit = 0; bit < record.GetBitCount(); bit++)
 					{
-						if (num != 0)
+						if (bit != 0)
 						{
 							text += separator.ToString();
 						}
-						text += record.GetBit(num).ToString();
+						text += record.GetBit(bit).ToString();
 					}
 					streamWriter.WriteLine(text);
 				}
@@ -353,14 +352,14 @@ internal sealed class RecordStore
 				}
 				for (int j = 0; j < records[i].GetPulseCount(); j++)
 				{
-					System.Data.DataRow dataRow2 = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
-					dataRow2[StringTable.Lookup(1231895885)] = pointId;
-					dataRow2[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
-					dataRow2[StringTable.Lookup(1231844084)] = records[i].Pulses[j].GetX();
-					dataRow2[StringTable.Lookup(1231844092)] = records[i].Pulses[j].GetY();
-					dataRow2[StringTable.Lookup(1231895981)] = records[i].Pulses[j].GetText();
-					dataRow2[StringTable.Lookup(1231895952)] = string.Empty;
-					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(dataRow2);
+					System.Data.DataRow pointRow = dataSet.Tables[StringTable.Lookup(1231895902)].NewRow();
+					pointRow[StringTable.Lookup(1231895885)] = pointId;
+					pointRow[StringTable.Lookup(1231895996)] = StringTable.Lookup(1231896025);
+					pointRow[StringTable.Lookup(1231844084)] = records[i].Pulses[j].GetX();
+					pointRow[StringTable.Lookup(1231844092)] = records[i].Pulses[j].GetY();
+					pointRow[StringTable.Lookup(1231895981)] = records[i].Pulses[j].GetText();
+					pointRow[StringTable.Lookup(1231895952)] = string.Empty;
+					dataSet.Tables[StringTable.Lookup(1231895902)].Rows.Add(pointRow);
 					pointId++;
 				}
 			}
@@ -373,9 +372,9 @@ internal sealed class RecordStore
 			ReportError(StringTable.Lookup(1231896011) + ex.Message.ToString());
 			result = false;
 		}
-		catch (System.Exception ex2)
+		catch (System.Exception ex)
 		{
-			ReportError(ex2.Message.ToString());
+			ReportError(ex.Message.ToString());
 			result = false;
 		}
 		return result;
@@ -571,8 +570,8 @@ internal sealed class RecordStore
 					{
 						// Each stored index is used as a position in the point table's row order.
 						// This relies on SaveXml writing the point rows in id order.
-						System.Data.DataRow dataRow2 = pointRows[list[j][k]];
-						records[j].AddPulse((float)dataRow2[StringTable.Lookup(1231844084)], (float)dataRow2[StringTable.Lookup(1231844092)], (string)dataRow2[StringTable.Lookup(1231895981)]);
+						System.Data.DataRow pointRow = pointRows[list[j][k]];
+						records[j].AddPulse((float)pointRow[StringTable.Lookup(1231844084)], (float)pointRow[StringTable.Lookup(1231844092)], (string)pointRow[StringTable.Lookup(1231895981)]);
 					}
 				}
 			}
@@ -582,9 +581,9 @@ internal sealed class RecordStore
 			ReportError(StringTable.Lookup(1231896144) + ex.Message.ToString());
 			result = false;
 		}
-		catch (System.Exception ex2)
+		catch (System.Exception ex)
 		{
-			ReportError(ex2.Message.ToString());
+			ReportError(ex.Message.ToString());
 			result = false;
 		}
 		return result;
