@@ -160,23 +160,23 @@ internal sealed class RecordEntry2 : ChannelSettings
     protected override void __n3904aeb6b1ca7f9b67896b4f()
     {
         base.__n3904aeb6b1ca7f9b67896b4f();
-        this.dej(this.GetLabel());
-        this.dej(this.GetFirstValue());
-        this.dej(this.GetSecondValue());
-        this.dej(this.GetThirdValue());
-        this.dej(this.GetFourthValue());
+        this.Write(this.GetLabel());
+        this.Write(this.GetFirstValue());
+        this.Write(this.GetSecondValue());
+        this.Write(this.GetThirdValue());
+        this.Write(this.GetFourthValue());
         if (this.GetMappings() != null && this.GetMappings().Count > 0)
         {
-            this.dej((uint)(this.GetMappings().Count * 5 + 1));
+            this.Write((uint)(this.GetMappings().Count * 5 + 1));
             foreach (KeyValuePair<ResourceKey, uint> sp in (IEnumerable<KeyValuePair<ResourceKey, uint>>)this.GetMappings())
             {
-                this.dej((byte)sp.Key);
-                this.dej(sp.Value);
+                this.Write((byte)sp.Key);
+                this.Write(sp.Value);
             }
-            this.dej((byte)0);
+            this.Write((byte)0);
         }
         else
-            this.dej(0U);
+            this.Write(0U);
     }
 }
 
@@ -258,13 +258,13 @@ internal sealed class EncodedStringValue : MessageHandlerBase
     protected override void ResetState()
     {
         base.ResetState();
-        this.data = this.deg();
+        this.data = this.ReadBlob();
     }
 
     protected override void WriteTag()
     {
         base.WriteTag();
-        this.dek(this.data);
+        this.WriteBlob(this.data);
     }
 
     public override void __n09e28948ed6bcecec7988601(MessageBase body)
@@ -298,7 +298,7 @@ internal abstract class EntryBase : SerializableBase
         message.hpz(this.result);
         message.hqb(this.peerValue);
         message.hqd(this.jmo());
-        byte[] data = message.ddw();
+        byte[] data = message.Serialize();
         return this.__nfa96e8708aa1628ad8791009(data);
     }
 

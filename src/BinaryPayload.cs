@@ -40,8 +40,8 @@ internal sealed class BinaryPayload : aat
     protected override void WriteContent()
     {
         base.WriteContent();
-        dek(GetFirstBlock());
-        dek(GetSecondBlock());
+        WriteBlob(GetFirstBlock());
+        WriteBlob(GetSecondBlock());
     }
 }
 

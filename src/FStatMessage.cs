@@ -38,13 +38,13 @@ internal sealed class FStatMessage : MessageHandlerBase
 	protected override void ResetState()
 	{
 		base.ResetState();
-		SetPayload(deg());
+		SetPayload(ReadBlob());
 	}
 
 	protected override void WriteTag()
 	{
 		base.WriteTag();
-		dek(GetPayload());
+		WriteBlob(GetPayload());
 	}
 
 	/// <summary>

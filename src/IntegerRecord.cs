@@ -46,12 +46,12 @@ internal sealed class IntegerRecord : ChannelSettings
 	protected override void ReadFields()
 	{
             base.ReadFields();
-            SetValue(ded());
+            SetValue(ReadUInt32());
     }
 
 	protected override void WriteFields()
 	{
             base.WriteFields();
-            dej(GetValue());
+            Write(GetValue());
     }
 }

@@ -47,16 +47,16 @@ internal sealed class KexDhReplyPacket : EncoderBase
     protected override void ReadFields()
     {
         // Read order must mirror WriteFields: ephemeral key, host key, then signature.
-        SetEphemeralKey2(deg());
-        hostKey = deg();
-        SetSignature2(deg());
+        SetEphemeralKey2(ReadBlob());
+        hostKey = ReadBlob();
+        SetSignature2(ReadBlob());
     }
 
     protected override void WriteFields()
     {
-        dek(EphemeralKey2());
-        dek(hostKey);
-        dek(Signature2());
+        WriteBlob(EphemeralKey2());
+        WriteBlob(hostKey);
+        WriteBlob(Signature2());
     }
 
     internal override void WriteChunk(MessageVisitor visitor)

@@ -65,6 +65,6 @@ internal abstract class MessageHandlerBase : PacketBase2
     {
         // The base tag must come first so the recipient id follows it.
         base.WriteTag();
-        dej(GetRecipientId());
+        Write(GetRecipientId());
     }
 }

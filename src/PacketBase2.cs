@@ -24,7 +24,7 @@ internal abstract class PacketBase2 : CoderBase
 
 	protected override void WriteTag()
 	{
-		dej((byte)this.__nddb2eacc7ff52db6551661d3());
+		Write((byte)this.__nddb2eacc7ff52db6551661d3());
 	}
 
     /// <summary>

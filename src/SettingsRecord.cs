@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 
 /// <summary>
 /// Serialized record holding a name, an enabled flag, a value and a label. The name is encoded with
-/// ddr; the value and label are encoded with dds.
+/// AsciiEncoding; the value and label are encoded with Utf8Encoding.
 /// </summary>
 internal sealed class SettingsRecord : ChannelSettings
 {
@@ -36,12 +36,12 @@ internal sealed class SettingsRecord : ChannelSettings
 
 	public string GetName()
 	{
-			return CoderBase.ddr.GetString(nameBytes, 0, nameBytes.Length);
+			return CoderBase.AsciiEncoding.GetString(nameBytes, 0, nameBytes.Length);
 	}
 
 	private void SetName(string value)
 	{
-		nameBytes = CoderBase.ddr.GetBytes(value);
+		nameBytes = CoderBase.AsciiEncoding.GetBytes(value);
 	}
 
 	public bool IsEnabled()
@@ -56,22 +56,22 @@ internal sealed class SettingsRecord : ChannelSettings
 
 	public string GetValue()
 	{
-			return CoderBase.dds.GetString(valueBytes, 0, valueBytes.Length);
+			return CoderBase.Utf8Encoding.GetString(valueBytes, 0, valueBytes.Length);
 	}
 
 	private void SetValue(string value)
 	{
-		valueBytes = CoderBase.dds.GetBytes(value);
+		valueBytes = CoderBase.Utf8Encoding.GetBytes(value);
 	}
 
 	public string GetLabel()
 	{
-			return CoderBase.dds.GetString(labelBytes, 0, labelBytes.Length);
+			return CoderBase.Utf8Encoding.GetString(labelBytes, 0, labelBytes.Length);
 	}
 
 	private void SetLabel(string value)
 	{
-		labelBytes = CoderBase.dds.GetBytes(value);
+		labelBytes = CoderBase.Utf8Encoding.GetBytes(value);
 	}
 
 	/// <summary>
@@ -90,18 +90,18 @@ internal sealed class SettingsRecord : ChannelSettings
 	protected override void ReadFields()
 	{
             base.ReadFields();
-            nameBytes = deg();
-            SetEnabled(deb());
-            valueBytes = deg();
-            labelBytes = deg();
+            nameBytes = ReadBlob();
+            SetEnabled(ReadBool());
+            valueBytes = ReadBlob();
+            labelBytes = ReadBlob();
     }
 
 	protected override void WriteFields()
 	{
             base.WriteFields();
-            dek(nameBytes);
-            dej(IsEnabled());
-            dek(valueBytes);
-            dek(labelBytes);
+            WriteBlob(nameBytes);
+            Write(IsEnabled());
+            WriteBlob(valueBytes);
+            WriteBlob(labelBytes);
     }
 }

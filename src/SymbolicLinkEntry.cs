@@ -73,14 +73,14 @@ internal sealed class SymbolicLinkEntry : MessageHandlerBase
     {
         base.ResetState();
         // The name is filled before the target, the same order WriteTag emits them.
-        nameBytes = deg();
-        targetBytes = deg();
+        nameBytes = ReadBlob();
+        targetBytes = ReadBlob();
     }
 
     protected override void WriteTag()
     {
         base.WriteTag();
-        dek(nameBytes);
-        dek(targetBytes);
+        WriteBlob(nameBytes);
+        WriteBlob(targetBytes);
     }
 }

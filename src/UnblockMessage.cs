@@ -65,16 +65,16 @@ internal sealed class UnblockMessage : MessageHandlerBase
 	protected override void ResetState()
 	{
 		base.ResetState();
-		SetPayload(deg());
-		SetStartTick(dee());
-		SetEndTick(dee());
+		SetPayload(ReadBlob());
+		SetStartTick(ReadUInt64());
+		SetEndTick(ReadUInt64());
 	}
 
 	protected override void WriteTag()
 	{
 		base.WriteTag();
-		dek(GetPayload());
-		dej(GetStartTick());
-		dej(GetEndTick());
+		WriteBlob(GetPayload());
+		Write(GetStartTick());
+		Write(GetEndTick());
 	}
 }
