@@ -6,7 +6,8 @@ using System.Linq;
 using System.Text;
 
 /// <summary>
-/// qef() is used as the index of the newest trace and qeg sets it; -1 means empty.
+/// GetNumberSpectrum() is used as the index of the newest trace and SetNumberSpectrum sets it;
+/// -1 means empty.
 /// </summary>
 internal sealed class TraceSet : SeriesBase
 {
@@ -21,15 +22,15 @@ internal sealed class TraceSet : SeriesBase
 		{
 			records = 10000u;
 		}
-		qei(InTestTaper);
-		base.qeb = records;
+		SetHasGps(InTestTaper);
+		base.bufferSize = records;
 		ClearTraces();
 	}
 
 	public void ClearTraces()
 	{
-		traces = new Trace[qeb];
-		qeg(-1);
+		traces = new Trace[bufferSize];
+		SetNumberSpectrum(-1);
 		recentValues.Clear();
 	}
 
@@ -40,7 +41,7 @@ internal sealed class TraceSet : SeriesBase
 
 	public Trace GetTrace(uint Index)
 	{
-		if ((long)Index <= qef())
+		if ((long)Index <= GetNumberSpectrum())
 		{
 			return traces[Index];
 		}
@@ -49,7 +50,7 @@ internal sealed class TraceSet : SeriesBase
 
 	public bool IsFull()
 	{
-		return qef() >= 10000;
+		return GetNumberSpectrum() >= 10000;
 	}
 
 	public bool AddTrace(Trace Data)
@@ -60,27 +61,27 @@ internal sealed class TraceSet : SeriesBase
 			{
 				return false;
 			}
-			// When the array is full, qeh() chooses between growing by 10000 slots and shifting
+			// When the array is full, IsContinuous() chooses between growing by 10000 slots and shifting
 			// left one place. The shift drops the oldest trace so the newest lands in the last
 			// slot.
-			if (qef() >= traces.Length - 1)
+			if (GetNumberSpectrum() >= traces.Length - 1)
 			{
-				if (qeh())
+				if (IsContinuous())
 				{
 					Grow(10000);
 				}
 				else
 				{
-					qeg(traces.Length - 2);
+					SetNumberSpectrum(traces.Length - 2);
 					traces[0] = null;
-					for (int i = 0; i <= qef(); i++)
+					for (int i = 0; i <= GetNumberSpectrum(); i++)
 					{
 						traces[i] = traces[i + 1];
 					}
 				}
 			}
-			qeg(qef() + 1);
-			traces[qef()] = Data;
+			SetNumberSpectrum(GetNumberSpectrum() + 1);
+			traces[GetNumberSpectrum()] = Data;
 		}
 		catch
 		{
@@ -92,18 +93,18 @@ internal sealed class TraceSet : SeriesBase
 
 	public void Grow(int AddToEachSweepRecords)
 	{
-		qeb = (uint)(traces.Length + AddToEachSweepRecords);
-		Array.Resize(ref traces, (int)qeb);
+		bufferSize = (uint)(traces.Length + AddToEachSweepRecords);
+		Array.Resize(ref traces, (int)bufferSize);
 		// A shrinking resize pulls the newest index back inside the new length.
-		if ((long)qeb < qef() + 1)
+		if ((long)bufferSize < GetNumberSpectrum() + 1)
 		{
-			qeg((int)qeb - 1);
+			SetNumberSpectrum((int)bufferSize - 1);
 		}
 	}
 
 	public bool SaveToFile(string nPath, string mSerial, string mTestName, ProfileData profile, string ClientName, string mTestOperator)
 	{
-		if (qef() < 0)
+		if (GetNumberSpectrum() < 0)
 		{
 			return false;
 		}
@@ -114,13 +115,13 @@ internal sealed class TraceSet : SeriesBase
 		{
 			fileStream = new FileStream(nPath, FileMode.Create);
 			using BinaryWriter binWriter = new BinaryWriter(fileStream);
-			binWriter.Write(SeriesBase.qem());
+			binWriter.Write(SeriesBase.GetVersion());
 			binWriter.Write((ushort)2);
-			binWriter.Write((double)first.hoe());
-			binWriter.Write(first.hoj());
-			binWriter.Write(first.hog());
-			binWriter.Write(qej());
-			binWriter.Write(first.nwo());
+			binWriter.Write((double)first.GetReferenceTemperature());
+			binWriter.Write(first.GetOffset());
+			binWriter.Write(first.GetInterval());
+			binWriter.Write(GetCount());
+			binWriter.Write(first.GetPointCount());
 			binWriter.Write(mTestName);
 			binWriter.Write(mSerial);
 			binWriter.Write(ClientName);
@@ -130,15 +131,15 @@ internal sealed class TraceSet : SeriesBase
 			{
 				int uncompressedLength = 0;
 				using BinaryWriter binaryWriter = new BinaryWriter(gZipStream);
-				for (int i = 0; i <= qef(); i++)
+				for (int i = 0; i <= GetNumberSpectrum(); i++)
 				{
-					// Saving stops at the first trace for which hop(first) is false, so only a
+					// Saving stops at the first trace for which HasSameShape(first) is false, so only a
 					// leading run of traces is written.
-					if (!traces[i].hop(first))
+					if (!traces[i].HasSameShape(first))
 					{
 						break;
 					}
-					string stamp = traces[i].nwp().ToString(StringTable.Lookup(1231842442));
+					string stamp = traces[i].GetStartTime().ToString(StringTable.Lookup(1231842442));
 					binaryWriter.Write(stamp.Length);
 					byte[] bytes = Encoding.ASCII.GetBytes(stamp);
 					binaryWriter.Write(bytes, 0, bytes.Length);
@@ -146,11 +147,11 @@ internal sealed class TraceSet : SeriesBase
 					// bytes per point. A 10-character stamp with 100 points gives 814 bytes.
 					uncompressedLength += bytes.Length + 4;
 					count++;
-					for (ushort place = 0; place < first.nwo(); place++)
+					for (ushort place = 0; place < first.GetPointCount(); place++)
 					{
-						binaryWriter.Write((double)traces[i].hom(place));
+						binaryWriter.Write((double)traces[i].GetValue(place));
 					}
-					uncompressedLength += 8 * first.nwo();
+					uncompressedLength += 8 * first.GetPointCount();
 				}
 			}
 			// Read only after the GZip stream is disposed, since disposal writes the final
@@ -161,14 +162,14 @@ internal sealed class TraceSet : SeriesBase
 			binWriter.Write(uncompressedLength);
 			binWriter.Write(compressed.Length);
 			binWriter.Write(compressed, 0, compressed.Length);
-			// Rewrites the header so the field first written from qej() holds the number of sweeps
+			// Rewrites the header so the field first written from GetCount() holds the number of sweeps
 			// actually saved. The fields before it must serialize to the same length both times.
 			fileStream.Seek(0L, SeekOrigin.Begin);
-			binWriter.Write(SeriesBase.qem());
+			binWriter.Write(SeriesBase.GetVersion());
 			binWriter.Write((ushort)2);
-			binWriter.Write((double)first.hoe());
-			binWriter.Write(first.hoj());
-			binWriter.Write(first.hog());
+			binWriter.Write((double)first.GetReferenceTemperature());
+			binWriter.Write(first.GetOffset());
+			binWriter.Write(first.GetInterval());
 			binWriter.Write(count);
 		}
 		finally
@@ -198,21 +199,21 @@ internal sealed class TraceSet : SeriesBase
 				// finally must not dispose it again.
 				fileStream = null;
 				string Title = binaryReader.ReadString();
-				if (!qel(Title))
+				if (!IsSDKVersion(Title))
 				{
 					return false;
 				}
 				// Format differences by version: below 6 there is no format field, below 9 there
 				// is no multiplier (1000 is used), and below 7 there are no client or operator
 				// names.
-				ushort Version = SeriesBase.qen(Title);
+				ushort Version = SeriesBase.GetFileType(Title);
 				if (Version < 6)
 				{
-					qee(SeriesBase.FormatVersion.ScriptTsd);
+					SetFormatVersion(SeriesBase.FormatVersion.V1);
 				}
 				else
 				{
-					qee((SeriesBase.FormatVersion)binaryReader.ReadUInt16());
+					SetFormatVersion((SeriesBase.FormatVersion)binaryReader.ReadUInt16());
 				}
 				double Multiplier = 1000.0;
 				if (Version > 8)
@@ -305,13 +306,13 @@ internal sealed class TraceSet : SeriesBase
 						// An empty stamp keeps the time set by the Trace constructor.
 						if (text.Length == count && count > 0)
 						{
-							traces[sweep].nwq(DateTime.Parse(text));
+							traces[sweep].SetStartTime(DateTime.Parse(text));
 						}
 						float dBM = 0f;
 						for (ushort place = 0; place < recordCount; place++)
 						{
 							dBM = (float)dataReader.ReadDouble();
-							traces[sweep].nww(place, dBM);
+							traces[sweep].SetValue(place, dBM);
 						}
 						AddTrace(traces[sweep]);
 					}
@@ -344,17 +345,17 @@ internal sealed class TraceSet : SeriesBase
 	{
 		PowerMinVsFreq = -60.0;
 		PowerMaxVsFreq = 10.0;
-		if (qef() < 0)
+		if (GetNumberSpectrum() < 0)
 		{
 			return;
 		}
 		// With AutoScaleCurrentTracesOnly only the newest trace is scanned, and every trace uses
 		// the point count of trace 0. An empty set returns -60 and 10.
-		for (uint i = Convert.ToUInt32(AutoScaleCurrentTracesOnly ? qef() : 0); i <= qef(); i++)
+		for (uint i = Convert.ToUInt32(AutoScaleCurrentTracesOnly ? GetNumberSpectrum() : 0); i <= GetNumberSpectrum(); i++)
 		{
-			for (ushort place = 0; place < traces[0].nwo(); place++)
+			for (ushort place = 0; place < traces[0].GetPointCount(); place++)
 			{
-				double value = traces[(int)i].hom(place);
+				double value = traces[(int)i].GetValue(place);
 				if (PowerMinVsFreq > value)
 				{
 					PowerMinVsFreq = value;
@@ -377,7 +378,7 @@ internal sealed class TraceSet : SeriesBase
 		float value = 0f;
 		try
 		{
-			value = GetTrace(qej() - 1u).hoq(IsMimo);
+			value = GetTrace(GetCount() - 1u).FindEdgeOffset(IsMimo);
 			if (recentValues.Count >= 5)
 			{
 				recentValues.RemoveAt(0);
