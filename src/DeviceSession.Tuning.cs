@@ -26,7 +26,7 @@ internal sealed partial class DeviceSession : IDisposable
         // multiplies this by 1000 again.
         double evalue = 540.0 * 1000; // Частота в кГц
         int FPI = 32;
-        int ffff = 0;
+        int lastDirection = 0;
         bool isOptimized = false;
 
         // PointsValue / 2 is integer division, so an odd width loses its half unit. For example,
@@ -38,7 +38,7 @@ internal sealed partial class DeviceSession : IDisposable
         SendStepSweep(f1, f2, -10, -120, 0, 500);
 
         // Each pass moves attenuation2 by one step toward the peak. FPI caps the pass count at 32.
-        // ffff remembers the last direction (-1 down, +1 up, 0 none).
+        // lastDirection remembers the last direction (-1 down, +1 up, 0 none).
         do
         {
             Thread.Sleep(1000 * w);
@@ -62,7 +62,7 @@ internal sealed partial class DeviceSession : IDisposable
             string Prefix2 = StringTable.Lookup(1231887609);
             double val_k = k / 1000.0;
             Prefix = Prefix2 + val_k.ToString() + StringTable.Lookup(1231887573) + attenuation2.ToString(StringTable.Lookup(1231837187));
-            WriteLog(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
+            WriteLog(Prefix + StringTable.Lookup(1231887555) + lastDirection.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
             PostMessage(Prefix);
 
             int increment = Math.Abs(k);
@@ -70,7 +70,7 @@ internal sealed partial class DeviceSession : IDisposable
             if (increment <= 2000)
             {
                 isOptimized = true;
-                ffff = 0;
+                lastDirection = 0;
             }
             else
             {
@@ -78,13 +78,13 @@ internal sealed partial class DeviceSession : IDisposable
                 {
                     // A step up was already made and the offset is now below. The sign flipped, so
                     // the last two codes bracket the centre and the search stops as optimized.
-                    if (ffff > 0)
+                    if (lastDirection > 0)
                     {
                         isOptimized = true;
                     }
                     else
                     {
-                        ffff = -1;
+                        lastDirection = -1;
                         if (attenuation2 == 0)
                         {
                             // At the lower bound no further step is possible. Setting FPI to 1
@@ -102,13 +102,13 @@ internal sealed partial class DeviceSession : IDisposable
                 else
                 {
                     // This mirrors the k < 0 case: the sign flipped after a step down.
-                    if (ffff < 0)
+                    if (lastDirection < 0)
                     {
                         isOptimized = true;
                     }
                     else
                     {
-                        ffff = 1;
+                        lastDirection = 1;
                         // 31 is the upper bound of attenuation2 in this search. SearchFullRange
                         // allows up to 127.
                         if (attenuation2 == 31)
@@ -237,7 +237,7 @@ internal sealed partial class DeviceSession : IDisposable
         // The full range allows up to 127 single-code passes, matching the 0..127 bounds used
         // below.
         int FPI = 127;
-        int ffff = 0;
+        int lastDirection = 0;
         bool isOptimized = false;
         MeasureResult result;
 
@@ -268,22 +268,22 @@ internal sealed partial class DeviceSession : IDisposable
             string Prefix2 = StringTable.Lookup(1231887609);
             double val_k = k / 1000.0;
             Prefix = Prefix2 + val_k.ToString() + StringTable.Lookup(1231887573) + attenuation2.ToString(StringTable.Lookup(1231837187));
-            WriteLog(Prefix + StringTable.Lookup(1231887555) + ffff.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
+            WriteLog(Prefix + StringTable.Lookup(1231887555) + lastDirection.ToString() + StringTable.Lookup(1231887678) + FPI.ToString() + StringTable.Lookup(1231887647) + bottomLevel.ToString(), true);
 
             if (Math.Abs(k) <= 2000)
             {
                 isOptimized = true;
-                ffff = 0;
+                lastDirection = 0;
             }
             else if (k < 0)
             {
-                if (ffff > 0)
+                if (lastDirection > 0)
                 {
                     isOptimized = true;
                 }
                 else
                 {
-                    ffff = -1;
+                    lastDirection = -1;
                     if (attenuation2 == 0)
                     {
                         FPI = 1;
@@ -295,13 +295,13 @@ internal sealed partial class DeviceSession : IDisposable
                     }
                 }
             }
-            else if (ffff < 0)
+            else if (lastDirection < 0)
             {
                 isOptimized = true;
             }
             else
             {
-                ffff = 1;
+                lastDirection = 1;
                 if (attenuation2 == 127)
                 {
                     FPI = 1;
