@@ -32,8 +32,8 @@ internal sealed class PasswordKey
     {
         PasswordKey key = new PasswordKey(password, keyBits);
 
-        int num = key.GetKeyLength() / 2;
-        key.Salt = new byte[num];
+        int saltLength = key.GetKeyLength() / 2;
+        key.Salt = new byte[saltLength];
 
         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
         {
@@ -59,7 +59,7 @@ internal sealed class PasswordKey
         {
             key.computedChecksum = (short)((int)key.GetChecksum()[0] + (int)key.GetChecksum()[1] * 256);
             if (key.computedChecksum != key.storedChecksum)
-                throw new agn(StringTable.Lookup(1231824539));
+                throw new BadPasswordException(StringTable.Lookup(1231824539));
 
         }
         return key;
@@ -93,7 +93,7 @@ internal sealed class PasswordKey
         {
             computedChecksum = (short)(GetChecksum()[0] + GetChecksum()[1] * 256);
             if (computedChecksum != storedChecksum)
-                throw new agn();
+                throw new BadPasswordException();
 
         }
     }
@@ -137,6 +137,6 @@ internal sealed class PasswordKey
             }
 
         if (mismatch)
-            throw new tw(StringTable.Lookup(1231824630));
+            throw new BadStateException(StringTable.Lookup(1231824630));
     }
 }
