@@ -107,7 +107,7 @@ internal sealed class ChartWorker
 	{
 		try
 		{
-			cachedBitmap = null;
+			cachedBitmap?.Dispose();
 			cachedBitmap = (Bitmap)bitmap.Clone();
 		}
 		catch
@@ -1176,10 +1176,8 @@ internal sealed class ChartWorker
 					{
 						ZedGraph.PointPairList trace = traces[k];
 						// IsInRange reads the first and last points and assumes an ascending,
-						// non-empty trace, so its result is used only together with the count
-						// check.
-						bool inRange = IsInRange(frequency, trace);
-						if ((trace != null && trace.Count > 1) && inRange)
+						// non-empty trace, so it runs only after the count check.
+						if (trace != null && trace.Count > 1 && IsInRange(frequency, trace))
 						{
 							double amplitude = trace.InterpolateY(frequency);
 							markers.SetMarkerAmplitude(marker, (ChartMath.MeasureMode)k, amplitude);

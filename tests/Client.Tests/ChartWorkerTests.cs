@@ -92,6 +92,15 @@ public class ChartWorkerTests
 		Assert.Equal(-40.0, markers.GetMarkerAmplitude(2, ChartMath.MeasureMode.Realtime));
 		Assert.True(markers.IsDeltaSet(2));
 		Assert.Contains(StringTable.Lookup(1231840366) + "3", markers.GetText(2));
+		// The device's shared series keeps no max-hold summary, so that visible trace is empty;
+		// the markers after the first one are still read.
+		BarSeries shared = new BarSeries(10, false);
+		shared.TryAdd(MakeSweep(100, -70f, -60f, -30f, -50f), false);
+		ChartWorker refresher = new ChartWorker(new ConcurrentQueue<object>(), new WeightTable(), shared);
+		refresher.GetSettings().SetMarker(1, true, 101.5);
+		refresher.GetSettings().SetMarker(2, true, 102.5);
+		refresher.RefreshTraces(0);
+		Assert.Equal(-40.0, refresher.GetSettings().GetMarkers().GetMarkerAmplitude(2, ChartMath.MeasureMode.Realtime));
 	}
 
 	[Fact]
@@ -99,7 +108,11 @@ public class ChartWorkerTests
 	{
 		ConcurrentQueue<object> input = new ConcurrentQueue<object>();
 		ChartWorker worker = StartWorker(input, new BarSeries(10, false));
-		Feed(worker, input, MakeSweep(100, -120f, -120f), MakeSweep(100, 0f, 0f));
+		Feed(worker, input, MakeSweep(100, -120f, -120f));
+		// Each sweep replaces the cached image, and the one it replaces is released.
+		Bitmap cached = (Bitmap)typeof(ChartWorker).GetField("cachedBitmap", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(worker);
+		Feed(worker, input, MakeSweep(100, 0f, 0f));
+		Assert.Throws<ArgumentException>(() => cached.Width);
 		Bitmap image = worker.GetSettings().GetBitmap();
 		Assert.Equal(2, image.Width);
 		Assert.Equal(Color.Red.ToArgb(), image.GetPixel(1, 0).ToArgb());
