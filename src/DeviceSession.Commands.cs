@@ -403,6 +403,11 @@ internal sealed partial class DeviceSession : IDisposable
 					double degrees = Convert.ToDouble(latitude.Substring(0, degreesLength), CultureInfo.InvariantCulture);
 					double minutes = Convert.ToDouble(latitude.Substring(degreesLength, latitude.Length - degreesLength - 1), CultureInfo.InvariantCulture);
 					latitudeValue = degrees + minutes / 60.0;
+					// South of the equator is negative.
+					if (latitude.EndsWith("S"))
+					{
+						latitudeValue *= -1.0;
+					}
 					if (latitudeValue > maxLatitude || latitudeValue < -1.0 * maxLatitude)
 					{
 						valid = false;

@@ -156,7 +156,7 @@ internal sealed partial class DeviceSession : IDisposable
 					Monitor.Exit(this.gate);
 				}
 			}
-			else
+			else if (sweep != null)
 			{
 				for (k = 0; k < sweep.GetPointCount(); k++)
 				{
@@ -1553,6 +1553,12 @@ internal sealed partial class DeviceSession : IDisposable
 			// do-while and index is incremented before the test.
 			end = index = this.FindBlockIndex(index);
 			block = this.ComputeBlockBase(index);
+		}
+		else if (end == 0)
+		{
+			// No records: nothing to download or save.
+			this.FinishDownload();
+			return ok;
 		}
 		do
 		{

@@ -236,11 +236,14 @@ public class DeviceTests
 			responder.Start();
 			try
 			{
+				string folder = Path.Combine(Path.GetTempPath(), "flash" + Guid.NewGuid().ToString("N"));
+				Directory.CreateDirectory(folder);
+				// Before the records are read there is nothing to save.
+				Assert.True(session.SaveRecords(0, folder));
+				Assert.Empty(Directory.GetFiles(folder));
 				Assert.Equal(7, session.ReadStatus());
 				Assert.True(session.ReadAllSweeps());
 				Assert.Equal(1, session.GetRecordCount());
-				string folder = Path.Combine(Path.GetTempPath(), "flash" + Guid.NewGuid().ToString("N"));
-				Directory.CreateDirectory(folder);
 				Assert.True(session.SaveRecords(1, folder));
 				Assert.Single(Directory.GetFiles(folder));
 				Assert.Equal(10u, session.GetSweepData().GetCount());
@@ -260,6 +263,8 @@ public class DeviceTests
 	public void TrimSearchesAndBandPowerWorkOnTheSweepsTheDeviceSends()
 	{
 		var session = new DeviceSession(true, true);
+		// Offline with no stored sweep, the band holds no power.
+		Assert.Equal(session.GetLowerLimit(), session.MeasureLevel(0, 539.995, 540.006, ChartMath.MeasureMode.TD_WIFI_6GHZ_RESULTS, ChartMath.MeasureKind.DATA_MILLIWATTS), 6);
 		bool done = false;
 		double peak = 540.002;
 		// The device keeps sending the 539.944-540.056 MHz range and sweeps with one peak.
