@@ -279,6 +279,12 @@ internal sealed partial class Record
             }
         }
 
+        // der letzte Lauf endet mit dem Signal
+        if (current > longest)
+        {
+            longest = current;
+        }
+
         return longest;
     }
 
@@ -306,6 +312,12 @@ internal sealed partial class Record
                     current = 0;
                 }
             }
+        }
+
+        // der letzte Lauf endet mit dem Signal
+        if (current > 0 && current < shortest)
+        {
+            shortest = current;
         }
 
         return shortest;
@@ -863,12 +875,12 @@ internal sealed partial class Record
             end = (ushort)(Bits.Length - 1);
         }
 
-        while (Bits[start] == 0)
+        while (start < end && Bits[start] == 0)
         {
             start++;
         }
 
-        while (Bits[end] == 0)
+        while (end > start && Bits[end] == 0)
         {
             end--;
         }

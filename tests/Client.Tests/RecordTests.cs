@@ -86,4 +86,15 @@ public class RecordTests
 		record.RunStarts = new ushort[] { 0 }.Concat(widths.Select(w => (ushort)(at += w))).ToArray();
 		Assert.Equal(new byte[] { 254 }.Concat(symbols), record.DecodeSimple());
 	}
+
+	[Fact]
+	public void RunsAndTrimReachTheEndOfTheSignal()
+	{
+		// The longest and the shortest high run are the ones the signal ends with.
+		Assert.Equal(3, new Record { Bits = new byte[] { 0, 1, 0, 1, 1, 1 } }.MaxRunOf(1));
+		Assert.Equal(1, new Record { Bits = new byte[] { 1, 1, 0, 0, 1 } }.MinRunOf(1));
+		var quiet = new Record(1.0, 1.0, 5, 433920, 1f);
+		quiet.TrimTo(0, 4);
+		Assert.All(quiet.Bits, bit => Assert.Equal(0, bit));
+	}
 }
